@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using Bravaza.Model;
+
+namespace ZenneRo
+{
+    /// <summary>
+    /// Holds a hidden ".lock" file in the work folder open with no sharing, so no other process can
+    /// open it while held.
+    /// </summary>
+    public static class FolderLock
+    {
+        public static void Lock()
+        {
+            try
+            {
+                // Path is resolved through BravazaPath, not BravazaPathSafe, so the folder is
+                // not created here; if it is missing, creating the file fails and is swallowed.
+                string ensLockPath = Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, ".lock");
+
+                // create a hidden file
+                if (!File.Exists(ensLockPath))
+                {
+                    File.Create(ensLockPath).Close();
+                    File.SetAttributes(ensLockPath, FileAttributes.Hidden | FileAttributes.System);
+                }
+
+                // If another process holds the file, this open fails with an IOException and the
+                // lock is not taken.
+                _workFolderLockFile = File.Open(ensLockPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+            }
+            catch (IOException)
+            {
+                // do nothing
+            }
+            catch (AccessViolationException)
+            {
+                // do nothing
+            }
+        }
+
+        public static void UnLock()
+        {
+            try
+            {
+                // The file is deleted only if this process opened it; a lock it never took is left
+                // in place.
+                if (_workFolderLockFile != null)
+                {
+                    _workFolderLockFile.Close();
+
+                    string ensLockPath = Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, ".lock");
+
+                    File.Delete(ensLockPath);
+                }
+            }
+            catch (IOException)
+            { }
+            catch (AccessViolationException)
+            { }
+        }
+
+        private static FileStream _workFolderLockFile;
+    }
+}

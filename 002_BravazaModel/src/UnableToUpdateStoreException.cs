@@ -1,0 +1,18 @@
+using System;
+
+namespace Bravaza.Model
+{
+    /// <summary>
+    /// Thrown when update store fails in LocalDB, but succeeds on the server.
+    /// </summary>
+    public class UnableToUpdateStoreException : Exception
+    {
+        /// <summary>
+        /// Carries no message or inner exception; the type alone shows that the local cache write
+        /// failed.
+        /// </summary>
+        public UnableToUpdateStoreException()
+        {
+        }
+    }
+}

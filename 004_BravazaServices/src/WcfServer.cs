@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.ServiceModel;
+using Bravaza.Services;
+using System.Windows.Forms;
+
+namespace Bravaza.Services
+{
+    public class WcfServer
+    {
+        private ServiceHost _svh;
+
+        static WcfServer instance;
+
+        public void Start()
+        {
+            _svh = new ServiceHost(typeof(WcfService), new Uri("net.pipe://localhost"));
+            _svh.AddServiceEndpoint(typeof(IWcfService), new NetNamedPipeBinding(), "bravaza");
+            _svh.Open();
+            Console.WriteLine("Server : running");
+        }
+
+        public void Stop() {
+            if(_svh != null)
+                _svh.Close();
+        }
+
+        public static WcfServer Init(Func<DirectoryInfo, IntPtr, string> callback)
+        {
+            WcfService.Callback = callback;
+
+            if(instance == null)
+            {
+                instance = new WcfServer();
+                instance.Start();
+            }
+            
+            return instance;
+        }
+    }
+}
