@@ -24,7 +24,6 @@ using Bravaza.Model.UserContact;
 using Bravaza.Services;
 using Bravaza.Services.Analytics;
 using log4net;
-using AppContext = Bravaza.Model.AppContext;
 using IFolder = Bravaza.Model.Filesystem.IFolder;
 
 

@@ -1,4 +1,3 @@
-using ZenneRo.Notifications.Workspace;
 
 namespace ZenneRo
 {

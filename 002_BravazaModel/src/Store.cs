@@ -160,7 +160,7 @@ namespace Bravaza.Model
                         new BravazaGuid(wsStoreUser.storeUserGuid), 
                         wsStoreUser.type == Providers.StoreService.StoreUserType.OWNER? 
                             StoreUserType.Owner:
-                            StoreUserType.User));
+                            StoreUserType.Partaker));
                             
                     if (wsStoreUser.type == Providers.StoreService.StoreUserType.OWNER)
                     {
@@ -178,7 +178,7 @@ namespace Bravaza.Model
             // KeyIndex points at the last key pair, for example 3 key pairs give index 2, and -1
             // when there are none.
             var store = new Store(new BravazaGuid(wsStore.storeGuid), wsStore.keyPairs != null ? wsStore.keyPairs.Length - 1 : -1, false,
-                wsStore.type == Providers.StoreService.StoreType.SHARED? StoreType.Shared : StoreType.Private, ownerGuid, null)
+                wsStore.type == Providers.StoreService.StoreType.SHARED? StoreType.Shared : StoreType.Personal, ownerGuid, null)
                 {
                     KeyPairs = new List<KeyPair>()
                 };

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Bravaza.Common;
-using Bravaza.Common.Logging;
 using Bravaza.Model.CloudProvider;
 using Bravaza.Model.Exceptions;
 using Bravaza.Model.UserContact;

@@ -1,6 +1,5 @@
 using System;
 
-using Bravaza.Services.Stubs;
 using ZenneRo.Dialogs;
 using ZenneRo.Helpers;
 using ZenneRo.UserControls;

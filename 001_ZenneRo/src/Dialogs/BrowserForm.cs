@@ -380,7 +380,7 @@ namespace ZenneRo.Dialogs
                         if (exception is InvalidEmailException)
                         {
                             var invalid = exception as InvalidEmailException;
-                            if (invalid.Reason == Reason.AlreadyRegistered)
+                            if (invalid.Reason == Reason.EmailAlreadyRegistered)
                             {
                                 var registeredMessage = string.Format(Resources.BrowserEmailAliasAlreadyRegistered, mailAddress.Address);
                                 MessageBox.Show(

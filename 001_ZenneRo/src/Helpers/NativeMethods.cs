@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
 
-using Bravaza.Model.Sharing.Enhancement;
 
 namespace ZenneRo.Helpers
 {

@@ -4,11 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using Bravaza.Managers;
 using Bravaza.Model;
-using ModelApi.Messaging;
-using Bravaza.HelperClasses;
-using ZenneRo.Resources.Languages;
 #endregion
 
 namespace ZenneRo.UserControls

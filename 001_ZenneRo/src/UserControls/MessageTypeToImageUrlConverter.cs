@@ -5,12 +5,7 @@ using System.Globalization;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using ModelApi.Messaging;
-using Bravaza.UserControls;
-using ZenneRo.Resources.Languages;
 using Bravaza.Model;
-using Bravaza.Managers;
-using Bravaza.HelperClasses;
 namespace ZenneRo.UserControls
 {
     /// <summary>

@@ -13,8 +13,6 @@ namespace ZenneRo.ViewModels
 
 	using ZenneRo.Dialogs;
 	using ZenneRo.Properties;
-	using ZenneRo.Services;
-	using ZenneRo.Views;
 
 	using log4net;
 	using log4net.Appender;

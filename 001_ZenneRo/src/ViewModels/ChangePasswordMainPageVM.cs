@@ -326,11 +326,11 @@ namespace ZenneRo.ViewModels
                     IsValid = false;
                     this._canGoNext = true;
                     
-                    if (response.FailureSource == FailureSourceType.AnswerToSecretQuestion)
+                    if (response.FailureSource == FailureSourceType.AnswerSecretQuestion)
                     {
                         IsAnswerFocused = true;
                     }
-                    else if (response.FailureSource == FailureSourceType.TemporaryKey)
+                    else if (response.FailureSource == FailureSourceType.AuthenticationCode)
                     {
                         IsCodeFocused = true;
                     }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using Bravaza.Common;
 using Bravaza.Model.VersionCheck;
-using ZenneRo.DA;
 using ZenneRo.Initialization;
 using ZenneRo.Properties;
 using System.ServiceModel;

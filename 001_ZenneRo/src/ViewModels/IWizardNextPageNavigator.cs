@@ -3,13 +3,8 @@ using System.Windows;
 using System.Windows.Forms;
 
 using Bravaza.Services.Configuration;
-using Bravaza.Model.Contacts;
 using Bravaza.Model.Sharing;
-using Bravaza.Providers.FileSystem;
-using Bravaza.Services.Loggers;
-using Bravaza.Services.Storage;
 using Bravaza.Services.Web;
-using Bravaza.Model.Contacts.Auxiliary;
 using ZenneRo.Dialogs;
 using ZenneRo.Helpers;
 using ZenneRo.UserControls;

@@ -15,16 +15,9 @@ using ZenneRo.Initialization;
 using ZenneRo.UserControls;
 using Bravaza.Services;
 using Bravaza.Services.Configuration;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Taskbar;
-using Bravaza.Services.Exceptions;
 using Bravaza.Model.CloudProvider;
-using Bravaza.Model.Migration;
 using ZenneRo.Properties;
-using ZenneRo.Services;
-using Bravaza.Model.CloudProvider.CloudConnect;
 using FaultException = Bravaza.Model.Exceptions.FaultException;
 
 namespace ZenneRo.ViewModels

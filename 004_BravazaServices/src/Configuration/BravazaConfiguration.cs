@@ -717,7 +717,7 @@ namespace Bravaza.Services.Configuration
         // Looks for an old-location config by turning the "Zenvivik" segment of the local app data
         // path into "Zenvivik AS".
         var localAppData = GetFileInDirectory(
-            Application.LocalUserAppDataPath.Replace("Zenvivik", "Zenvivik AS"), 
+            System.Windows.Forms.Application.LocalUserAppDataPath.Replace("Zenvivik", "Zenvivik AS"), 
             userName + ConfigExtension
           );
         if(localAppData.Exists)

@@ -1,6 +1,5 @@
 using Bravaza.Services.Analytics;
 using System;
-using Bravaza.Common.Extensions;
 
 namespace Bravaza.Model
 {

@@ -1,0 +1,4 @@
+namespace Bravaza.Model
+{
+    public delegate void ExceptionEventHandler(object sender, ExceptionArgs args);
+}

@@ -1,0 +1,4 @@
+namespace Bravaza.Model
+{
+    public delegate void JobStartingEventHandler(object sender, JobStartingEventArgs e);
+}
