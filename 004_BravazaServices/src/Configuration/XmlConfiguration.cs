@@ -128,8 +128,9 @@ namespace Bravaza.Services.Configuration
     /// <returns>True if an element was removed</returns>
     public override bool RemoveProperty(string key)
     {
+      // Count reads the whole selection, so removing its nodes below does not disturb it.
       var nodes = _document.SelectNodes(key);
-      if (nodes == null || nodes.Count == 0)
+      if (nodes.Count == 0)
         return false;
       foreach (XmlNode node in nodes)
       {
