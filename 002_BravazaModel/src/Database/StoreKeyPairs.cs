@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
 using Bravaza.Common;
-using Bravaza.Providers;
 using Microsoft.Isam.Esent.Interop;
 
 namespace Bravaza.Model.Database
@@ -128,17 +127,17 @@ namespace Bravaza.Model.Database
             }
         }
 
-        public byte[] GetSecret(DBConnection connection, BravazaGuid storeGuid, int keyIndex)
+        public byte[] GetSecret(BravazaGuid storeGuid, int keyIndex, Session session)
         {
             JET_DBID dbid;
-            Api.JetOpenDatabase(connection.Session, _dbFile.FullName, null, out dbid, OpenDatabaseGrbit.None);
+            Api.JetOpenDatabase(session, _dbFile.FullName, null, out dbid, OpenDatabaseGrbit.None);
 
-            using (var storeKeyPairsTable = new Table(connection.Session, dbid, StoreKeyPairs.TableName,
+            using (var storeKeyPairsTable = new Table(session, dbid, StoreKeyPairs.TableName,
                                                       OpenTableGrbit.None))
             {
-                if (SeekToCurrentItem(connection.Session, storeKeyPairsTable, storeGuid, keyIndex))
+                if (SeekToCurrentItem(session, storeKeyPairsTable, storeGuid, keyIndex))
                 {
-                    return GetSecretFromCurrentRow(connection.Session, storeKeyPairsTable);
+                    return GetSecretFromCurrentRow(session, storeKeyPairsTable);
                 }
                 // Null means there is no row for this store and key number.
                 return null;

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using Bravaza.Common;
+using Bravaza.Model.Filesystem;
+using Bravaza.Model.UserContact;
+
+namespace Bravaza.Tests.Database
+{
+    /// <summary>
+    /// A plain item for LocalDB's tests, until the sync's Folder and FileItem can be built from rows.
+    /// </summary>
+    internal class TestItem : IFilesystemObject
+    {
+        public static TestItem FromRow(IDictionary<string, object> row)
+        {
+            return new TestItem((BravazaGuid)row["guid"], (BravazaGuid)row["parentguid"], (string)row["path"], (string)row["name"],
+                                (string)row["encryptedpath"], (string)row["encryptedname"]);
+        }
+
+        public TestItem(BravazaGuid guid, BravazaGuid parentGuid, string path, string name, string encryptedPath, string encryptedName)
+        {
+            Guid = guid;
+            ParentGuid = parentGuid;
+            Path = path;
+            InternalName = name;
+            EncryptedPath = encryptedPath;
+            EncryptedName = encryptedName;
+            Type = "Folder";
+        }
+
+        public BravazaGuid Guid { get; private set; }
+        public string Type { get; private set; }
+        public string InternalName { get; set; }
+        public BravazaGuid ParentGuid { get; set; }
+        public BravazaGuid StoreGuid { get; set; }
+        public string Path { get; set; }
+        public string EncryptedPath { get; set; }
+        public string EncryptedName { get; set; }
+        public string FullRelativePath { get { return System.IO.Path.Combine(Path, InternalName); } }
+        public string DisplayName { get; set; }
+        public FileIdentity? NativeId { get; set; }
+        public long DescriptorVersion { get; set; }
+        public DateTime CreatedDateTime { get; set; }
+        public DateTime ModifiedDateTime { get; set; }
+        public DateTime EncryptedCreated { get; set; }
+        public DateTime EncryptedModified { get; set; }
+        public byte[] EncryptionKeyUsed { get { return null; } }
+        public bool IsCurrentUserOwner { get { return true; } }
+        public IFilesystemObject SetModified(DateTime modified) { throw new NotSupportedException(); }
+        public void UpdateNativeId(FileIdentity? nativeId) { throw new NotSupportedException(); }
+        public void UpdateEncryptedProperties(DirectoryInfo encryptedRoot) { throw new NotSupportedException(); }
+        public void Rename(string newName) { throw new NotSupportedException(); }
+        public void Delete(string groupEventGuid) { throw new NotSupportedException(); }
+    }
+
+    /// <summary>
+    /// A plain store for LocalDB's tests, until the sync's Store can be built from rows.
+    /// </summary>
+    internal class TestStore : IStore
+    {
+        public static TestStore FromRow(IDictionary<string, object> row, List<KeyPair> keyPairs, IList<byte[]> secrets)
+        {
+            return new TestStore
+            {
+                StoreGuid = (BravazaGuid)row["storeguid"], Deleted = (bool)row["deleted"], Type = (StoreType)row["type"],
+                OwnerGuid = (BravazaGuid)row["ownerguid"], ContentPath = (string)row["contentpath"], Version = (long)row["version"],
+                KeyPairs = keyPairs, Secrets = secrets
+            };
+        }
+
+        public List<KeyPair> KeyPairs { get; set; }
+        public IList<byte[]> Secrets { get; set; }
+        public Collection<StoreUser> StoreUsers { get { return null; } }
+        public StoreType Type { get; set; }
+        public long Version { get; set; }
+        public string ContentPath { get; set; }
+        public bool IsMine { get { return true; } }
+        public BravazaGuid OwnerGuid { get; set; }
+        public bool Deleted { get; set; }
+        public bool Valid { get { return !Deleted; } set { Deleted = !value; } }
+        public BravazaGuid StoreGuid { get; set; }
+        public IStore Update(HashSet<IUser> newParticipants, HashSet<string> removedParticipantGuids, string contentPath) { throw new NotSupportedException(); }
+        public bool SetUserProperty(string propertyName, string value) { throw new NotSupportedException(); }
+        public string GetUserProperty(string propertyName, Dictionary<string, string> props = null) { throw new NotSupportedException(); }
+        public void Delete(bool removeFromServer = false) { throw new NotSupportedException(); }
+        public IStore RefreshFromServer() { throw new NotSupportedException(); }
+        public bool AddSecrets(string secret, Collection<StoreSecret> secrets) { throw new NotSupportedException(); }
+        public Collection<StoreSecret> CreateSecrets(byte[] secretKey) { throw new NotSupportedException(); }
+    }
+}
