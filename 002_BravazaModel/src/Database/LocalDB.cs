@@ -149,8 +149,8 @@ namespace Bravaza.Model.Database
         private static ILog Log { get { return logger ?? (logger = LogManager.GetLogger(typeof(LocalDB))); } }
 
         /// <summary>
-        /// Creates or opens the database in dbDir, which must exist. bravazaPath is the plain root
-        /// that the items' paths are relative to.
+        /// Creates or opens the database in dbDir, which must exist. The database does not need
+        /// bravazaPath, the plain root: the items keep their paths relative to it.
         /// </summary>
         public static void CreateInstance(DirectoryInfo dbDir, DirectoryInfo bravazaPath)
         {
@@ -467,7 +467,7 @@ namespace Bravaza.Model.Database
             foreach (var column in columns)
             {
                 JET_COLUMNID columnid;
-                Api.JetAddColumn(session, tableid, column.Key, new JET_COLUMNDEF { coltyp = column.Value, cp = JET_CP.Unicode }, null, 0, out columnid);
+                Api.JetAddColumn(session, tableid, column.Key, new JET_COLUMNDEF { coltyp = column.Value, cp = column.Value == JET_coltyp.LongText ? JET_CP.Unicode : JET_CP.None }, null, 0, out columnid);
             }
             // indexes holds pairs of index name and column.
             var creates = new List<JET_INDEXCREATE> { IndexCreate(PrimaryKeyIndexName, primaryKey, CreateIndexGrbit.IndexPrimary) };
@@ -599,6 +599,7 @@ namespace Bravaza.Model.Database
                         values[column.Key] = Api.RetrieveColumnAsBoolean(session, table, columnid);
                         break;
                     case JET_coltyp.Long:
+                        // The store's type is the only Long column.
                         values[column.Key] = (StoreType?)Api.RetrieveColumnAsInt32(session, table, columnid);
                         break;
                     default:

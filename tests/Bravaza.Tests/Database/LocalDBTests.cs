@@ -76,24 +76,32 @@ namespace Bravaza.Tests.Database
         }
 
         [Fact]
-        public void GetItemsReturnsOnlyItemsNotStampedWithTheSyncId()
+        public void GetItemsReturnsOnlyItemsNotStampedWithTheSyncIdInBatches()
         {
-            var items = Enumerable.Range(0, 150).Select(i => Item("", "f" + i)).ToList();
+            var items = Enumerable.Range(0, 105).Select(i => Item("", "f" + i)).ToList();
             var syncId = new BravazaGuid();
             Commit(c =>
             {
                 items.ForEach(item => DB.AddItem(c, item));
-                items.Skip(2).ToList().ForEach(item => DB.SetItemExisting(c, item.Guid, syncId));
+                items.Take(3).ToList().ForEach(item => DB.SetItemExisting(c, item.Guid, syncId));
             });
 
             var connection = Connect(true);
             var cursor = DB.StartGetItems(connection);
+            var returned = new List<string>();
             var batch = DB.GetItems(cursor, syncId);
-            Assert.Equal(items.Take(2).Select(i => i.Guid).OrderBy(g => g.ToString()), batch.Select(i => i.Guid).OrderBy(g => g.ToString()));
-            Assert.Empty(DB.GetItems(cursor, syncId));
+            while (batch.Count > 0)
+            {
+                returned.AddRange(batch.Select(i => i.Guid.ToString()));
+                // The scan goes on while the returned items are deleted in another connection.
+                Commit(c => batch.ToList().ForEach(i => DB.DeleteItem(c, i)));
+                batch = DB.GetItems(cursor, syncId);
+            }
             DB.EndGetItems(cursor);
             DB.EndGetItems(null);
             DB.EndConnection(connection);
+
+            Assert.Equal(items.Skip(3).Select(i => i.Guid.ToString()).OrderBy(g => g), returned.OrderBy(g => g));
         }
 
         [Fact]
