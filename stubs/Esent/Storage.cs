@@ -1,6 +1,6 @@
-// Stands in for the ESENT engine: tables of typed rows kept in sorted indexes, per-session
-// transactions with snapshot copies and row write locks, and a database file that logs every
-// committed change so that the tables survive a restart.
+// Stands in for the ESENT engine and its managed API (ManagedEsent): tables of typed rows kept
+// in sorted indexes, per-session transactions with snapshot copies and row write locks, and a
+// database file that logs every committed change so that the tables survive a restart.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,7 +45,6 @@ namespace Microsoft.Isam.Esent.Interop
     {
         public string Name;
         public int[] Columns;
-        public bool Unique;
         public bool Primary;
         public CreateIndexGrbit Grbit;
         public string KeyDefinition;
@@ -78,7 +77,7 @@ namespace Microsoft.Isam.Esent.Interop
             {
                 copy.Indexes.Add(new IndexData
                 {
-                    Name = index.Name, Columns = index.Columns, Unique = index.Unique, Primary = index.Primary,
+                    Name = index.Name, Columns = index.Columns, Primary = index.Primary,
                     Grbit = index.Grbit, KeyDefinition = index.KeyDefinition, Entries = new List<Entry>(index.Entries)
                 });
             }
@@ -86,12 +85,12 @@ namespace Microsoft.Isam.Esent.Interop
         }
 
         /// <summary>
-        /// The key of a row in an index. Entries of an index that is not unique also carry the
-        /// primary key, so that each entry is distinct.
+        /// The key of a row in an index. Entries of an index other than the primary one also carry
+        /// the primary key, so that each entry is distinct.
         /// </summary>
         public object[] KeyOf(IndexData index, object[] row)
         {
-            var columns = index.Unique ? index.Columns : index.Columns.Concat(Primary.Columns);
+            var columns = index.Primary ? index.Columns : index.Columns.Concat(Primary.Columns);
             return columns.Select(c => c < row.Length ? row[c] : null).ToArray();
         }
 
@@ -104,14 +103,9 @@ namespace Microsoft.Isam.Esent.Interop
 
         public void Add(object[] row)
         {
-            foreach (var index in Indexes.Where(i => i.Unique))
+            if (Find(KeyOf(Primary, row)) != null)
             {
-                var key = KeyOf(index, row);
-                var position = LowerBound(index.Entries, key, 0, false);
-                if (position < index.Entries.Count && Compare(index.Entries[position].Key, key, 0) == 0)
-                {
-                    throw new EsentKeyDuplicateException();
-                }
+                throw new EsentKeyDuplicateException();
             }
             foreach (var index in Indexes)
             {
@@ -318,8 +312,7 @@ namespace Microsoft.Isam.Esent.Interop
             var index = new IndexData
             {
                 Name = name, Columns = columns, Grbit = grbit, KeyDefinition = keyDefinition,
-                Primary = (grbit & CreateIndexGrbit.IndexPrimary) != 0,
-                Unique = (grbit & (CreateIndexGrbit.IndexPrimary | CreateIndexGrbit.IndexUnique)) != 0
+                Primary = (grbit & CreateIndexGrbit.IndexPrimary) != 0
             };
             var rows = data.Indexes.Count > 0 ? data.Primary.Entries.Select(e => e.Row).ToList() : new List<object[]>();
             data.Indexes.Add(index);

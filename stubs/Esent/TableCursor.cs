@@ -1,5 +1,6 @@
-// Stands in for the ESENT engine: a cursor on one table, positioned by the key of its current
-// index entry, so that it keeps its place when rows around it change.
+// Stands in for the ESENT engine and its managed API (ManagedEsent): a cursor on one table,
+// positioned by the key of its current index entry, so that it keeps its place when rows around
+// it change.
 using System.Collections.Generic;
 using System.Linq;
 

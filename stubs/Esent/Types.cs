@@ -74,7 +74,6 @@ namespace Microsoft.Isam.Esent.Interop
     public enum CreateIndexGrbit
     {
         None = 0,
-        IndexUnique = 0x1,
         IndexPrimary = 0x2
     }
 
@@ -97,7 +96,6 @@ namespace Microsoft.Isam.Esent.Interop
     [Flags]
     public enum SetIndexRangeGrbit
     {
-        None = 0,
         RangeInclusive = 0x1,
         RangeUpperLimit = 0x2
     }
