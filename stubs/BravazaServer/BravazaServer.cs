@@ -68,7 +68,8 @@ namespace BravazaServer
         public ICollection<string> AuthorizationCodes { get; } = new HashSet<string>();
 
         /// <summary>
-        /// The analytics hits posted to /collect, one parameter collection per hit.
+        /// The analytics hits posted to /collect, one parameter collection per hit. Lock it to read
+        /// it while the server runs.
         /// </summary>
         public IList<NameValueCollection> Hits { get; } = new List<NameValueCollection>();
 
@@ -141,7 +142,7 @@ namespace BravazaServer
                 writer.WriteStartElement("s", "Envelope", SoapNamespace);
                 writer.WriteStartElement("s", "Body", SoapNamespace);
                 MethodInfo method;
-                if (!_operations.TryGetValue(reader.NamespaceURI + " " + reader.LocalName, out method) || !method.Name.Equals(reader.LocalName))
+                if (!_operations.TryGetValue(reader.NamespaceURI + " " + reader.LocalName, out method))
                 {
                     WriteFault(writer, faultNamespace, new Fault(0, "Operation not served: " + reader.LocalName));
                     context.Response.StatusCode = 500;
