@@ -335,7 +335,7 @@ namespace Bravaza.Model
                 var pkcs12 = asymmetricService.GeneratePkcs12FromRawData(userSecureKey);
 
                 // Create a temp rsaService from the key container
-                var privateKeyRsaService = RSACryptoService.CreateFromKeyContainer(keyPair.PrivateKey, decryptedSecret);
+                var privateKeyRsaService = RSACryptoService.CreateFromKeyContainer(keyPair.PrivateKey, stringSecret);
 
                 // Encrypt the secret with the public key
                 var encryptedSecret = privateKeyRsaService.EncryptWithPublicKey(decryptedSecret);

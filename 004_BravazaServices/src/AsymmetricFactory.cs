@@ -57,7 +57,7 @@ namespace Bravaza.Services
             cspParameters.KeyPassword = null;
 
             // Throws when the data holds no private key or a key that is not RSA.
-            return new RSACryptoService((RSACryptoServiceProvider)(test.PrivateKey));
+            return new RSACryptoService((RSACryptoServiceProvider)(test.PrivateKey), test);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Security.AccessControl;
-using ServiceApi;
 
 namespace Bravaza.Services
 {
@@ -16,7 +15,7 @@ namespace Bravaza.Services
         /// Creates the self sign certificate.
         /// </summary>
         [DllImport("crypt32.dll", SetLastError = true)]
-        public extern static IntPtr CertCreateSelfSignCertificate(IntPtr hProv, ref CERT_NAME_BLOB pSubjectIssuerBlob, uint dwFlagsm, ref CRYPT_KEY_PROV_INFO pKeyProvInfo, IntPtr pSignatureAlgorithm, IntPtr pStartTime, IntPtr pEndTime, IntPtr other);
+        public extern static IntPtr CertCreateSelfSignCertificate(IntPtr hProv, ref Capi.CRYPTOAPI_BLOB pSubjectIssuerBlob, uint dwFlagsm, ref Capi.CRYPT_KEY_PROV_INFO pKeyProvInfo, IntPtr pSignatureAlgorithm, IntPtr pStartTime, IntPtr pEndTime, IntPtr other);
         
         /// <summary>
         /// Converts an X.500 string to an encoded certificate name.
