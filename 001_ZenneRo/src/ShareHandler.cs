@@ -290,7 +290,7 @@ namespace ZenneRo
 
 			// The two status checks run in order from least to most connectivity, so the offline
 			// message takes precedence over the service message.
-			if (ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus < OnlineStatus.LocalServerConnected)
+			if (ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus < OnlineLevel.LocalServerConnected)
 			{
 				Log.Info("User tries to share while being offline");
 				MessageBox.Show(Control.FromHandle(hwndParent), Resources.SharingOfflineNotPossibleMsg,
@@ -298,7 +298,7 @@ namespace ZenneRo
 				return null;
 			}
 
-			if (ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus < OnlineStatus.BravazaServiceAccessible)
+			if (ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus < OnlineLevel.BravazaServiceAccessible)
 			{
 				Log.Info("User tries to share while not having access to Bravaza service");
 				MessageBox.Show(Control.FromHandle(hwndParent), Resources.SharingBravazaServiceNotAccessibleMsg,

@@ -398,7 +398,7 @@ namespace Bravaza.Services.Analytics
                 throw new ArgumentException("The Time callback got invalid type. Expected BlockingCollection.", "state");
             // Skips the whole flush while offline. The queue keeps growing until the connection
             // comes back.
-            if(cm.OnlineStatus < ConnectionStatus.Online) return;
+            if(cm.OnlineStatus < OnlineLevel.Online) return;
             try
             {
                 ProcessNotificationInParallel(notificationQueue);
