@@ -12,6 +12,7 @@ namespace Bravaza.Services.Analytics
 
         private readonly string notificationType;
         private readonly IAnalyticsCategory category;
+        private readonly string categoryKey;
         private readonly PairList<string, string> parameters;
         private readonly PairList<string, long> values;
 
@@ -21,6 +22,9 @@ namespace Bravaza.Services.Analytics
 
             this.notificationType = notificationType;
             this.category = category;
+            // Kept now, because the client sets Key again on the shared category for later
+            // notifications.
+            this.categoryKey = category == null ? null : category.Key;
             this.parameters = parameters;
             this.values = values;
         }
@@ -46,7 +50,7 @@ namespace Bravaza.Services.Analytics
                 // A null category is left out of the payload entirely.
                 if (Category != null)
                 {
-                    buffer.Append(Category.Key).Append("=");
+                    buffer.Append(categoryKey).Append("=");
                     buffer.Append(Category.Name).Append("&");
                 }
 

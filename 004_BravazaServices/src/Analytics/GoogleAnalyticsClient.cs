@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -26,8 +27,8 @@ namespace Bravaza.Services.Analytics
     {
         #region Fields
 
-        // URL to the analytics endpoint
-        private static readonly Uri AnalyticsUri = new Uri("https://ssl.google-analytics.com/collect");
+        // URL to the analytics endpoint, from the "analyticscollecturi" application setting
+        private static readonly Uri AnalyticsUri = new Uri(ConfigurationManager.AppSettings["analyticscollecturi"] ?? "https://ssl.google-analytics.com/collect");
         /// <summary>
         /// Sent as the "an" parameter of every notification; the constructor rejects null or empty
         /// values, so this is never empty.
@@ -39,8 +40,7 @@ namespace Bravaza.Services.Analytics
 
         /// <summary>
         /// Cache of common parameters keyed by notification type ("event", "exception", "appview",
-        /// "timing"). Each call for a type returns the same list instance, and callers add their
-        /// own pairs to it, so those pairs pile up across calls of the same type.
+        /// "timing"). Each call for a type returns a copy, to which callers add their own pairs.
         /// </summary>
         private readonly IDictionary<string, PairList<string, string>> commonEventTypeParam =
             new Dictionary<string, PairList<string, string>>();
@@ -77,13 +77,15 @@ namespace Bravaza.Services.Analytics
                                      TimeSpan reportingInterval)
         {
             // Only appName is checked. A null clientVersion fails later in GetCommonParams, and a
-            // null clientIdentity is sent as an empty "cid".
+            // null clientIdentity is replaced by a random "cid" for this run.
             if (string.IsNullOrEmpty(appName)) throw new ArgumentException("appName");
             this.identity = identity;
             this.appName = appName;
-            this.clientIdentity = clientIdentity;
+            this.clientIdentity = clientIdentity ?? Guid.NewGuid().ToString();
             this.clientVersion = clientVersion;
             cm = connectionMonitor;
+            timer = new System.Threading.Timer(ProcessNotificationQueue, queuedNotifications,
+                                               UseInitialDelay ? reportingInterval : TimeSpan.Zero, reportingInterval);
         }
 
         #endregion
@@ -146,8 +148,6 @@ namespace Bravaza.Services.Analytics
             // Mutates the caller's category object. The same instance passed to NotifyTiming later
             // has its key overwritten with "utc".
             category.Key = "ec"; // required for Event Tracking
-            // The returned list is the shared cached instance for "event". The "ea" and "el" pairs
-            // added below stay in it for every later event.
             PairList<string, string> payload = GetCommonParams("event");
             payload.Add("ea", eventAction);
             if (!string.IsNullOrEmpty(eventLabel)) payload.Add("el", eventLabel);
@@ -225,11 +225,11 @@ namespace Bravaza.Services.Analytics
         }
 
         /// <summary>
-        /// Does nothing: notifications are sent only when ProcessNotificationQueue runs, and they
-        /// stay queued until then.
+        /// Sends the queued notifications now, as the timer does at each reporting interval.
         /// </summary>
         public void FlushNotifications()
         {
+            ProcessNotificationQueue(queuedNotifications);
         }
 
         #endregion
@@ -239,8 +239,8 @@ namespace Bravaza.Services.Analytics
         internal virtual PairList<string, string> GetCommonParams(string notificationType)
         {
             PairList<string, string> reusePairList;
-            // The first request for a type builds and stores the list. Later requests return that
-            // stored instance, with no copy.
+            // The first request for a type builds and stores the list. Each request returns a copy
+            // of it.
             if (commonEventTypeParam.ContainsKey(notificationType))
             {
                 commonEventTypeParam.TryGetValue(notificationType, out reusePairList);
@@ -266,7 +266,9 @@ namespace Bravaza.Services.Analytics
                 commonEventTypeParam.Add(notificationType, reusePairList);
             }
             
-            return reusePairList;
+            var commonParams = new PairList<string, string>();
+            commonParams.AddRange(reusePairList);
+            return commonParams;
         }
 
         /// <summary>
