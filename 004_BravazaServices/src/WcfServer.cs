@@ -23,6 +23,7 @@ namespace Bravaza.Services
         public void Stop() {
             if(_svh != null)
                 _svh.Close();
+            instance = null;
         }
 
         public static WcfServer Init(Func<DirectoryInfo, IntPtr, string> callback)

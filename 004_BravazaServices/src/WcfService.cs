@@ -13,6 +13,11 @@ namespace Bravaza.Services
     {
         public static Func<DirectoryInfo, IntPtr, string> Callback { private get; set; }
 
+        public string Send(string path, IntPtr hwnd)
+        {
+            return Execute(Command.Share, hwnd, new DirectoryInfo(path));
+        }
+
         public string Execute(Command command, IntPtr hwnd, DirectoryInfo directoryInfo = null)
         {
             switch (command)

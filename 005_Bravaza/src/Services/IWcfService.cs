@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.ServiceModel;
 
 namespace Bravaza.Services
@@ -17,5 +18,15 @@ namespace Bravaza.Services
         /// <returns>The response.</returns>
         [OperationContract()]
         string Send(string path, IntPtr hwnd);
+
+        /// <summary>
+        /// Runs a command; Share opens the share window for the directory.
+        /// </summary>
+        /// <param name="command">The command.</param>
+        /// <param name="hwnd">The HWND.</param>
+        /// <param name="directoryInfo">The directory to share.</param>
+        /// <returns>The response.</returns>
+        [OperationContract()]
+        string Execute(Command command, IntPtr hwnd, DirectoryInfo directoryInfo = null);
     }
 }
