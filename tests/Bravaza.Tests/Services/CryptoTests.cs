@@ -1,4 +1,6 @@
+using System;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Bravaza.Services;
 using Xunit;
@@ -14,7 +16,9 @@ namespace Bravaza.Tests.Services
             var service = RSACryptoService.CreateFromKeyContainer(pkcs12, "0a1b2c");
 
             byte[] secret = Encoding.UTF8.GetBytes("store secret");
-            byte[] encrypted = service.EncryptWithPublicKey(secret);
+            var certificate = new X509Certificate2(pkcs12, "0a1b2c");
+            string pem = "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(certificate.Export(X509ContentType.Cert)) + "\n-----END CERTIFICATE-----";
+            byte[] encrypted = AsymmetricFactory.GetAsymmetricService(pem).EncryptWithPublicKey(secret);
             Assert.NotEqual(secret, encrypted);
             Assert.Equal(secret, service.DecryptWithPrivateKey(encrypted));
 
@@ -24,7 +28,6 @@ namespace Bravaza.Tests.Services
 
             byte[] hash = SHA1.Create().ComputeHash(secret);
             byte[] signature = reopened.Sign(hash);
-            var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(rewrapped, "new password");
             Assert.True(((RSACryptoServiceProvider)certificate.PublicKey.Key).VerifyHash(hash, CryptoConfig.MapNameToOID("SHA1"), signature));
 
             Assert.ThrowsAny<CryptographicException>(() => RSACryptoService.CreateFromKeyContainer(pkcs12, "wrong"));
