@@ -2,7 +2,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Threading;
-using Microsoft.Win32;
+using ZenneRo.Helpers;
 
 namespace ZenneRo
 {
@@ -11,9 +11,6 @@ namespace ZenneRo
     /// </summary>
     public partial class App : Application
     {
-        private const string RunKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Run";
-        private const string RunValueName = "Bravaza";
-
         public App()
         {
             // Set before any view model is touched: BaseVM copies it once.
@@ -41,17 +38,7 @@ namespace ZenneRo
         /// </summary>
         public static void SetToRunAtStartup(bool runAtStartup)
         {
-            using (RegistryKey runKey = Registry.CurrentUser.CreateSubKey(RunKeyPath))
-            {
-                if (runAtStartup)
-                {
-                    runKey.SetValue(RunValueName, "\"" + Assembly.GetEntryAssembly().Location + "\"");
-                }
-                else
-                {
-                    runKey.DeleteValue(RunValueName, false);
-                }
-            }
+            RunAtStartup.Set(runAtStartup, Assembly.GetEntryAssembly().Location);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stands in for the Bravaza web services: UserService v4 and StoreService v2 (SOAP 1.1 over HTTP,
-// document/literal, every operation with Action="") and the analytics collect endpoint. Requests
+// document/literal, every operation with Action="") and the analytics collect and update-check
+// endpoints. Requests
 // are dispatched on the body's wrapper element; state is kept in memory.
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,8 @@ using Bravaza.Providers;
 namespace BravazaServer
 {
     /// <summary>
-    /// The stand-in server. Serves /UserService, /StoreService and /collect under BaseAddress.
+    /// The stand-in server. Serves /UserService, /StoreService, /collect, /version and /download/
+    /// under BaseAddress.
     /// Requests are handled one at a time on the listener thread.
     /// </summary>
     public partial class BravazaServer : IDisposable
@@ -123,6 +125,10 @@ namespace BravazaServer
                         Hits.Add(HttpUtility.ParseQueryString(reader.ReadToEnd()));
                     }
                 }
+                return;
+            }
+            if (HandleUpdate(path, context.Response))
+            {
                 return;
             }
             var faultNamespace = path == "/UserService" ? UserFaultNamespace : path == "/StoreService" ? StoreFaultNamespace : null;
