@@ -115,12 +115,13 @@ namespace ZenneRo.Initialization
                     Log.WarnFormat("ApplicationInit exception: {0}\n{1}", ex.Message, ex.StackTrace);
                 }
                 // Rethrowing the inner exception replaces its original stack trace, which is why
-                // the traces are logged first.
+                // the traces are logged first. Init is no longer running, so it can be tried again.
+                IsAppInitRunning = false;
                 throw ae.InnerExceptions[0];
             }
 
-            // Reached only when every task succeeded; after a failure IsAppInitRunning stays true
-            // and IsApplicationInitialized stays false.
+            // Reached only when every task succeeded; after a failure IsApplicationInitialized
+            // stays false.
             AppInitCompleted(this, null);
         }
 

@@ -28,7 +28,6 @@ namespace ZenneRo.ViewModels
         private Task appInitTask;
         private IInitializationService _initService;
         private bool _updateClientFailed;
-        private string _updateClientFailedText;
 
         public override bool ActionsEnabled
         {
@@ -69,6 +68,9 @@ namespace ZenneRo.ViewModels
                 if (value == _updateAvailable) return;
                 _updateAvailable = value;
                 Notify(() => UpdateAvailable);
+                // ActionsEnabled and CanGoNext are derived from UpdateAvailable.
+                Notify(() => ActionsEnabled);
+                Notify(() => CanGoNext);
             }
         }
 
@@ -76,7 +78,7 @@ namespace ZenneRo.ViewModels
         {
             // Once an install attempt has failed, this shows the failure text instead of the
             // new-version text.
-            get { return _updateClientFailed ? _updateClientFailedText : Resources.FirstTimePageNewVersionText; }
+            get { return _updateClientFailed ? UpdateFailedText : Resources.FirstTimePageNewVersionText; }
         }
 
         public string UpdateFailedText
@@ -152,8 +154,8 @@ namespace ZenneRo.ViewModels
         }
 
         /// <summary>
-        /// If init has finished, the next page depends on IsNewUser. If init faulted, it runs again
-        /// and the check repeats. Otherwise the wizard stays on this page.
+        /// If init has finished, the next page depends on IsNewUser. If init faulted, it runs once
+        /// more. Otherwise the wizard stays on this page.
         /// </summary>
         public override InitWizardBaseVM GetNextViewModel()
         {
@@ -166,7 +168,7 @@ namespace ZenneRo.ViewModels
                 if (appInitTask != null && appInitTask.IsFaulted)
                 {
                     InitializeBravaza();
-                    return GetNextViewModel();
+                    return InitService.IsApplicationInitialized ? CreateNextViewModel() : this;
                 }
                 return this;
             }
@@ -222,9 +224,8 @@ namespace ZenneRo.ViewModels
         internal void UpdateClient()
         {
             DownloadInProgress = true;
-            // The installer is downloaded into the directory named by the TEMP environment
-            // variable.
-            var tempDirectory = new DirectoryInfo(Environment.GetEnvironmentVariable("TEMP"));
+            // The installer is downloaded into the user's temp directory.
+            var tempDirectory = new DirectoryInfo(Path.GetTempPath());
             try
             {
                // The download runs on a background task. StartInstaller then handles both success
@@ -381,6 +382,7 @@ namespace ZenneRo.ViewModels
             // downloaded file.
             UpdateFailedText = Resources.DownloadNewInstallerFailed + downloadedInstaller.FullName;
             Notify(() => UpdateFailedText);
+            Notify(() => ClientUpdateAvailable);
             // Cursor changes must happen on the GUI thread, so they are dispatched like the
             // shutdown.
             var updateCursor = new GuiOperation(

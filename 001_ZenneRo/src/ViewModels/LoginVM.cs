@@ -26,7 +26,7 @@ namespace ZenneRo.ViewModels
   /// initialisation has run, initialises the user, logs in on a background task, and turns server
   /// fault codes into inline messages or message-box parameters.
   /// </summary>
-  public class LoginVM : InitWizardBaseVM, IDisposable
+  public class LoginVM : InitWizardBaseVM, IDisposable, IVersionUpdateNotification
   {
     #region Private Members
 
@@ -95,7 +95,7 @@ namespace ZenneRo.ViewModels
       get { return RunningVersion.ToString(); }
     }
 
-    public bool ActionsEnabled
+    public override bool ActionsEnabled
     {
       get
       {
@@ -419,7 +419,7 @@ namespace ZenneRo.ViewModels
       // Application initialisation must happen before user initialisation. If it has not run yet,
       // it is started here.
       if (!InitService.IsApplicationInitialized)
-        AppInit();
+        AppInit(this);
 
       InlineMessage = null;
 

@@ -239,7 +239,7 @@ namespace ZenneRo.ViewModels
                     return;
                 }
                 _isAuthCodeValid = value;
-                Notify(() => this.AuthorizationCode);
+                Notify(() => this.IsAuthorizationCodeValid);
             }
         }
 

@@ -1,0 +1,87 @@
+using Bravaza.Model;
+using Bravaza.Model.CloudProvider;
+using Bravaza.Model.CloudProvider.CloudConnect;
+using ZenneRo.Properties;
+
+namespace ZenneRo.ViewModels
+{
+    /// <summary>
+    /// Wizard page choosing the cloud service that keeps the encrypted folder. Dropbox is the one
+    /// service offered; the generic choice is not available yet.
+    /// </summary>
+    public class ChooseCloudServiceVM : InitWizardBaseVM
+    {
+        private readonly DropboxProvider _dropbox = new DropboxProvider();
+
+        public ChooseCloudServiceVM()
+        {
+            DropboxSelected = true;
+        }
+
+        public bool DropboxSelected { get; set; }
+
+        public bool GenericSelected { get; set; }
+
+        public ProviderButtonState DropboxState
+        {
+            get { return _dropbox.IsProviderInstalled ? ProviderButtonState.Dropbox : ProviderButtonState.DropboxNotInstalled; }
+        }
+
+        public override string WizardTitle
+        {
+            get { return Resources.ChooseCloudServiceTitle; }
+        }
+
+        /// <summary>
+        /// With Dropbox installed, Dropbox becomes the context's provider and the wizard goes on to
+        /// the ready page; otherwise it shows this page.
+        /// </summary>
+        public static InitWizardBaseVM GetDropboxOrFinishedVM()
+        {
+            var dropbox = new DropboxProvider();
+            if (dropbox.IsProviderInstalled)
+            {
+                return UseProvider(dropbox);
+            }
+
+            return new ChooseCloudServiceVM();
+        }
+
+        /// <summary>
+        /// The generic choice and a missing Dropbox each leave the page invalid with a message.
+        /// </summary>
+        public override void Validate()
+        {
+            if (GenericSelected || !DropboxSelected)
+            {
+                FeedbackText = Resources.OtherNotAvailableYetDetail;
+                IsValid = false;
+            }
+            else if (!_dropbox.IsProviderInstalled)
+            {
+                FeedbackText = Resources.DropboxNotInstalledDetail;
+                IsValid = false;
+            }
+            else
+            {
+                ClearStatus();
+            }
+        }
+
+        public override InitWizardBaseVM GetNextViewModel()
+        {
+            return IsValid ? UseProvider(_dropbox) : this;
+        }
+
+        public override InitWizardBaseVM GetPreviousViewModel()
+        {
+            return AppBootstrapper.FirstTimeVM;
+        }
+
+        private static InitWizardBaseVM UseProvider(ILocalFileSystemProvider provider)
+        {
+            BravazaAppContextFactory.AppContext.LocalFsProvider = provider;
+            return new BravazaReadyVM(provider);
+        }
+    }
+}
