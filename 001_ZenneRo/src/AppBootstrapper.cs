@@ -126,7 +126,7 @@ namespace ZenneRo
         /// <summary>
         /// The wizard's first page, or null when the remembered credential signs in and the cloud
         /// folder is ready. Without a remembered password the application init runs in the
-        /// background while the first page shows.
+        /// background while the first page shows; a failed init shows the first page too.
         /// </summary>
         private static InitWizardBaseVM GetFirstPage()
         {
@@ -138,6 +138,11 @@ namespace ZenneRo
             }
 
             FirstTimeVM.InitializeBravaza();
+            if (!FirstTimeVM.InitService.IsApplicationInitialized)
+            {
+                return FirstTimeVM;
+            }
+
             var login = new LoginVM(true) { Username = credential.DecryptedUsername };
             login.SetPassword(credential.SecurePassword);
             if (login.LogOn(login.Username, login.Password, null) != null)
@@ -180,17 +185,10 @@ namespace ZenneRo
                 return;
             }
 
-            using (var folderBrowser = new System.Windows.Forms.FolderBrowserDialog
+            var folder = _mainWindow.ChooseShareFolder(BravazaAppContextFactory.AppContext.BravazaPath);
+            if (folder != null)
             {
-                Description = Resources.SharingChooseFolderDesc,
-                SelectedPath = BravazaAppContextFactory.AppContext.BravazaPath.FullName,
-                ShowNewFolderButton = false
-            })
-            {
-                if (folderBrowser.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                {
-                    ((ShareFactory)_synchronizer.ShareFactory).CreateOrUpdateShare(new DirectoryInfo(folderBrowser.SelectedPath), args.ParentWindowHandle);
-                }
+                _synchronizer.ShareFactory.CreateOrUpdateShare(folder, args.ParentWindowHandle);
             }
         }
 
