@@ -100,8 +100,9 @@ namespace ZenneRo.ViewModels
       get
       {
         // While an update is available, sign-in and the other actions stay disabled. This holds
-        // whatever the inline message or initialisation state is.
-        return !UpdateAvailable;
+        // whatever the inline message or initialisation state is; otherwise the page's busy state
+        // decides, as on the other pages.
+        return !UpdateAvailable && base.ActionsEnabled;
       }
     }
 
