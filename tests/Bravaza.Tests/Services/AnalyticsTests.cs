@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
 using System.Net;
+using System.Threading;
 using Bravaza.Model;
 using Bravaza.Services;
 using Bravaza.Services.Analytics;
@@ -10,16 +14,16 @@ namespace Bravaza.Tests.Services
     public class AnalyticsTests
     {
         /// <summary>
-        /// Posts to the test's listener instead of the configured collect address.
+        /// Posts to a stand-in server's collect path instead of the configured collect address.
         /// </summary>
-        private class LoopbackAnalyticsClient : GoogleAnalyticsClient
+        private class StandInAnalyticsClient : GoogleAnalyticsClient
         {
             private readonly Uri _collect;
 
-            public LoopbackAnalyticsClient(LoopbackHttp server, TimeSpan reportingInterval)
-                : base(new TrackingIdentity("UA-1234-1"), "ZenneRo", null, new Version(1, 2), new ConnectionMonitor(server.Uri), reportingInterval)
+            public StandInAnalyticsClient(BravazaServer.BravazaServer server, TimeSpan reportingInterval)
+                : base(new TrackingIdentity("UA-1234-1"), "ZenneRo", null, new Version(1, 2), new ConnectionMonitor(new Uri(server.BaseAddress)), reportingInterval)
             {
-                _collect = new Uri(server.Uri, "collect");
+                _collect = new Uri(server.BaseAddress + "collect");
             }
 
             protected override HttpWebRequest CreateRequest(Uri uri)
@@ -28,41 +32,59 @@ namespace Bravaza.Tests.Services
             }
         }
 
+        private static List<NameValueCollection> WaitForHits(BravazaServer.BravazaServer server, int count)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                lock (server.Hits)
+                {
+                    if (server.Hits.Count >= count)
+                    {
+                        return server.Hits.ToList();
+                    }
+                }
+                Thread.Sleep(50);
+            }
+            lock (server.Hits)
+            {
+                return server.Hits.ToList();
+            }
+        }
+
         [Fact]
         public void QueuedEventsArePostedToTheCollectPathByTheTimer()
         {
-            using (var server = new LoopbackHttp())
+            using (var server = new BravazaServer.BravazaServer())
             {
-                IAnalyticsClient client = new LoopbackAnalyticsClient(server, TimeSpan.FromMilliseconds(200));
-                server.Requests.Take();
+                server.Start();
+                IAnalyticsClient client = new StandInAnalyticsClient(server, TimeSpan.FromMilliseconds(200));
                 client.NotifyEvent(ApplicationCategories.Sharing, "share", 3);
 
-                Assert.True(server.Requests.TryTake(out string hit, 5000));
-                Assert.StartsWith("/collect?v=1&tid=UA-1234-1&cid=", hit);
-                Assert.Contains("&t=event&an=ZenneRo&av=1.2&", hit);
-                Assert.EndsWith("&ea=share&ec=sharing&ev=3", hit);
-                Assert.DoesNotContain("cid=&", hit);
+                var hit = Assert.Single(WaitForHits(server, 1));
+                Assert.Equal("UA-1234-1", hit["tid"]);
+                Assert.False(string.IsNullOrEmpty(hit["cid"]));
+                Assert.Equal(new[] { "event", "ZenneRo", "1.2", "share", "sharing", "3" },
+                    new[] { hit["t"], hit["an"], hit["av"], hit["ea"], hit["ec"], hit["ev"] });
             }
         }
 
         [Fact]
         public void FlushSendsEachHitWithOnlyItsOwnParameters()
         {
-            using (var server = new LoopbackHttp())
+            using (var server = new BravazaServer.BravazaServer())
             {
-                IAnalyticsClient client = new LoopbackAnalyticsClient(server, TimeSpan.FromHours(1));
-                server.Requests.Take();
+                server.Start();
+                IAnalyticsClient client = new StandInAnalyticsClient(server, TimeSpan.FromHours(1));
                 client.NotifyEvent(ApplicationCategories.User, "login");
                 client.NotifyTiming(ApplicationCategories.User, "login", 120);
                 client.NotifyEvent(ApplicationCategories.User, "logout", null, "menu");
                 client.FlushNotifications();
 
-                Assert.Equal(3, server.Requests.Count);
-                string hits = string.Join("\n", server.Requests);
-                Assert.Contains("&ea=login&ec=user\n", hits + "\n");
-                Assert.Contains("&utv=login&utc=user&utt=120", hits);
-                Assert.Contains("&ea=logout&el=menu&ec=user", hits);
-                Assert.DoesNotContain("ea=login&ea", hits);
+                var hits = WaitForHits(server, 3);
+                Assert.Equal(3, hits.Count);
+                Assert.Equal(new[] { "login", null, "user", null }, new[] { hits[0]["ea"], hits[0]["el"], hits[0]["ec"], hits[0]["utc"] });
+                Assert.Equal(new[] { "login", "user", "120", null }, new[] { hits[1]["utv"], hits[1]["utc"], hits[1]["utt"], hits[1]["ec"] });
+                Assert.Equal(new[] { "logout", "menu", "user" }, new[] { hits[2]["ea"], hits[2]["el"], hits[2]["ec"] });
             }
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using Bravaza.Services;
 using Xunit;
 
@@ -8,8 +9,9 @@ namespace Bravaza.Tests.Services
         [Fact]
         public void ServiceUpIsOnlineAndServiceDownIsLowerAndRaisesTheEvent()
         {
-            var service = new LoopbackHttp();
-            var monitor = new ConnectionMonitor(service.Uri);
+            var service = new BravazaServer.BravazaServer();
+            service.Start();
+            var monitor = new ConnectionMonitor(new Uri(service.BaseAddress));
             Assert.Equal(OnlineLevel.Online, monitor.OnlineStatus);
             Assert.True(monitor.ServiceAvailable);
 
