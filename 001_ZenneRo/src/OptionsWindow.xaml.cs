@@ -149,14 +149,14 @@ namespace ZenneRo
 
         private void MoveWorkFolder()
         {
-            // The folder lock is released so the folder can be moved. The finally block always
-            // locks it again, including after the early returns above.
-            FolderLock.UnLock();
-
             if (BravazaAppContextFactory.AppContext.BravazaPath.FullName.Equals(workFolder.Text, StringComparison.Ordinal))
             {
                 return;
             }
+
+            // The folder lock is released so the folder can be moved. The finally block always
+            // locks it again, including after the early returns inside the loop.
+            FolderLock.UnLock();
 
             // The watcher stays off while files move so the move does not raise change events; the
             // finally block turns it back on, watching the parent of whichever folder is current.
@@ -341,6 +341,7 @@ namespace ZenneRo
         {
             if ( ConfirmUnlink() )
             {
+                _unlinkRequested = true;
                 OnBeforeUnlinking();
                 App.UnlinkAndRestart();
                 Close();
@@ -358,8 +359,7 @@ namespace ZenneRo
 
         private void OptionsWindowClosing(object sender, CancelEventArgs cancelEventArgs)
         {
-            // _unlinkRequested is never set to true in this class, so DialogResult is always true
-            // here.
+            // False after an unlink, so MainWindow restarts the program.
             DialogResult = !_unlinkRequested;
         }
 

@@ -26,10 +26,6 @@ namespace ZenneRo.Dialogs
         {
             this.Activate();
             Bravaza.Model.BravazaAppContextFactory.AppContext.Analytics.NotifyAppView("WrongUserDialog");
-
-            // Sets a result of false up front, so a close without a button choice still reads as
-            // false.
-            this.DialogResult = false;
         }
 
         private void WrongUserDialogClosing(object sender, CancelEventArgs e)
