@@ -238,6 +238,7 @@ namespace ZenneRo {
             try
             {
                 NotifyIcon.TrayMouseDoubleClick += OpenBravazaFolderClick;
+                NotifyIcon.TrayBalloonTipClicked += BalloonClick;
 
                 progressIconTimer = new Timer(TimerTick, null, -1, -1);
                 // Needs the window to have a presentation source, which is why this runs from
@@ -570,7 +571,7 @@ namespace ZenneRo {
 
         }
 
-        private DirectoryInfo ChooseShareFolder(DirectoryInfo bravazaRoot)
+        internal DirectoryInfo ChooseShareFolder(DirectoryInfo bravazaRoot)
         {
             DirectoryInfo result = null;
             using (var folderBrowser = new FolderBrowserDialog

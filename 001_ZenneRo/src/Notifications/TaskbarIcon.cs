@@ -32,8 +32,8 @@ namespace ZenneRo.Notifications
         /// <summary>
         /// Only carries the balloon's event item to the handlers, as the args' Source.
         /// </summary>
-        private static readonly RoutedEvent TrayBalloonTipClickedEvent = EventManager.RegisterRoutedEvent(
-            "TrayBalloonTipClicked", RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+        private static readonly RoutedEvent BalloonClickedEvent = EventManager.RegisterRoutedEvent(
+            "BalloonClicked", RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(TaskbarIcon));
 
         private readonly object _iconLock = new object();
         private readonly HwndSource _messageSink;
@@ -167,7 +167,7 @@ namespace ZenneRo.Notifications
                     var balloonClick = TrayBalloonTipClicked;
                     if (balloonClick != null)
                     {
-                        balloonClick(this, new RoutedEventArgs(TrayBalloonTipClickedEvent, _balloonEventItem ?? this));
+                        balloonClick(this, new RoutedEventArgs(BalloonClickedEvent, _balloonEventItem ?? this));
                     }
                     break;
             }
