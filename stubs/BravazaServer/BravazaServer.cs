@@ -12,7 +12,6 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
-using System.Web;
 using System.Xml;
 using System.Xml.Serialization;
 using Bravaza.Providers;
@@ -111,6 +110,21 @@ namespace BravazaServer
             }
         }
 
+        /// <summary>
+        /// Reads "name=value&amp;..." form data. System.Web's parser is not used: loading it under
+        /// Mono replaces the process's configuration system.
+        /// </summary>
+        private static NameValueCollection ParseQuery(string query)
+        {
+            var values = new NameValueCollection();
+            foreach (var pair in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = pair.Split(new[] { '=' }, 2);
+                values.Add(Uri.UnescapeDataString(parts[0].Replace('+', ' ')), parts.Length > 1 ? Uri.UnescapeDataString(parts[1].Replace('+', ' ')) : "");
+            }
+            return values;
+        }
+
         private void Handle(HttpListenerContext context)
         {
             var path = context.Request.Url.AbsolutePath.TrimEnd('/');
@@ -120,7 +134,7 @@ namespace BravazaServer
                 {
                     lock (Hits)
                     {
-                        Hits.Add(HttpUtility.ParseQueryString(reader.ReadToEnd()));
+                        Hits.Add(ParseQuery(reader.ReadToEnd()));
                     }
                 }
                 return;

@@ -80,11 +80,15 @@ namespace Bravaza.Tests.Services
                 client.NotifyEvent(ApplicationCategories.User, "logout", null, "menu");
                 client.FlushNotifications();
 
+                // The hits are posted one request each, so they may arrive in any order.
                 var hits = WaitForHits(server, 3);
                 Assert.Equal(3, hits.Count);
-                Assert.Equal(new[] { "login", null, "user", null }, new[] { hits[0]["ea"], hits[0]["el"], hits[0]["ec"], hits[0]["utc"] });
-                Assert.Equal(new[] { "login", "user", "120", null }, new[] { hits[1]["utv"], hits[1]["utc"], hits[1]["utt"], hits[1]["ec"] });
-                Assert.Equal(new[] { "logout", "menu", "user" }, new[] { hits[2]["ea"], hits[2]["el"], hits[2]["ec"] });
+                var login = Assert.Single(hits, h => h["ea"] == "login");
+                var timing = Assert.Single(hits, h => h["utv"] == "login");
+                var logout = Assert.Single(hits, h => h["ea"] == "logout");
+                Assert.Equal(new[] { null, "user", null }, new[] { login["el"], login["ec"], login["utc"] });
+                Assert.Equal(new[] { "user", "120", null }, new[] { timing["utc"], timing["utt"], timing["ec"] });
+                Assert.Equal(new[] { "menu", "user" }, new[] { logout["el"], logout["ec"] });
             }
         }
     }
