@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using Bravaza.Common;
+using Bravaza.Model;
 using Bravaza.Model.UserContact;
 using Bravaza.Providers.StoreService;
 using Bravaza.Services;
@@ -54,34 +57,64 @@ namespace Bravaza.Providers
         }
 
         /// <summary>
-        /// Needs the store key pair and the users' secrets made with RSACryptoService, which is
-        /// not there yet.
+        /// Creates a shared store with one key pair, whose PKCS#12 is protected by the hex string
+        /// of a new secret; the secret is encrypted for the creator (the owner) and for each
+        /// participant with the user's certificate.
         /// </summary>
         public StoreService.Store CreateSharedStore(BravazaGuid storeGuid, BravazaGuid creatorGuid, IEnumerable<IUser> participants)
         {
-            throw new NotImplementedException("Creating a shared store waits on RSACryptoService");
-        }
-
-        public StoreService.Store AddAndRemoveUsers(BravazaGuid storeGuid, HashSet<IUser> newParticipants, HashSet<string> removedParticipantGuids)
-        {
-            if (newParticipants != null && newParticipants.Count > 0)
+            var secret = NewSecret();
+            var secretHex = Model.Store.ByteArrayToString(secret);
+            var keyContainer = RSACryptoService.CreateKeyContainer("CN=Bravaza store", secretHex);
+            var creatorCertificate = UserProvider.Instance.GetUser(creatorGuid.ToString()).certificate;
+            var store = new StoreService.Store
             {
-                // The new users' secrets are encrypted with their certificates by RSACryptoService.
-                throw new NotImplementedException("Adding users waits on RSACryptoService");
-            }
-            if (removedParticipantGuids != null && removedParticipantGuids.Count > 0)
-            {
-                return WithUserProperties(_client.removeUsers(SessionId, storeGuid.ToString(), removedParticipantGuids.ToArray()));
-            }
-            return GetStore(storeGuid);
+                storeGuid = storeGuid.ToString(),
+                type = StoreService.StoreType.SHARED,
+                keyPairs = new[] { new StoreService.KeyPair { publicKey = Pem(new X509Certificate2(keyContainer, secretHex)), keyContainer = keyContainer } },
+                storeUsers = new[] { NewStoreUser(creatorGuid.ToString(), creatorCertificate, StoreService.StoreUserType.OWNER, new[] { secret }) }
+                    .Concat(participants.Select(u => NewStoreUser(u.Guid.ToString(), u.Certificate, StoreService.StoreUserType.PARTAKER, new[] { secret })))
+                    .ToArray()
+            };
+            return WithUserProperties(_client.createStore(SessionId, store));
         }
 
         /// <summary>
-        /// Needs the user's public key service from RSACryptoService, which is not there yet.
+        /// The new users get the store's secrets, read with the current user's private key and
+        /// encrypted with each new user's certificate.
+        /// </summary>
+        public StoreService.Store AddAndRemoveUsers(BravazaGuid storeGuid, HashSet<IUser> newParticipants, HashSet<string> removedParticipantGuids)
+        {
+            StoreService.Store store = null;
+            if (newParticipants != null && newParticipants.Count > 0)
+            {
+                var mySecrets = GetStore(storeGuid).storeUsers.First(u => u.storeUserGuid == SessionUserGuid).secrets;
+                var secrets = mySecrets.Select(s => RSACryptoService.PrivateKeyAsymmetricService.DecryptWithPrivateKey(s)).ToList();
+                var storeUsers = newParticipants.Select(u => NewStoreUser(u.Guid.ToString(), u.Certificate, StoreService.StoreUserType.PARTAKER, secrets)).ToArray();
+                store = WithUserProperties(_client.addUsers(SessionId, storeGuid.ToString(), storeUsers));
+            }
+            if (removedParticipantGuids != null && removedParticipantGuids.Count > 0)
+            {
+                store = WithUserProperties(_client.removeUsers(SessionId, storeGuid.ToString(), removedParticipantGuids.ToArray()));
+            }
+            return store ?? GetStore(storeGuid);
+        }
+
+        /// <summary>
+        /// The user properties that hold the content path for the user: a new user secret
+        /// encrypted with the user's certificate, and the path encrypted with that secret, both as
+        /// Base64. Store reads them back.
         /// </summary>
         public Dictionary<string, string> CreateContentPath(BravazaGuid userGuid, string contentPath)
         {
-            throw new NotImplementedException("Encrypting the content path waits on RSACryptoService");
+            byte[] userSecret;
+            var encryptedPath = BravazaAppContextFactory.AppContext.SymmetricCryptService.EncryptUTF8TextNewKey(contentPath, out userSecret);
+            var certificate = UserProvider.Instance.GetUser(userGuid.ToString()).certificate;
+            return new Dictionary<string, string>
+            {
+                { "userSecret", Convert.ToBase64String(AsymmetricFactory.GetAsymmetricService(certificate).EncryptWithPublicKey(userSecret)) },
+                { "contentPath", Convert.ToBase64String(encryptedPath) }
+            };
         }
 
         public void UpdateUserProperties(BravazaGuid storeGuid, BravazaGuid userGuid, Dictionary<string, string> properties)
@@ -124,6 +157,41 @@ namespace Bravaza.Providers
         public void Close()
         {
             UserProvider.Close(_client);
+        }
+
+        /// <summary>
+        /// The current user's PERSONAL store, or null when the server has none.
+        /// </summary>
+        public StoreService.Store GetOwnStore()
+        {
+            var stores = _client.getStoresFull(SessionId, StoreService.StoreType.PERSONAL, null);
+            return stores == null || stores.Length == 0 ? null : WithUserProperties(stores[0]);
+        }
+
+        private static byte[] NewSecret()
+        {
+            var secret = new byte[32];
+            using (var random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(secret);
+            }
+            return secret;
+        }
+
+        /// <summary>
+        /// A store user whose secrets are encrypted (RSA, PKCS#1 v1.5) with its certificate.
+        /// </summary>
+        private static StoreService.StoreUser NewStoreUser(string userGuid, string certificate, StoreService.StoreUserType type, IEnumerable<byte[]> secrets)
+        {
+            var publicKey = AsymmetricFactory.GetAsymmetricService(certificate);
+            return new StoreService.StoreUser { storeUserGuid = userGuid, type = type, secrets = secrets.Select(publicKey.EncryptWithPublicKey).ToArray() };
+        }
+
+        private static string Pem(X509Certificate2 certificate)
+        {
+            return "-----BEGIN CERTIFICATE-----\n"
+                + Convert.ToBase64String(certificate.RawData, Base64FormattingOptions.InsertLineBreaks)
+                + "\n-----END CERTIFICATE-----\n";
         }
 
         /// <summary>

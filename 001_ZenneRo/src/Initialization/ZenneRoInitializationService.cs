@@ -21,6 +21,11 @@ namespace ZenneRo.Initialization
     /// </summary>
     public class ZenneRoInitializationService : BaseInitializationService
     {
+        /// <summary>
+        /// The one initialization service of the program, so the application is initialized once.
+        /// </summary>
+        public static readonly ZenneRoInitializationService Instance = new ZenneRoInitializationService();
+
         private BravazaAppContext _ctx;
 
         public override event ProgressChangedEventHandler AppInitProgressChanged;
@@ -42,7 +47,7 @@ namespace ZenneRo.Initialization
             var analyticsClient = InitializeAnalyticsClient();
             _ctx = new BravazaAppContext(analyticsClient, null)
                        {
-                           UserFactory = new UserFactory(),
+                           UserFactory = UserFactory.Instance,
                        };
 
             var sharedDb = BravazaConfiguration.GetDBDir();
@@ -74,7 +79,8 @@ namespace ZenneRo.Initialization
             // Relies on OnApplicationInit having run first; before that the shared context is not
             // set.
             BravazaAppContextFactory.AppContext.SymmetricCryptService = RijndaelSymmetric.Instance;
-            ((BravazaAppContext)BravazaAppContextFactory.AppContext).Configuration = userVm.UserConfig;
+            // Sign-up hands over the new user's configuration; sign-in has set it already.
+            ((BravazaAppContext)BravazaAppContextFactory.AppContext).Configuration = userVm.UserConfig ?? BravazaAppContextFactory.AppContext.Configuration;
             // Public keys are loaded from the stored configuration, so keys cached earlier are
             // available without fetching them again.
             UserFactory.Instance.PublicKeyCache = BravazaConfiguration.FetchPublicKeys();

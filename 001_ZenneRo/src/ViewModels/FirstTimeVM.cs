@@ -138,7 +138,7 @@ namespace ZenneRo.ViewModels
             {
                 if (_initService == null)
                 {
-                    _initService = new ZenneRoInitializationService();
+                    _initService = ZenneRoInitializationService.Instance;
                     _initService.ApplicationInitializationChanged += AppInitChanged;
                     _initService.ApplicationInitializationError += AppInitError;
                     if (_initService.VersionCheckService != null)

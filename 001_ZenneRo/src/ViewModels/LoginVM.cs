@@ -241,7 +241,7 @@ namespace ZenneRo.ViewModels
         // builds and wires a new service.
         if (_initService == null)
         {
-          _initService = new ZenneRoInitializationService();
+          _initService = ZenneRoInitializationService.Instance;
           _initService.ApplicationInitializationChanged += AppInitChanged;
           _initService.ApplicationInitializationError += AppInitError;
           _initService.UserInitializationChanged += UserInitChanged;
@@ -455,10 +455,11 @@ namespace ZenneRo.ViewModels
       credential.StorePassword = true;
       FailedLoginAttempt? handleFaultException;
       // Both steps return true on failure together with the attempt to report. A null result means
-      // the user is initialised and logged in.
-      if (DoUserIntialization(credential, out handleFaultException)) return handleFaultException;
-
+      // the user is logged in and initialised. The login comes first, so that user initialisation
+      // stores only a checked password.
       if (PerformLogin(ownerWindow, credential, out handleFaultException)) return handleFaultException;
+
+      if (DoUserIntialization(credential, out handleFaultException)) return handleFaultException;
 
       return handleFaultException;
     }
@@ -559,6 +560,28 @@ namespace ZenneRo.ViewModels
         Bravaza.Model.User.PerformLogin(credential.DecryptedUsername, credential.SecurePassword);
         Bravaza.Model.BravazaAppContextFactory.AppContext.SymmetricCryptService = Bravaza.Services.RijndaelSymmetric.Instance;
       }
+      catch (FileNotFoundException) // the user has no settings on this computer
+      {
+        LoggedIn = false;
+
+        InlineMessage = new InlineMessage
+        {
+          FadeOutMessage = false,
+          Message = Resources.LoginVmConfigNotFound1,
+          MessageType = InlineMessageType.Information,
+          ActionLinkName = Resources.LoginVmConfigNotFound2,
+          MessageEnd = Resources.LoginVmConfigNotFound3,
+          ActionLink = ActionLinkType.ConfigureAccount
+        };
+
+        handleFaultException = new FailedLoginAttempt
+        {
+          ErrorMessage = Resources.LoginVmUserNotFound,
+          ShowErrorInMessageBox = false,
+          FocusElement = FocusSuggestion.UsernameTextBox
+        };
+        return true;
+      }
       catch (FaultException fex)
       {
         LoggedIn = false;
@@ -645,28 +668,6 @@ namespace ZenneRo.ViewModels
       {
         InitService.UserInit(new UserInfoVM(), credential);
         LoggedIn = true;
-      }
-      catch (FileNotFoundException)
-      {
-        LoggedIn = false;
-
-        InlineMessage = new InlineMessage
-        {
-          FadeOutMessage = false,
-          Message = Resources.LoginVmConfigNotFound1,
-          MessageType = InlineMessageType.Information,
-          ActionLinkName = Resources.LoginVmConfigNotFound2,
-          MessageEnd = Resources.LoginVmConfigNotFound3,
-          ActionLink = ActionLinkType.ConfigureAccount
-        };
-
-        loginAttempt = new FailedLoginAttempt
-        {
-          ErrorMessage = Resources.LoginVmUserNotFound,
-          ShowErrorInMessageBox = false,
-          FocusElement = FocusSuggestion.UsernameTextBox
-        };
-        return true;
       }
       catch (TypeInitializationException e) // if network error
       {

@@ -463,8 +463,8 @@ namespace ZenneRo.ViewModels
             {
                 byte[] privateKey;
                 CreateUser(out privateKey);
-                _initService = new ZenneRoInitializationService();
-                var credential = LoginVM.GetCredentialFromUsername(this.Username);
+                _initService = ZenneRoInitializationService.Instance;
+                var credential = LoginVM.GetCredentialFromUsername(this.Username, _initService.AvailableUsername);
                 // The credential gets its own SecureString, independent of Password.
                 credential.SecurePassword = Password.Copy();
                 credential.StorePassword = credential.StoreUsername = true;
@@ -663,7 +663,7 @@ namespace ZenneRo.ViewModels
                 ValidationResult = vRes;
                 return false;
             }
-            var lastNameRule = User.Rules[UserRule.FirstName];
+            var lastNameRule = User.Rules[UserRule.LastName];
             vRes = lastNameRule.Validate(LastName, CultureInfo.CurrentUICulture);
             if (!vRes.IsValid)
             {

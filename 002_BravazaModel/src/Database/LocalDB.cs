@@ -139,13 +139,6 @@ namespace Bravaza.Model.Database
         /// </summary>
         internal static Func<IDictionary<string, object>, IFilesystemObject> ItemFactory { get; set; }
 
-        /// <summary>
-        /// Builds a store from the values of its row (storeguid and ownerguid as BravazaGuid, deleted,
-        /// type as StoreType, contentpath, version), its key pairs and its secrets. It is set by the
-        /// code that owns the IStore classes.
-        /// </summary>
-        internal static Func<IDictionary<string, object>, List<KeyPair>, IList<byte[]>, IStore> StoreFactory { get; set; }
-
         private static ILog Log { get { return logger ?? (logger = LogManager.GetLogger(typeof(LocalDB))); } }
 
         /// <summary>
@@ -537,7 +530,10 @@ namespace Bravaza.Model.Database
             var storeGuid = (BravazaGuid)values["storeguid"];
             var keyPairs = _storeKeyPairs.GetAllForStore(storeGuid, connection.Session).ToList();
             var secrets = Enumerable.Range(0, keyPairs.Count).Select(i => _storeKeyPairs.GetSecret(storeGuid, i, connection.Session)).ToList();
-            return StoreFactory(values, keyPairs, secrets);
+            return new Store(storeGuid, keyPairs.Count - 1, (bool)values["deleted"], (StoreType)values["type"], (BravazaGuid)values["ownerguid"], (string)values["contentpath"])
+            {
+                KeyPairs = keyPairs, Secrets = secrets, Version = (long)values["version"]
+            };
         }
 
         private void PutRow(DBConnection connection, string tableName, IDictionary<string, JET_COLUMNID> columnIds, IDictionary<string, object> values, string key)

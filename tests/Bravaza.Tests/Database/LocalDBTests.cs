@@ -17,7 +17,6 @@ namespace Bravaza.Tests.Database
         public LocalDBTests()
         {
             LocalDB.ItemFactory = TestItem.FromRow;
-            LocalDB.StoreFactory = TestStore.FromRow;
             LocalDB.CreateInstance(_dbDir, _dbDir);
         }
 

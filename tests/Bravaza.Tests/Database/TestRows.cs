@@ -56,20 +56,10 @@ namespace Bravaza.Tests.Database
     }
 
     /// <summary>
-    /// A plain store for LocalDB's tests, until the sync's Store can be built from rows.
+    /// A plain store for LocalDB's tests to write; LocalDB reads stores back as Store.
     /// </summary>
     internal class TestStore : IStore
     {
-        public static TestStore FromRow(IDictionary<string, object> row, List<KeyPair> keyPairs, IList<byte[]> secrets)
-        {
-            return new TestStore
-            {
-                StoreGuid = (BravazaGuid)row["storeguid"], Deleted = (bool)row["deleted"], Type = (StoreType)row["type"],
-                OwnerGuid = (BravazaGuid)row["ownerguid"], ContentPath = (string)row["contentpath"], Version = (long)row["version"],
-                KeyPairs = keyPairs, Secrets = secrets
-            };
-        }
-
         public List<KeyPair> KeyPairs { get; set; }
         public IList<byte[]> Secrets { get; set; }
         public Collection<StoreUser> StoreUsers { get { return null; } }
