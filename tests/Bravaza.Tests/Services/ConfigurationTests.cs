@@ -49,16 +49,14 @@ namespace Bravaza.Tests.Services
     }
 
     /// <summary>
-    /// Each run of the program is a new application domain, so BravazaConfiguration loads its
-    /// files anew. %APPDATA% (XDG_CONFIG_HOME under Mono) points at a temp folder meanwhile.
+    /// Points %APPDATA% (XDG_CONFIG_HOME under Mono) at a temp folder while a test runs.
     /// </summary>
-    [Collection("AppData")]
-    public class BravazaConfigurationTests : IDisposable
+    public abstract class TempAppData : IDisposable
     {
-        private readonly string _appData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        protected readonly string _appData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
-        public BravazaConfigurationTests()
+        protected TempAppData()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _appData);
         }
@@ -69,7 +67,15 @@ namespace Bravaza.Tests.Services
             if (Directory.Exists(_appData))
                 Directory.Delete(_appData, true);
         }
+    }
 
+    /// <summary>
+    /// Each run of the program is a new application domain, so BravazaConfiguration loads its
+    /// files anew. %APPDATA% points at a temp folder meanwhile.
+    /// </summary>
+    [Collection("AppData")]
+    public class BravazaConfigurationTests : TempAppData
+    {
         private static void Run(Action<ProgramRun> act)
         {
             var domain = AppDomain.CreateDomain("run", null, AppDomain.CurrentDomain.SetupInformation);
