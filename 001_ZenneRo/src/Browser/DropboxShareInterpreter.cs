@@ -123,6 +123,7 @@ namespace ZenneRo.Browser
             this.sharer = sharer;
             this.browser.PropertyChanged += OnWebPropertyChanged;
             this.browser.RequestHandler = this;
+            this.browser.LoadHandler = this;
             this.shareHandler = shareHandler;
             this.shareUi = shareUi;
             this.isNewShare = isNewShare;
@@ -394,7 +395,7 @@ namespace ZenneRo.Browser
             else if (request.Method == "GET" && !IsResourceAllowed(new Uri(request.Url)))
             {
                 Log.WarnFormat("Stopped {0} from being requested", request.Url);
-                this.shareUi.NotifyMessage(MessageBoxIcon.Asterisk, "BrowserNavigateStopped");
+                this.shareUi.NotifyMessage(MessageBoxIcon.Asterisk, Resources.BrowserNavigateStopped);
                 return true;
             }
 

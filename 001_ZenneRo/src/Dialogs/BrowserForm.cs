@@ -362,10 +362,10 @@ namespace ZenneRo.Dialogs
         {
             messages.Enqueue(
                 new DialogMessage(
-                    Resources.BrowserNavigateBlockInfo,
+                    message,
                     Resources.BrowserNavigateBlockTitle,
                     MessageBoxButtons.OK,
-                    MessageBoxIcon.Asterisk,
+                    icon,
                     navBlockMessageKey));
             ShowDialogMessages();
         }
@@ -475,8 +475,7 @@ namespace ZenneRo.Dialogs
             if (webView != null)
             {
                 // Handlers are detached before disposal so that no callbacks reach a disposed view
-                // or interpreter. The unsubscribe reads dropboxSharer, which is assigned later
-                // than webView in BrowserFormLoaded.
+                // or interpreter.
                 webView.LoadCompleted -= dropboxSharer.WebViewOnLoadCompleted;
                 webView.LifeSpanHandler = null;
                 webView.Dispose();
@@ -567,7 +566,7 @@ namespace ZenneRo.Dialogs
             if (!CEF.IsInitialized)
             {
                 Log.Info("About to initialize CEF");
-                var settings = new Settings
+                var settings = new CefSharp.Settings
                 {
                     CachePath = cacheDirectory.FullName,
                     AutoDetectProxySettings = true,
@@ -631,23 +630,22 @@ namespace ZenneRo.Dialogs
             };
             webView.CreateControl();
             toolStripContainer1.ContentPanel.Controls.Add(webView);
-            // Created on the default scheduler, not guiContext, so the interpreter is built off
-            // the UI thread and dropboxSharer stays null for a short time after Load.
+            // The interpreter is made and attached here on the UI thread, so OnClosing always finds
+            // it; only preparing the share runs on the default scheduler, off the UI thread.
+            dropboxSharer = new DropboxShareInterpreter(
+                                    this.webView,
+                                    this.sharer,
+                                    this.isNewShare,
+                                    this.isShareOwner,
+                                    this.shareHandler,
+                                    this);
+
+            dropboxSharer.BrowserLoadingChanged += OnBrowserLoadingChanged;
+            webView.LoadCompleted += dropboxSharer.WebViewOnLoadCompleted;
+            webView.LifeSpanHandler = dropboxSharer;
             Task.Factory.StartNew(
                 () =>
                     {
-                        dropboxSharer = new DropboxShareInterpreter(
-                                                this.webView,
-                                                this.sharer,
-                                                this.isNewShare,
-                                                this.isShareOwner,
-                                                this.shareHandler,
-                                                this);
-
-                        dropboxSharer.BrowserLoadingChanged += OnBrowserLoadingChanged;
-                        webView.LoadCompleted += dropboxSharer.WebViewOnLoadCompleted;
-                        webView.LifeSpanHandler = dropboxSharer;
-
                         if (!dropboxSharer.Initialize())
                         {
                             ShowInitFailureAndClose();
