@@ -133,13 +133,6 @@ namespace Bravaza.Model.Database
         }
 
         /// <summary>
-        /// Builds an item from the values of its row, keyed by column name: the guids as
-        /// BravazaGuid, nativeid as FileIdentity, the times as DateTime, the versions and sizes as
-        /// long, the rest as text. It is set by the code that owns the IFilesystemObject classes.
-        /// </summary>
-        internal static Func<IDictionary<string, object>, IFilesystemObject> ItemFactory { get; set; }
-
-        /// <summary>
         /// Builds a store from the values of its row (storeguid and ownerguid as BravazaGuid, deleted,
         /// type as StoreType, contentpath, version), its key pairs and its secrets. It is set by the
         /// code that owns the IStore classes.
@@ -311,7 +304,7 @@ namespace Bravaza.Model.Database
                     }
                 }
             }
-            deleted.AddRange(subtree.Skip(1).Select(row => ItemFactory(row)));
+            deleted.AddRange(subtree.Skip(1).Select(row => FilesystemObject.FromRow(row)));
             return deleted;
         }
 
@@ -349,7 +342,7 @@ namespace Bravaza.Model.Database
                 }
                 if (!syncId.ToString().Equals(Api.RetrieveColumnAsString(session, cursor.Table, _itemColumnIds["syncid"], Encoding.Unicode)))
                 {
-                    items.Add(ItemFactory(ReadRow(session, cursor.Table, ItemColumns, _itemColumnIds)));
+                    items.Add(FilesystemObject.FromRow(ReadRow(session, cursor.Table, ItemColumns, _itemColumnIds)));
                 }
             }
             return items;
@@ -496,7 +489,7 @@ namespace Bravaza.Model.Database
         {
             using (var table = new Table(connection.Session, connection.DbId, ItemsTableName, OpenTableGrbit.None))
             {
-                return Seek(connection.Session, table, index, key) ? ItemFactory(ReadRow(connection.Session, table, ItemColumns, _itemColumnIds)) : null;
+                return Seek(connection.Session, table, index, key) ? FilesystemObject.FromRow(ReadRow(connection.Session, table, ItemColumns, _itemColumnIds)) : null;
             }
         }
 

@@ -16,7 +16,6 @@ namespace Bravaza.Tests.Database
 
         public LocalDBTests()
         {
-            LocalDB.ItemFactory = TestItem.FromRow;
             LocalDB.StoreFactory = TestStore.FromRow;
             LocalDB.CreateInstance(_dbDir, _dbDir);
         }

@@ -9,16 +9,10 @@ using Bravaza.Model.UserContact;
 namespace Bravaza.Tests.Database
 {
     /// <summary>
-    /// A plain item for LocalDB's tests, until the sync's Folder and FileItem can be built from rows.
+    /// A plain item for LocalDB's tests to write; rows are read back as Folder and FileItem.
     /// </summary>
     internal class TestItem : IFilesystemObject
     {
-        public static TestItem FromRow(IDictionary<string, object> row)
-        {
-            return new TestItem((BravazaGuid)row["guid"], (BravazaGuid)row["parentguid"], (string)row["path"], (string)row["name"],
-                                (string)row["encryptedpath"], (string)row["encryptedname"]);
-        }
-
         public TestItem(BravazaGuid guid, BravazaGuid parentGuid, string path, string name, string encryptedPath, string encryptedName)
         {
             Guid = guid;
