@@ -423,7 +423,7 @@ namespace Bravaza.Model.Filesystem
 
 		private bool StoreIsAvailable(DBConnection connection, string fullPath)
 		{
-			IFilesystemObject folder = DB.GetItemByEncryptedPath(connection, Path.GetDirectoryName(fullPath));
+			IFilesystemObject folder = DB.GetItemByEncryptedPath(connection, Path.GetDirectoryName(fullPath).Remove(0, RootFolder.FullName.Length + 1));
 			bool availability = false;
 			// A store that exists on the server counts as available whether or not it is owned.
 			// Only stores that are not owned get their marker rewritten, as "<guid> <version>".

@@ -181,7 +181,7 @@ namespace Bravaza.Model.Filesystem
                         }
                         else
                         {
-                            var parent = DB.GetItem(connection, parentGuid);
+                            var parent = DB.GetItem(connection, new BravazaGuid(parentGuid));
                             if (parent != null)
                             {
                                 filesystemPath = Path.Combine(parent.FullRelativePath, fileCrypt.GetProperty("name"));

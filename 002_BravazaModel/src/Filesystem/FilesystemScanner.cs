@@ -116,9 +116,7 @@ namespace Bravaza.Model.Filesystem
                             if (item.Path.StartsWith(pathChange.Key))
                             {
                                 Log.DebugFormat("Changing path in deleted item {0} to {1}", item.InternalName, pathChange.Value);
-                                // The result of ReplaceFirst is not assigned, so item.Path keeps
-                                // its old value after this call.
-                                item.Path.ReplaceFirst(pathChange.Key, pathChange.Value);
+                                item.Path = item.Path.ReplaceFirst(pathChange.Key, pathChange.Value);
                             }
                         }
 
@@ -146,6 +144,8 @@ namespace Bravaza.Model.Filesystem
                     }
                     items = DB.GetItems(itemCursor, syncId);
                 }
+                // The rows removed above are kept only once committed.
+                DB.CommitTransaction(connection);
             }
             finally
             {

@@ -230,12 +230,12 @@ namespace Bravaza.Model.Filesystem
         }
 
         /// <summary>
-        /// The depth is the number of backslash-separated parts in the path. Processing the initial
+        /// The depth is the number of separator-separated parts in the path. Processing the initial
         /// changes in ascending depth handles parents before their children.
         /// </summary>
         private object Depth(FileSystemEventArgs arg)
         {
-            return arg.FullPath.Split('\\').Count();
+            return arg.FullPath.Split(Path.DirectorySeparatorChar).Count();
         }
 
         #endregion
