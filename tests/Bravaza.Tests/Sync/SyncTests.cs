@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Bravaza.Common;
 using Bravaza.Model;
 using Xunit;
 
@@ -65,6 +66,75 @@ namespace Bravaza.Tests.Sync
                                     && !File.Exists(a.Plain(plan)) && !File.Exists(a.Plain("old.txt")));
             a.Stop();
             b.Stop();
+        }
+
+        [Fact]
+        public void ChangesMadeWhileStoppedAreFoundAtTheNextStart()
+        {
+            var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+            a.Start();
+            new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.ToList().ForEach(name => a.Write(name, name));
+            Device.Eventually(() => new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.All(name => a.EncryptedPath(name) != null));
+            var goneEncrypted = a.EncryptedPath("gone.txt");
+            a.Stop();
+
+            // In the work folder a file is changed, one deleted and one added; in the encrypted
+            // folder one is deleted, as by another device.
+            a.Write("edit.txt", "edited while stopped");
+            File.Delete(a.Plain("gone.txt"));
+            a.Write("new.txt", "added while stopped");
+            File.Delete(a.EncryptedPath("lost.txt"));
+
+            a = new Device(a.PlainRoot, a.EncryptedRoot, Dir("dbA"));
+            a.Start();
+            Device.Eventually(() => a.EncryptedPath("new.txt") != null && a.Item("gone.txt") == null && !File.Exists(goneEncrypted)
+                                    && !File.Exists(a.Plain("lost.txt")) && a.Item("lost.txt") == null);
+            Device.Eventually(() => ((Bravaza.Model.Filesystem.IFileItem)a.Item("edit.txt")).Size == "edited while stopped".Length);
+            Assert.True(File.Exists(a.EncryptedPath("keep.txt")));
+            a.Stop();
+        }
+
+        [Fact]
+        public void ItemsWaitingForTheirStoreParentOrALockAreRetried()
+        {
+            var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+            a.Start();
+
+            // An encrypted file of a store the user gets a moment later.
+            var laterStore = TestUser.NewStore();
+            Encrypt(a, laterStore, "later.txt", null, a.EncryptedRoot.FullName);
+            System.Threading.Thread.Sleep(500);
+            _user.AddStore(laterStore);
+
+            // An encrypted file whose folder's .bravaza comes a moment later.
+            var folderGuid = new BravazaGuid();
+            var folder = Directory.CreateDirectory(Path.Combine(a.EncryptedRoot.FullName, folderGuid.ToString().Substring(0, 10) + ".bravaza"));
+            Encrypt(a, _user.OwnStore, "child.txt", folderGuid, folder.FullName);
+            System.Threading.Thread.Sleep(500);
+            FileCryptFactory.Instance.CreateFileCrypt(a.EncryptedRoot).EncryptFolder(_user.OwnStore, "Folder", "", new FileInfo(Path.Combine(folder.FullName, ".bravaza")),
+                                                                                      folderGuid, null, 1, DateTime.UtcNow, DateTime.UtcNow);
+
+            // A plain file that another program holds.
+            using (var locked = new FileStream(a.Plain("locked.txt"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+            {
+                locked.Write(new byte[] { 65, 66 }, 0, 2);
+                locked.Flush();
+                System.Threading.Thread.Sleep(1500);
+                Assert.Null(a.Item("locked.txt"));
+            }
+
+            Device.Eventually(() => a.Read("later.txt") == "later.txt" && a.EncryptedPath("locked.txt") != null && a.Read(Path.Combine("Folder", "child.txt")) == "child.txt");
+            a.Stop();
+        }
+
+        private static void Encrypt(Device device, IStore store, string name, BravazaGuid parentGuid, string directory)
+        {
+            var guid = new BravazaGuid();
+            var plain = new FileInfo(Path.GetTempFileName());
+            File.WriteAllText(plain.FullName, name);
+            FileCryptFactory.Instance.CreateFileCrypt(device.EncryptedRoot).EncryptFile(store, name, 1, plain, new FileInfo(Path.Combine(directory, guid.ToString().Substring(0, 10) + ".bravaza")),
+                                                                                          guid, parentGuid, null, name, null, DateTime.UtcNow, DateTime.UtcNow, false);
+            plain.Delete();
         }
     }
 }
