@@ -88,10 +88,11 @@ namespace Bravaza.Model.Filesystem
                     pending.Add(Path.Combine(oldItem.EncryptedPath, oldItem.EncryptedName));
                 pending.ForEach(path => _localDB.PendingCommit(path, commitGuid));
 
+                var plainPath = Path.Combine(_plainRoot.FullName, item.FullRelativePath);
+                var plainExists = File.Exists(plainPath) || Directory.Exists(plainPath);
                 if (args.Item.OperationArgs.ChangeType == WatcherChangeTypes.Deleted)
                 {
-                    var plainPath = Path.Combine(_plainRoot.FullName, item.FullRelativePath);
-                    if (oldItem == null || File.Exists(plainPath) || Directory.Exists(plainPath))
+                    if (oldItem == null || plainExists)
                     {
                         Log.DebugFormat("Received delete event on {0}, but it still exists or is gone already", item.FullRelativePath);
                         return;
@@ -99,6 +100,12 @@ namespace Bravaza.Model.Filesystem
                     _localDB.DeleteItem(connection, oldItem);
                     DeleteEncrypted(oldItem);
                     Log.InfoFormat("Completed: {0} deleted --> deleted {1}", item.FullRelativePath, Path.Combine(oldItem.EncryptedPath, oldItem.EncryptedName));
+                }
+                else if (!plainExists)
+                {
+                    // Gone again before it was encrypted: its delete event follows.
+                    Log.DebugFormat("Received {0} event on {1}, but it is gone", args.Item.OperationArgs.ChangeType, item.FullRelativePath);
+                    return;
                 }
                 else
                 {

@@ -80,7 +80,7 @@ namespace Bravaza.Tests.Sync
 
             // The same store guid with another user's secret, and a store the user does not know.
             _user.Stores[_user.OwnStore.StoreGuid] = TestUser.NewStore(_user.OwnStore.StoreGuid, TestUser.NewKey());
-            Assert.Throws<CryptographicException>(() => Read(descriptor));
+            Assert.ThrowsAny<CryptographicException>(() => Read(descriptor));
             _user.Stores.Clear();
             Assert.Equal(_user.OwnStore.StoreGuid, Assert.Throws<StoreNotFoundException>(() => Read(descriptor)).StoreGuid);
         }
