@@ -64,6 +64,10 @@ namespace Bravaza.Tests.Sync
             File.Delete(b.Plain("old.txt"));
             Device.Eventually(() => a.Read("note.txt") == "a changed note" && a.Read(Path.Combine("Projects", "Plans", "plan-v2.txt")) == "the plan"
                                     && !File.Exists(a.Plain(plan)) && !File.Exists(a.Plain("old.txt")));
+
+            // A folder renamed on the first device is renamed, with its contents, on the second.
+            Directory.Move(a.Plain("Projects"), a.Plain("Work"));
+            Device.Eventually(() => b.Read(Path.Combine("Work", "Plans", "plan-v2.txt")) == "the plan" && !Directory.Exists(b.Plain("Projects")));
             a.Stop();
             b.Stop();
         }
