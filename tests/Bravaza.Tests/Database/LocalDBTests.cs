@@ -16,7 +16,6 @@ namespace Bravaza.Tests.Database
 
         public LocalDBTests()
         {
-            LocalDB.StoreFactory = TestStore.FromRow;
             LocalDB.CreateInstance(_dbDir, _dbDir);
         }
 
