@@ -34,7 +34,7 @@ namespace Bravaza.Tests.Users
             get { return BravazaAppContextFactory.AppContext; }
         }
 
-        private static void Run(CrossAppDomainDelegate test)
+        internal static void Run(CrossAppDomainDelegate test)
         {
             var domain = AppDomain.CreateDomain("run", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -74,7 +74,7 @@ namespace Bravaza.Tests.Users
             }
         }
 
-        private static void SignUp(string email, string question = null, string answer = null)
+        internal static void SignUp(string email, string question = null, string answer = null)
         {
             IBravazaConfiguration configuration;
             byte[] privateKey;
@@ -84,7 +84,7 @@ namespace Bravaza.Tests.Users
         /// <summary>
         /// Signs in as LoginVM does.
         /// </summary>
-        private static void SignIn(string email, string password = Password)
+        internal static void SignIn(string email, string password = Password)
         {
             User.PerformLogin(email, password.ToSecureString());
             Context.SymmetricCryptService = RijndaelSymmetric.Instance;
