@@ -230,7 +230,10 @@ namespace Bravaza.Model
             stream.Seek((BodyAlignment - stream.Position % BodyAlignment) % BodyAlignment, SeekOrigin.Current);
         }
 
-        private static string Checksum(FileInfo file)
+        /// <summary>
+        /// The checksum a file's descriptor carries: the hex MD5 of its plain content.
+        /// </summary>
+        internal static string Checksum(FileInfo file)
         {
             using (var stream = file.OpenRead())
             {
@@ -238,7 +241,7 @@ namespace Bravaza.Model
             }
         }
 
-        private static string Hex(byte[] bytes)
+        internal static string Hex(byte[] bytes)
         {
             return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
         }

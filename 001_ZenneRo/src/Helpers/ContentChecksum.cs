@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Bravaza.Model;
 
 namespace ZenneRo.Helpers
 {
     /// <summary>
-    /// The checksum the checksum dialog shows. A file's checksum is the Base64 MD5 of its plain
-    /// content, the hash RijndaelSymmetric returns when it encrypts the file. A folder's checksum
-    /// is the Base64 MD5 of one line per file below it, "relative/path TAB checksum", in ordinal
+    /// The checksum the checksum dialog shows. A file's checksum is the one its encrypted copy
+    /// carries (FileCrypt's hex MD5 of the plain content). A folder's checksum is the hex MD5 of
+    /// one line per file below it, "relative/path TAB checksum", in ordinal
     /// order of the paths, so the same content gives the same value wherever the folder lies.
     /// Hidden files and folders (the work folder's lock and metadata) are left out.
     /// </summary>
@@ -20,7 +21,7 @@ namespace ZenneRo.Helpers
             var folder = item as DirectoryInfo;
             if (folder == null)
             {
-                return OfFile((FileInfo)item);
+                return FileCrypt.Checksum((FileInfo)item);
             }
 
             var lines = new List<string>();
@@ -29,16 +30,7 @@ namespace ZenneRo.Helpers
 
             using (MD5 md5 = MD5.Create())
             {
-                return Convert.ToBase64String(md5.ComputeHash(Encoding.UTF8.GetBytes(string.Concat(lines))));
-            }
-        }
-
-        private static string OfFile(FileInfo file)
-        {
-            using (MD5 md5 = MD5.Create())
-            using (FileStream stream = file.OpenRead())
-            {
-                return Convert.ToBase64String(md5.ComputeHash(stream));
+                return FileCrypt.Hex(md5.ComputeHash(Encoding.UTF8.GetBytes(string.Concat(lines))));
             }
         }
 
@@ -48,7 +40,7 @@ namespace ZenneRo.Helpers
             {
                 if (!file.Attributes.HasFlag(FileAttributes.Hidden))
                 {
-                    lines.Add(relativePath + file.Name + "\t" + OfFile(file) + "\n");
+                    lines.Add(relativePath + file.Name + "\t" + FileCrypt.Checksum(file) + "\n");
                 }
             }
             foreach (DirectoryInfo directory in folder.GetDirectories())

@@ -24,7 +24,7 @@ namespace Bravaza.Tests.Ui
         }
 
         [Fact]
-        public void FileChecksumIsTheHashTheEncryptionReturns()
+        public void FileChecksumIsTheHexOfTheHashTheEncryptionReturns()
         {
             var file = new FileInfo(Path.Combine(_root.FullName, "plain.txt"));
             File.WriteAllText(file.FullName, "some plain content");
@@ -32,7 +32,7 @@ namespace Bravaza.Tests.Ui
             var crypt = new RijndaelSymmetric();
             byte[] md5 = crypt.EncryptStream(file.OpenRead(), new MemoryStream(), crypt.CreateKey(), "guid");
 
-            Assert.Equal(Convert.ToBase64String(md5), ContentChecksum.Compute(file));
+            Assert.Equal(BitConverter.ToString(md5).Replace("-", "").ToLowerInvariant(), ContentChecksum.Compute(file));
         }
 
         [Fact]
