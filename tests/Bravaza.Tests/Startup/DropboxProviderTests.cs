@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Bravaza.Model.CloudProvider.CloudConnect;
+using Bravaza.Tests.Services;
 using Xunit;
 
 namespace Bravaza.Tests.Startup
@@ -11,22 +12,8 @@ namespace Bravaza.Tests.Startup
     /// (XDG_CONFIG_HOME under Mono), naming a folder the test makes.
     /// </summary>
     [Collection("AppData")]
-    public class DropboxProviderTests : IDisposable
+    public class DropboxProviderTests : TempAppData
     {
-        private readonly string _temp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public DropboxProviderTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_temp, "appdata"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
-            Directory.Delete(_temp, true);
-        }
-
         [Fact]
         public void FindsTheDropboxFolderFromItsSettingsAndKeepsTheEncryptedFolderInside()
         {
@@ -34,8 +21,8 @@ namespace Bravaza.Tests.Startup
             Assert.False(provider.IsProviderInstalled);
             Assert.Throws<DirectoryNotFoundException>(() => provider.Initialize());
 
-            var dropbox = Directory.CreateDirectory(Path.Combine(_temp, "My Dropbox"));
-            var settings = Directory.CreateDirectory(Path.Combine(_temp, "appdata", "Dropbox"));
+            var dropbox = Directory.CreateDirectory(Path.Combine(_appData, "My Dropbox"));
+            var settings = Directory.CreateDirectory(Path.Combine(_appData, "Dropbox"));
             File.WriteAllLines(Path.Combine(settings.FullName, "host.db"),
                 new[] { "0123456789abcdef", Convert.ToBase64String(Encoding.UTF8.GetBytes(dropbox.FullName)) });
 
@@ -48,7 +35,7 @@ namespace Bravaza.Tests.Startup
 
             var share = provider.EncryptedDirectory.CreateSubdirectory("share");
             Assert.True(provider.AssertAvailableInCloud(share));
-            Assert.Throws<DirectoryNotFoundException>(() => provider.AssertAvailableInCloud(new DirectoryInfo(_temp)));
+            Assert.Throws<DirectoryNotFoundException>(() => provider.AssertAvailableInCloud(new DirectoryInfo(_appData)));
             Assert.Throws<ArgumentException>(() => provider.SetEncryptedDirectoryName("a/b"));
         }
     }
