@@ -241,12 +241,19 @@ namespace Bravaza.Model
 
         public static Collection<StoreSecret> GetSecrets(string secretHash)
         {
-            return null;
+            return StoreProvider.GetSecrets(secretHash);
         }
 
+        /// <summary>
+        /// Opens each store secret with the key container the typed key protects, and joins the
+        /// store with them under the hash of the key.
+        /// </summary>
         public static Store JoinStore(BravazaGuid storeGuid, string trimmedString, byte[] secretKey, byte[] signature, Collection<StoreSecret> storeSecrets)
         {
-            return null;
+            var secrets = storeSecrets.OrderBy(s => s.KeyIndex)
+                .Select(s => RSACryptoService.CreateFromKeyContainer(s.KeyContainer, trimmedString).DecryptWithPrivateKey(s.Secret));
+            var secretHash = Convert.ToBase64String(SHA1.Create().ComputeHash(secretKey));
+            return CreateFromWSStore(StoreProvider.JoinStore(storeGuid, secretHash, signature, secrets.ToList()));
         }
 
         #endregion
@@ -296,7 +303,7 @@ namespace Bravaza.Model
 
         public bool AddSecrets(string secretHash, Collection<StoreSecret> secrets)
         {
-            return false;
+            return StoreProvider.AddSecrets(StoreGuid, secretHash, secrets);
         }
 
         public Collection<StoreSecret> CreateSecrets(byte[] secretKey)

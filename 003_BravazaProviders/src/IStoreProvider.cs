@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using Bravaza.Common;
 using Bravaza.Model.UserContact;
 
@@ -33,5 +34,21 @@ namespace Bravaza.Providers
         Dictionary<string, string> GetUserProperties(BravazaGuid storeGuid);
 
         void RemoveStore(BravazaGuid storeGuid);
+
+        /// <summary>
+        /// False when the secret hash is taken already.
+        /// </summary>
+        bool AddSecrets(BravazaGuid storeGuid, string secretHash, IEnumerable<StoreSecret> secrets);
+
+        /// <summary>
+        /// The secrets left under the hash, each naming its store.
+        /// </summary>
+        Collection<StoreSecret> GetSecrets(string secretHash);
+
+        /// <summary>
+        /// Joins the current user to the store with the store's secrets, which are encrypted for
+        /// the user; the signature proves that the user holds the key behind the hash.
+        /// </summary>
+        StoreService.Store JoinStore(BravazaGuid storeGuid, string secretHash, byte[] signature, IEnumerable<byte[]> secrets);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -152,6 +153,28 @@ namespace Bravaza.Providers
         public void RemoveStore(BravazaGuid storeGuid)
         {
             _client.removeStore(SessionId, storeGuid.ToString());
+        }
+
+        public bool AddSecrets(BravazaGuid storeGuid, string secretHash, IEnumerable<StoreSecret> secrets)
+        {
+            var wsSecrets = secrets.Select(s => new StoreService.StoreSecret { keyIndex = s.KeyIndex, keyContainer = s.KeyContainer, secret = s.Secret }).ToArray();
+            return _client.addSecrets(SessionId, storeGuid.ToString(), secretHash, wsSecrets);
+        }
+
+        public Collection<StoreSecret> GetSecrets(string secretHash)
+        {
+            var wsSecrets = _client.getSecrets(SessionId, secretHash) ?? new StoreService.StoreSecret[0];
+            return new Collection<StoreSecret>(wsSecrets.Select(s => new StoreSecret(s.keyIndex, s.keyContainer, s.secret, new BravazaGuid(s.storeGuid))).ToList());
+        }
+
+        /// <summary>
+        /// The secrets are encrypted with the current user's certificate, as for any store user.
+        /// </summary>
+        public StoreService.Store JoinStore(BravazaGuid storeGuid, string secretHash, byte[] signature, IEnumerable<byte[]> secrets)
+        {
+            var certificate = UserProvider.Instance.GetUser(SessionUserGuid).certificate;
+            var storeUser = NewStoreUser(SessionUserGuid, certificate, StoreService.StoreUserType.PARTAKER, secrets);
+            return WithUserProperties(_client.joinStore(SessionId, storeGuid.ToString(), secretHash, signature, storeUser.secrets));
         }
 
         public void Close()

@@ -69,6 +69,18 @@ namespace BravazaServer
             return cipher.ProcessBlock(data, 0, data.Length);
         }
 
+        /// <summary>
+        /// Checks an RSA signature (PKCS#1 v1.5 over SHA-1 of the data) with the public key of a
+        /// PEM certificate.
+        /// </summary>
+        public static bool Verify(string certificate, byte[] data, byte[] signature)
+        {
+            var signer = SignerUtilities.GetSigner("SHA1WITHRSA");
+            signer.Init(false, new X509CertificateParser().ReadCertificate(Encoding.ASCII.GetBytes(certificate)).GetPublicKey());
+            signer.BlockUpdate(data, 0, data.Length);
+            return signer.VerifySignature(signature);
+        }
+
         private static AsymmetricCipherKeyPair NewKeyPair()
         {
             var generator = new RsaKeyPairGenerator();

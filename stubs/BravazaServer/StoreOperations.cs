@@ -1,7 +1,9 @@
 // Stands in for the Bravaza StoreService v2: stores, their users, secrets and store-user
-// properties, kept in memory. Every change raises the store's version.
+// properties, and the secrets of "share with anyone" by the hash of their key, kept in memory.
+// Every change raises the store's version.
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Bravaza.Providers.StoreService;
 
 namespace BravazaServer
@@ -9,6 +11,8 @@ namespace BravazaServer
     public partial class BravazaServer
     {
         private readonly Dictionary<string, Store> _stores = new Dictionary<string, Store>();
+        private readonly Dictionary<string, StoreSecret[]> _secrets = new Dictionary<string, StoreSecret[]>();
+        private readonly HashSet<string> _usedSecrets = new HashSet<string>();
 
         private getStoresFullResponse getStoresFull(getStoresFullRequest request)
         {
@@ -78,6 +82,71 @@ namespace BravazaServer
             var given = request.properties ?? new Property[0];
             storeUser.properties = (storeUser.properties ?? new Property[0]).Where(p => given.All(g => g.key != p.key)).Concat(given).ToArray();
             return new changeStoreUserPropertiesResponse(Changed(store));
+        }
+
+        /// <summary>
+        /// The owner leaves the store's secrets under the hash of a key; a hash in use is refused.
+        /// </summary>
+        private addSecretsResponse addSecrets(addSecretsRequest request)
+        {
+            OwnedStore(request.sessionId, request.storeGuid);
+            if (request.secretHash == null || _secrets.ContainsKey(request.secretHash))
+            {
+                return new addSecretsResponse(false);
+            }
+            var secrets = request.secrets ?? new StoreSecret[0];
+            foreach (var secret in secrets)
+            {
+                secret.storeGuid = request.storeGuid;
+            }
+            _secrets[request.secretHash] = secrets;
+            return new addSecretsResponse(true);
+        }
+
+        private getSecretsResponse getSecrets(getSecretsRequest request)
+        {
+            BySession(request.sessionId);
+            return new getSecretsResponse(UnusedSecrets(request.secretHash) ?? new StoreSecret[0]);
+        }
+
+        /// <summary>
+        /// Adds the caller as a partaker with its secrets when the signature over the hash checks
+        /// with the store's last key; the hash is used up then.
+        /// </summary>
+        private joinStoreResponse joinStore(joinStoreRequest request)
+        {
+            var userGuid = BySession(request.sessionId).User.guid;
+            var secrets = UnusedSecrets(request.secretHash);
+            Store store;
+            if (secrets == null || secrets.Length == 0 || secrets[0].storeGuid != request.storeGuid || !_stores.TryGetValue(request.storeGuid, out store))
+            {
+                throw new Fault(1001, "Secret not found");
+            }
+            if (request.signature == null || !Keys.Verify(store.keyPairs.Last().publicKey, Encoding.UTF8.GetBytes(request.secretHash), request.signature))
+            {
+                throw new Fault(3000, "Signature does not match the store key");
+            }
+            _usedSecrets.Add(request.secretHash);
+            var storeUser = new StoreUser { storeUserGuid = userGuid, type = StoreUserType.PARTAKER, secrets = request.secrets };
+            store.storeUsers = store.storeUsers.Where(u => u.storeUserGuid != userGuid).Concat(new[] { storeUser }).ToArray();
+            return new joinStoreResponse(Changed(store));
+        }
+
+        /// <summary>
+        /// The secrets under the hash, or null; a used hash is fault 3019.
+        /// </summary>
+        private StoreSecret[] UnusedSecrets(string secretHash)
+        {
+            StoreSecret[] secrets;
+            if (secretHash == null || !_secrets.TryGetValue(secretHash, out secrets))
+            {
+                return null;
+            }
+            if (_usedSecrets.Contains(secretHash))
+            {
+                throw new Fault(3019, "Secret already used");
+            }
+            return secrets;
         }
 
         private Store OwnedStore(string sessionId, string storeGuid)

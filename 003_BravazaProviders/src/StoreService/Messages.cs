@@ -423,12 +423,22 @@ namespace Bravaza.Providers.StoreService {
         [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string storeGuid;
         
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=2)]
+        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public string secretHash;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=3)]
+        [System.Xml.Serialization.XmlElementAttribute("secrets", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public StoreSecret[] secrets;
+        
         public addSecretsRequest() {
         }
         
-        public addSecretsRequest(string sessionId, string storeGuid) {
+        public addSecretsRequest(string sessionId, string storeGuid, string secretHash, StoreSecret[] secrets) {
             this.sessionId = sessionId;
             this.storeGuid = storeGuid;
+            this.secretHash = secretHash;
+            this.secrets = secrets;
         }
     }
 
@@ -438,7 +448,15 @@ namespace Bravaza.Providers.StoreService {
     [System.ServiceModel.MessageContractAttribute(WrapperName="addSecretsResponse", WrapperNamespace="http://schema.bravaza.example/storeservice/v2.0", IsWrapped=true)]
     public class addSecretsResponse {
         
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public bool added;
+        
         public addSecretsResponse() {
+        }
+        
+        public addSecretsResponse(bool added) {
+            this.added = added;
         }
     }
 
@@ -454,14 +472,14 @@ namespace Bravaza.Providers.StoreService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=1)]
         [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
-        public string storeGuid;
+        public string secretHash;
         
         public getSecretsRequest() {
         }
         
-        public getSecretsRequest(string sessionId, string storeGuid) {
+        public getSecretsRequest(string sessionId, string secretHash) {
             this.sessionId = sessionId;
-            this.storeGuid = storeGuid;
+            this.secretHash = secretHash;
         }
     }
 
@@ -471,7 +489,15 @@ namespace Bravaza.Providers.StoreService {
     [System.ServiceModel.MessageContractAttribute(WrapperName="getSecretsResponse", WrapperNamespace="http://schema.bravaza.example/storeservice/v2.0", IsWrapped=true)]
     public class getSecretsResponse {
         
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("secrets", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public StoreSecret[] secrets;
+        
         public getSecretsResponse() {
+        }
+        
+        public getSecretsResponse(StoreSecret[] secrets) {
+            this.secrets = secrets;
         }
     }
 
@@ -489,12 +515,27 @@ namespace Bravaza.Providers.StoreService {
         [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public string storeGuid;
         
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=2)]
+        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public string secretHash;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=3)]
+        [System.Xml.Serialization.XmlElementAttribute(DataType="base64Binary", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public byte[] signature;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=4)]
+        [System.Xml.Serialization.XmlElementAttribute("secrets", Form=System.Xml.Schema.XmlSchemaForm.Unqualified, DataType="base64Binary")]
+        public byte[][] secrets;
+        
         public joinStoreRequest() {
         }
         
-        public joinStoreRequest(string sessionId, string storeGuid) {
+        public joinStoreRequest(string sessionId, string storeGuid, string secretHash, byte[] signature, byte[][] secrets) {
             this.sessionId = sessionId;
             this.storeGuid = storeGuid;
+            this.secretHash = secretHash;
+            this.signature = signature;
+            this.secrets = secrets;
         }
     }
 
@@ -504,7 +545,15 @@ namespace Bravaza.Providers.StoreService {
     [System.ServiceModel.MessageContractAttribute(WrapperName="joinStoreResponse", WrapperNamespace="http://schema.bravaza.example/storeservice/v2.0", IsWrapped=true)]
     public class joinStoreResponse {
         
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://schema.bravaza.example/storeservice/v2.0", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public Store store;
+        
         public joinStoreResponse() {
+        }
+        
+        public joinStoreResponse(Store store) {
+            this.store = store;
         }
     }
 
@@ -635,6 +684,75 @@ namespace Bravaza.Providers.StoreService {
             set {
                 this.keyContainerField = value;
                 this.RaisePropertyChanged("keyContainer");
+            }
+        }
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34230")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.bravaza.example/store/v2")]
+    public class StoreSecret : object, System.ComponentModel.INotifyPropertyChanged {
+        
+        private int keyIndexField;
+        
+        private byte[] keyContainerField;
+        
+        private byte[] secretField;
+        
+        private string storeGuidField;
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        [System.Xml.Serialization.XmlElementAttribute(Order=0)]
+        public int keyIndex {
+            get {
+                return this.keyIndexField;
+            }
+            set {
+                this.keyIndexField = value;
+                this.RaisePropertyChanged("keyIndex");
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(DataType="base64Binary", Order=1)]
+        public byte[] keyContainer {
+            get {
+                return this.keyContainerField;
+            }
+            set {
+                this.keyContainerField = value;
+                this.RaisePropertyChanged("keyContainer");
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(DataType="base64Binary", Order=2)]
+        public byte[] secret {
+            get {
+                return this.secretField;
+            }
+            set {
+                this.secretField = value;
+                this.RaisePropertyChanged("secret");
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(Order=3)]
+        public string storeGuid {
+            get {
+                return this.storeGuidField;
+            }
+            set {
+                this.storeGuidField = value;
+                this.RaisePropertyChanged("storeGuid");
             }
         }
         

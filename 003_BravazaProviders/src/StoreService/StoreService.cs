@@ -131,14 +131,43 @@ namespace Bravaza.Providers.StoreService {
             return base.Channel.addSecrets(request);
         }
         
+        public bool addSecrets(string sessionId, string storeGuid, string secretHash, StoreService.StoreSecret[] secrets) {
+            StoreService.addSecretsRequest inValue = new StoreService.addSecretsRequest();
+            inValue.sessionId = sessionId;
+            inValue.storeGuid = storeGuid;
+            inValue.secretHash = secretHash;
+            inValue.secrets = secrets;
+            StoreService.addSecretsResponse retVal = ((StoreService.StoreService_v2_0)(this)).addSecrets(inValue);
+            return retVal.added;
+        }
+        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         StoreService.getSecretsResponse StoreService.StoreService_v2_0.getSecrets(StoreService.getSecretsRequest request) {
             return base.Channel.getSecrets(request);
         }
         
+        public StoreService.StoreSecret[] getSecrets(string sessionId, string secretHash) {
+            StoreService.getSecretsRequest inValue = new StoreService.getSecretsRequest();
+            inValue.sessionId = sessionId;
+            inValue.secretHash = secretHash;
+            StoreService.getSecretsResponse retVal = ((StoreService.StoreService_v2_0)(this)).getSecrets(inValue);
+            return retVal.secrets;
+        }
+        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         StoreService.joinStoreResponse StoreService.StoreService_v2_0.joinStore(StoreService.joinStoreRequest request) {
             return base.Channel.joinStore(request);
+        }
+        
+        public StoreService.Store joinStore(string sessionId, string storeGuid, string secretHash, byte[] signature, byte[][] secrets) {
+            StoreService.joinStoreRequest inValue = new StoreService.joinStoreRequest();
+            inValue.sessionId = sessionId;
+            inValue.storeGuid = storeGuid;
+            inValue.secretHash = secretHash;
+            inValue.signature = signature;
+            inValue.secrets = secrets;
+            StoreService.joinStoreResponse retVal = ((StoreService.StoreService_v2_0)(this)).joinStore(inValue);
+            return retVal.store;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.ServiceModel;
 using Bravaza.Providers;
@@ -12,8 +13,8 @@ using Org.BouncyCastle.Security;
 namespace Bravaza.Tests.Providers
 {
     /// <summary>
-    /// One stand-in server for the test run, on a free loopback port, with the providers pointed
-    /// at it.
+    /// One stand-in server for the test run, on a free loopback port (the one the run's
+    /// configuration names, if any), with the providers pointed at it.
     /// </summary>
     internal static class StandIn
     {
@@ -25,7 +26,7 @@ namespace Bravaza.Tests.Providers
             {
                 if (_server == null)
                 {
-                    _server = new BravazaServer.BravazaServer();
+                    _server = new BravazaServer.BravazaServer((int?)AppDomain.CurrentDomain.GetData("port") ?? 0);
                     _server.Start();
                     UserProvider.Instance.Client.Endpoint.Address = new EndpointAddress(_server.BaseAddress + "UserService");
                     StoreProvider.Instance.Client.Endpoint.Address = new EndpointAddress(_server.BaseAddress + "StoreService");

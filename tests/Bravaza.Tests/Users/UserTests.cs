@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Mail;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Bravaza.Common;
 using Bravaza.Model;
@@ -34,11 +36,24 @@ namespace Bravaza.Tests.Users
             get { return BravazaAppContextFactory.AppContext; }
         }
 
+        /// <summary>
+        /// The run's configuration is the program's, with the server's address on a free port, so
+        /// that the connection monitor finds the run's stand-in too.
+        /// </summary>
         internal static void Run(CrossAppDomainDelegate test)
         {
-            var domain = AppDomain.CreateDomain("run", null, AppDomain.CurrentDomain.SetupInformation);
+            var setup = AppDomain.CurrentDomain.SetupInformation;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var configuration = Path.GetTempFileName();
+            File.WriteAllText(configuration, File.ReadAllText(setup.ConfigurationFile).Replace("127.0.0.1:8765", "127.0.0.1:" + port));
+            setup.ConfigurationFile = configuration;
+            var domain = AppDomain.CreateDomain("run", null, setup);
             try
             {
+                domain.SetData("port", port);
                 domain.SetData("test", test);
                 domain.DoCallBack(RunInDomain);
                 var failure = (string)domain.GetData("failure");
@@ -47,6 +62,7 @@ namespace Bravaza.Tests.Users
             finally
             {
                 AppDomain.Unload(domain);
+                File.Delete(configuration);
             }
         }
 
