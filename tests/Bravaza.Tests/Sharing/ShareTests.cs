@@ -1,15 +1,24 @@
 using System;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Net.Mail;
 using System.Security.Cryptography;
 using System.Text;
 using Bravaza.Common;
 using Bravaza.Model;
+using Bravaza.Model.CloudProvider;
+using Bravaza.Model.Database;
+using Bravaza.Model.Filesystem;
+using Bravaza.Model.Sharing;
 using Bravaza.Model.Exceptions;
 using Bravaza.Model.UserContact;
 using Bravaza.Services;
 using Bravaza.Tests.Services;
+using Bravaza.Tests.Sync;
 using Bravaza.Tests.Users;
 using Xunit;
+using ZenneRo;
 
 namespace Bravaza.Tests.Sharing
 {
@@ -20,9 +29,144 @@ namespace Bravaza.Tests.Sharing
     [Collection("AppData")]
     public class ShareTests : TempAppData
     {
+        private static readonly string Plan = Path.Combine("Team", "plan.txt");
+
         private static IBravazaAppContext Context
         {
             get { return BravazaAppContextFactory.AppContext; }
+        }
+
+        /// <summary>
+        /// A user's program on this computer: its work folder and database on the Dropbox folder
+        /// all users share, signed in and synchronizing through Synchronizer.Init while it runs.
+        /// Two programs in one run take turns, as LocalDB and the signed-in user are one each.
+        /// </summary>
+        private sealed class UserProgram
+        {
+            private readonly string _email;
+            private readonly DirectoryInfo _plainRoot;
+            private readonly DirectoryInfo _encryptedRoot;
+            private readonly DirectoryInfo _dbDir;
+            private Synchronizer _synchronizer;
+
+            public UserProgram(string email, DirectoryInfo dropbox)
+            {
+                _email = email;
+                UserTests.SignUp(email);
+                _plainRoot = dropbox.Parent.CreateSubdirectory(email);
+                _encryptedRoot = dropbox.CreateSubdirectory("Bravaza");
+                _dbDir = dropbox.Parent.CreateSubdirectory(email + "-db");
+            }
+
+            public Device Device { get; private set; }
+
+            public ShareHandler ShareHandler { get; private set; }
+
+            public ShareFactory ShareFactory { get; private set; }
+
+            public void Start()
+            {
+                UserTests.SignIn(_email);
+                Device = new Device(_plainRoot, _encryptedRoot, _dbDir);
+                Context.BravazaPath = Device.PlainRoot;
+                Context.LocalFsProvider = new Dropbox(Device.EncryptedRoot.Parent);
+                _synchronizer = new Synchronizer(null);
+                Assert.True(_synchronizer.Init(Device.PlainRoot, Device.EncryptedRoot));
+                ShareFactory = (ShareFactory)_synchronizer.ShareFactory;
+                ShareHandler = new ShareHandler(ShareFactory, Device.PlainRoot, Device.EncryptedRoot);
+            }
+
+            public void Stop()
+            {
+                _synchronizer.Dispose();
+            }
+
+            /// <summary>
+            /// Opens the share dialog on the folder as the shell extension does. The dialog runs
+            /// on the WPF dispatcher, which Mono lacks: the call ends there with the handler
+            /// prepared, and the test then does what the dialog does.
+            /// </summary>
+            public IShareHandler OpenShareDialog(string path)
+            {
+                Assert.Throws<FileNotFoundException>(() => ShareHandler.InvokeShareWindow(new DirectoryInfo(Device.Plain(path)), IntPtr.Zero));
+                return ShareHandler;
+            }
+
+            /// <summary>
+            /// Invites the addresses in the dialog and waits until the items are in the store.
+            /// </summary>
+            public void Invite(IShareHandler dialog, params string[] addresses)
+            {
+                var done = new System.Threading.ManualResetEvent(false);
+                ShareFactory.CreateShareCompleted += (sender, args) => done.Set();
+                dialog.UpdateSharingList(new Collection<MailAddress>(addresses.Select(a => new MailAddress(a)).ToList()));
+                Assert.True(done.WaitOne(60000));
+            }
+        }
+
+        /// <summary>
+        /// The Dropbox folder, always in the cloud.
+        /// </summary>
+        private sealed class Dropbox : ILocalFileSystemProvider
+        {
+            public Dropbox(DirectoryInfo root)
+            {
+                RootDirectory = root;
+            }
+
+            public event EventHandler Installed;
+            public DirectoryInfo RootDirectory { get; private set; }
+            public DirectoryInfo EncryptedDirectory { get { throw new NotSupportedException(); } }
+            public bool IsProviderInstalled { get { return true; } }
+            public void Initialize() { throw new NotSupportedException(); }
+            public void SetEncryptedDirectoryName(string directoryName) { throw new NotSupportedException(); }
+            public void MoveSharedToMeFolderIntoBravaza(object sender = null) { throw new NotSupportedException(); }
+            public bool IsProviderReadyToUse() { return true; }
+            public bool AssertAvailableInCloud(DirectoryInfo dir) { return true; }
+        }
+
+        private static DirectoryInfo NewDropbox()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "share-" + Guid.NewGuid().ToString("N"), "Dropbox"));
+        }
+
+        [Fact]
+        public void ASharedFolderIsReencryptedIntoItsStoreAndDecryptedForTheInvitedUser()
+        {
+            UserTests.Run(() =>
+            {
+                var dropbox = NewDropbox();
+                try
+                {
+                    var rita = new UserProgram("rita@example.com", dropbox);
+                    var sam = new UserProgram("sam@example.com", dropbox);
+                    rita.Start();
+                    Directory.CreateDirectory(rita.Device.Plain("Team"));
+                    rita.Device.Write(Plan, "the plan");
+                    Device.Eventually(() => rita.Device.EncryptedPath(Plan) != null);
+                    var oldDir = rita.Device.EncryptedPath("Team");
+
+                    var dialog = rita.OpenShareDialog("Team");
+                    Assert.NotNull(dialog.PrepareShare());
+                    rita.Invite(dialog, "sam@example.com");
+                    var team = rita.Device.Item("Team");
+                    Assert.NotEqual(Context.CurrentUser.OwnStore.StoreGuid, team.StoreGuid);
+                    var storeGuid = team.StoreGuid;
+                    Assert.StartsWith(storeGuid + " ", File.ReadAllText(Path.Combine(rita.Device.EncryptedPath("Team"), ".shared.bravaza")));
+                    Assert.Equal(storeGuid, rita.Device.Item(Plan).StoreGuid);
+                    Assert.False(Directory.Exists(oldDir));
+                    rita.Stop();
+
+                    sam.Start();
+                    Device.Eventually(() => sam.Device.Read(Plan) == "the plan");
+                    Assert.Equal(storeGuid, sam.Device.Item("Team").StoreGuid);
+                    sam.Stop();
+                }
+                finally
+                {
+                    dropbox.Parent.Delete(true);
+                }
+            });
         }
 
         /// <summary>
