@@ -172,7 +172,7 @@ namespace ZenneRo
 			DBConnection connection = null;
 			try
 			{
-				if (!DB.CreateConnection(out connection))
+				if (!DB.CreateConnection(out connection, true))
 				{
 					throw new UnableToCreateConnectionException();
 				}
@@ -429,7 +429,7 @@ namespace ZenneRo
 		}
 
 		/// <summary>
-		/// Removes all users from the share that the store contains but that are not in the store._users list
+		/// Removes the participants the user checks in the remove-users dialog from the share
 		/// </summary>
 		private void RemoveUsers()
 		{
@@ -462,11 +462,10 @@ namespace ZenneRo
 			//Prompt for a list of users to remove
 			var removeUsers = new RemoveUsersDialog(usersToRemove, _nonUsers, _removedUserCount);
 			removeUsers.ShowDialog();
-			// Update is passed the users to keep, not the ones to remove. Anyone not selected in
-			// the dialog is removed from the store.
-			var usersToKeep = new HashSet<string>(removeUsers.SelectedUsers.Cast<IUser>().Select(user => user.Guid.ToString()).ToList());
+			// The users checked in the dialog are the ones removed from the store; the others stay.
+			var removedUserGuids = new HashSet<string>(removeUsers.SelectedUsers.Cast<IUser>().Select(user => user.Guid.ToString()).ToList());
 
-			_shareStore = _shareStore.Update(null, usersToKeep, null);
+			_shareStore = _shareStore.Update(null, removedUserGuids, null);
 			Analytics.NotifyEvent(ApplicationCategories.Sharing, "removeUsers", _removedUserCount);
 			Log.DebugFormat("Updated store on server, store {0} now has version {1}", _shareStore.StoreGuid, _shareStore.Version);
 			// Rewrites the metadata file with the new store version in the "<guid> <version>"

@@ -349,11 +349,6 @@ namespace Bravaza.Model
                 sharedFolder.EncryptedName = newDir.Name;
 
                 Log.DebugFormat("Changes encryptedRoot from {0} to {1}", oldRoot, newRoot);
-                // These two lines overwrite the EncryptedPath and EncryptedName set just above
-                // from the parent lookup, so the values stored for the share root come from
-                // newRoot alone.
-                sharedFolder.EncryptedPath = Path.GetDirectoryName(newRoot);
-                sharedFolder.EncryptedName = Path.GetFileName(newRoot);
                 sharedFolder.DescriptorVersion = sharedFolder.DescriptorVersion + 1;
                 Log.DebugFormat("In shareFactory: Updating shared item's ({0}) descriptor version to {1}", sharedFolder.DisplayName, sharedFolder.DescriptorVersion);
 
@@ -386,7 +381,10 @@ namespace Bravaza.Model
                 //Close connection and open a new to make this more atomic
                 DB.EndConnection(connection);
 
-                DB.CreateConnection(out connection, true);
+                if (!DB.CreateConnection(out connection, true))
+                {
+                    throw new UnableToCreateConnectionException();
+                }
 
                 //At last, update stuff about the share
                 DB.UpdateItem(connection, sharedFolder);
@@ -418,6 +416,12 @@ namespace Bravaza.Model
             catch (DirectoryNotFoundException)
             {
                 Log.Info("Directory not found when moving folder to new location. Probably already taken care of on another device");
+                // The listing connection has no transaction, so the update gets one of its own.
+                DB.EndConnection(connection);
+                if (!DB.CreateConnection(out connection, true))
+                {
+                    throw new UnableToCreateConnectionException();
+                }
                 DB.UpdateItem(connection, sharedFolder);
                 DB.CommitTransaction(connection);
             }
@@ -668,8 +672,7 @@ namespace Bravaza.Model
                 Log.DebugFormat("Changes {0} to {1} in encryptedPath <{2}>", oldEncryptedRoot, newEncryptedRoot, item.EncryptedPath);
                 // Replacing the old root prefix with the new one moves the item inside the same
                 // subtree, e.g. "a/b/c" with old root "a/b" and new root "x/y" becomes "x/y/c".
-                // Replace acts on every occurrence, not only a leading one.
-                item.EncryptedPath = item.EncryptedPath.Replace(oldEncryptedRoot, newEncryptedRoot);
+                item.EncryptedPath = item.EncryptedPath.ReplaceFirst(oldEncryptedRoot, newEncryptedRoot);
                 string newEncryptedFilePath = Path.Combine(_encryptedRoot.FullName, item.EncryptedPath, item.EncryptedName);
                 Log.DebugFormat("***Now updates item {0}/{1} with updated store guid {2} in db!", item.EncryptedPath, item.EncryptedName, item.StoreGuid);
                 DB.UpdateItem(connection, item);

@@ -3,8 +3,10 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using Bravaza.Common;
 using Bravaza.Model;
 using Bravaza.Model.CloudProvider;
@@ -83,25 +85,44 @@ namespace Bravaza.Tests.Sharing
 
             /// <summary>
             /// Opens the share dialog on the folder as the shell extension does. The dialog runs
-            /// on the WPF dispatcher, which Mono lacks: the call ends there with the handler
+            /// on the WPF dispatcher, which Mono lacks (the first call misses WPF's assembly, later
+            /// ones the App type): the call ends there with the handler
             /// prepared, and the test then does what the dialog does.
             /// </summary>
             public IShareHandler OpenShareDialog(string path)
             {
-                Assert.Throws<FileNotFoundException>(() => ShareHandler.InvokeShareWindow(new DirectoryInfo(Device.Plain(path)), IntPtr.Zero));
+                var wpfMissing = Record.Exception(() => ShareHandler.InvokeShareWindow(new DirectoryInfo(Device.Plain(path)), IntPtr.Zero));
+                Assert.True(wpfMissing is FileNotFoundException || wpfMissing is TypeLoadException, wpfMissing?.ToString());
                 return ShareHandler;
             }
 
             /// <summary>
-            /// Invites the addresses in the dialog and waits until the items are in the store.
+            /// Shares the folder with the addresses as the dialog does, and waits until its items
+            /// are in the new store.
             /// </summary>
-            public void Invite(IShareHandler dialog, params string[] addresses)
+            public IShareHandler Share(string path, params string[] addresses)
             {
-                var done = new System.Threading.ManualResetEvent(false);
+                var done = new ManualResetEvent(false);
                 ShareFactory.CreateShareCompleted += (sender, args) => done.Set();
-                dialog.UpdateSharingList(new Collection<MailAddress>(addresses.Select(a => new MailAddress(a)).ToList()));
+                var dialog = OpenShareDialog(path);
+                Assert.NotNull(dialog.PrepareShare());
+                dialog.UpdateSharingList(Addresses(addresses));
                 Assert.True(done.WaitOne(60000));
+                return dialog;
             }
+
+            /// <summary>
+            /// ShareFactory's share-icon check, which its timer runs after a minute.
+            /// </summary>
+            public void CheckShareIcons()
+            {
+                typeof(ShareFactory).GetMethod("ShareIconCheck", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ShareFactory, new object[] { null });
+            }
+        }
+
+        private static Collection<MailAddress> Addresses(params string[] addresses)
+        {
+            return new Collection<MailAddress>(addresses.Select(a => new MailAddress(a)).ToList());
         }
 
         /// <summary>
@@ -131,7 +152,7 @@ namespace Bravaza.Tests.Sharing
         }
 
         [Fact]
-        public void ASharedFolderIsReencryptedIntoItsStoreAndDecryptedForTheInvitedUser()
+        public void ASharedFolderMovesIntoItsStoreAndReachesTheInvitedUsersWithItsShareIcon()
         {
             UserTests.Run(() =>
             {
@@ -140,27 +161,44 @@ namespace Bravaza.Tests.Sharing
                 {
                     var rita = new UserProgram("rita@example.com", dropbox);
                     var sam = new UserProgram("sam@example.com", dropbox);
+                    var tom = new UserProgram("tom@example.com", dropbox);
                     rita.Start();
                     Directory.CreateDirectory(rita.Device.Plain("Team"));
                     rita.Device.Write(Plan, "the plan");
                     Device.Eventually(() => rita.Device.EncryptedPath(Plan) != null);
                     var oldDir = rita.Device.EncryptedPath("Team");
 
-                    var dialog = rita.OpenShareDialog("Team");
-                    Assert.NotNull(dialog.PrepareShare());
-                    rita.Invite(dialog, "sam@example.com");
-                    var team = rita.Device.Item("Team");
-                    Assert.NotEqual(Context.CurrentUser.OwnStore.StoreGuid, team.StoreGuid);
-                    var storeGuid = team.StoreGuid;
+                    rita.Share("Team", "sam@example.com", "nobody@example.com");
+                    var storeGuid = rita.Device.Item("Team").StoreGuid;
+                    Assert.NotEqual(Context.CurrentUser.OwnStore.StoreGuid, storeGuid);
                     Assert.StartsWith(storeGuid + " ", File.ReadAllText(Path.Combine(rita.Device.EncryptedPath("Team"), ".shared.bravaza")));
                     Assert.Equal(storeGuid, rita.Device.Item(Plan).StoreGuid);
                     Assert.False(Directory.Exists(oldDir));
+
+                    // The dialog on the share again: addresses of participants are not added twice.
+                    var dialog = rita.OpenShareDialog("Team");
+                    Assert.NotNull(dialog.PrepareShare());
+                    dialog.UpdateSharingList(Addresses("sam@example.com", "tom@example.com"));
+                    Assert.Equal(3, Context.CurrentUser.GetStore(storeGuid, true).StoreUsers.Count);
+
+                    var desktopIni = Path.Combine(rita.Device.Plain("Team"), "desktop.ini");
+                    Assert.False(File.Exists(desktopIni));
+                    rita.CheckShareIcons();
+                    Assert.True(File.Exists(desktopIni));
+                    var team = new DirectoryInfo(rita.Device.Plain("Team"));
+                    team.Attributes &= ~FileAttributes.ReadOnly;
+                    rita.CheckShareIcons();
+                    team.Refresh();
+                    Assert.True(team.Attributes.HasFlag(FileAttributes.ReadOnly));
                     rita.Stop();
 
-                    sam.Start();
-                    Device.Eventually(() => sam.Device.Read(Plan) == "the plan");
-                    Assert.Equal(storeGuid, sam.Device.Item("Team").StoreGuid);
-                    sam.Stop();
+                    foreach (var user in new[] { sam, tom })
+                    {
+                        user.Start();
+                        Device.Eventually(() => user.Device.Read(Plan) == "the plan");
+                        Assert.Equal(storeGuid, user.Device.Item("Team").StoreGuid);
+                        user.Stop();
+                    }
                 }
                 finally
                 {
