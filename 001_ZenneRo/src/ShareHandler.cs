@@ -253,8 +253,6 @@ namespace ZenneRo
 				var directoryInfo = new DirectoryInfo(Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, _folder.FullRelativePath));
 				ShareFactory.RemoveShareIcon(directoryInfo);
 
-				// Remove from store
-				BravazaAppContextFactory.AppContext.CurrentUser.RemoveStore(_shareStore.StoreGuid, true);
 				// Resets the counter so the post-dialog step does not prompt to remove users from
 				// a store that was just removed.
 				_removedUserCount = 0;
@@ -264,6 +262,9 @@ namespace ZenneRo
 				BravazaAppContextFactory.AppContext.CurrentUser.OwnStore.SetUserProperty(_shareStore.StoreGuid.ToString(), BravazaAppContextFactory.AppContext.DeviceId);
 				Log.DebugFormat("Unshare: Moving all items from {0}, setting storeId to {1}", _folder.EncryptedName, ownStore.StoreGuid);
 				_shareFactory.MoveContentsToOwnStore(_folder);
+
+				// Remove from store, once its items are read with its keys and moved
+				BravazaAppContextFactory.AppContext.CurrentUser.RemoveStore(_shareStore.StoreGuid, true);
 			}
 			catch (Exception e)
 			{

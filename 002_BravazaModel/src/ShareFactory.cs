@@ -350,7 +350,7 @@ namespace Bravaza.Model
 
                 Log.DebugFormat("Changes encryptedRoot from {0} to {1}", oldRoot, newRoot);
                 sharedFolder.DescriptorVersion = sharedFolder.DescriptorVersion + 1;
-                Log.DebugFormat("In shareFactory: Updating shared item's ({0}) descriptor version to {1}", sharedFolder.DisplayName, sharedFolder.DescriptorVersion);
+                Log.DebugFormat("In shareFactory: Updating shared item's ({0}) descriptor version to {1}", sharedFolder.InternalName, sharedFolder.DescriptorVersion);
 
                 // The share root is updated before its children so the root's new encrypted path
                 // and store are in place when the children are re-encrypted; each update is tried

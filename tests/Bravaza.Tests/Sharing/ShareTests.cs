@@ -207,6 +207,68 @@ namespace Bravaza.Tests.Sharing
             });
         }
 
+        [Fact]
+        public void ParticipantsLeaveKeepingOrDroppingTheFilesAndTheOwnerUnsharesForEveryone()
+        {
+            UserTests.Run(() =>
+            {
+                var dropbox = NewDropbox();
+                try
+                {
+                    var rita = new UserProgram("rita@example.com", dropbox);
+                    var sam = new UserProgram("sam@example.com", dropbox);
+                    var tom = new UserProgram("tom@example.com", dropbox);
+                    var clubPlan = Path.Combine("Club", "plan.txt");
+                    rita.Start();
+                    foreach (var plan in new[] { Plan, clubPlan })
+                    {
+                        Directory.CreateDirectory(rita.Device.Plain(Path.GetDirectoryName(plan)));
+                        rita.Device.Write(plan, "the plan");
+                        Device.Eventually(() => rita.Device.EncryptedPath(plan) != null);
+                    }
+                    rita.Share("Team", "sam@example.com", "tom@example.com");
+                    rita.Share("Club", "sam@example.com");
+                    var team = rita.Device.Item("Team").StoreGuid;
+                    var club = rita.Device.Item("Club").StoreGuid;
+                    rita.Stop();
+
+                    tom.Start();
+                    Device.Eventually(() => tom.Device.Read(Plan) == "the plan");
+                    tom.OpenShareDialog("Team").LeaveShare(false);
+                    Assert.False(Directory.Exists(tom.Device.Plain("Team")));
+                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(team, true));
+                    tom.Stop();
+
+                    sam.Start();
+                    Device.Eventually(() => sam.Device.Read(Plan) == "the plan" && sam.Device.Read(clubPlan) == "the plan");
+                    sam.OpenShareDialog("Team").LeaveShare(true);
+                    Assert.Equal(Context.CurrentUser.OwnStore.StoreGuid, sam.Device.Item(Plan).StoreGuid);
+                    Assert.Equal("the plan", sam.Device.Read(Plan));
+                    sam.Stop();
+
+                    rita.Start();
+                    Assert.Single(Context.CurrentUser.GetStore(team, true).StoreUsers);
+                    rita.OpenShareDialog("Club").Unshare(true);
+                    Assert.Equal(Context.CurrentUser.OwnStore.StoreGuid, rita.Device.Item(clubPlan).StoreGuid);
+                    Assert.False(File.Exists(Path.Combine(rita.Device.EncryptedPath("Club"), ".shared.bravaza")));
+                    Assert.Equal("the plan", rita.Device.Read(clubPlan));
+                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(club, true));
+                    rita.Stop();
+
+                    // The partaker's program drops the items of the store that is gone and leaves
+                    // the plain files alone.
+                    sam.Start();
+                    Device.Eventually(() => sam.Device.Item("Club") == null);
+                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(club, true));
+                    sam.Stop();
+                }
+                finally
+                {
+                    dropbox.Parent.Delete(true);
+                }
+            });
+        }
+
         /// <summary>
         /// The steps of MainWindow.JoinStoreClick for the typed key.
         /// </summary>
