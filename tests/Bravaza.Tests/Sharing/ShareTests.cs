@@ -10,8 +10,6 @@ using System.Threading;
 using Bravaza.Common;
 using Bravaza.Model;
 using Bravaza.Model.CloudProvider;
-using Bravaza.Model.Database;
-using Bravaza.Model.Filesystem;
 using Bravaza.Model.Sharing;
 using Bravaza.Model.Exceptions;
 using Bravaza.Model.UserContact;
@@ -86,8 +84,8 @@ namespace Bravaza.Tests.Sharing
             /// <summary>
             /// Opens the share dialog on the folder as the shell extension does. The dialog runs
             /// on the WPF dispatcher, which Mono lacks (the first call misses WPF's assembly, later
-            /// ones the App type): the call ends there with the handler
-            /// prepared, and the test then does what the dialog does.
+            /// ones the App type): the call ends there with the handler prepared, and the test
+            /// then does what the dialog does.
             /// </summary>
             public IShareHandler OpenShareDialog(string path)
             {
@@ -100,7 +98,7 @@ namespace Bravaza.Tests.Sharing
             /// Shares the folder with the addresses as the dialog does, and waits until its items
             /// are in the new store.
             /// </summary>
-            public IShareHandler Share(string path, params string[] addresses)
+            public void Share(string path, params string[] addresses)
             {
                 var done = new ManualResetEvent(false);
                 ShareFactory.CreateShareCompleted += (sender, args) => done.Set();
@@ -108,7 +106,6 @@ namespace Bravaza.Tests.Sharing
                 Assert.NotNull(dialog.PrepareShare());
                 dialog.UpdateSharingList(Addresses(addresses));
                 Assert.True(done.WaitOne(60000));
-                return dialog;
             }
 
             /// <summary>
@@ -135,7 +132,7 @@ namespace Bravaza.Tests.Sharing
                 RootDirectory = root;
             }
 
-            public event EventHandler Installed;
+            public event EventHandler Installed { add { } remove { } }
             public DirectoryInfo RootDirectory { get; private set; }
             public DirectoryInfo EncryptedDirectory { get { throw new NotSupportedException(); } }
             public bool IsProviderInstalled { get { return true; } }
