@@ -172,7 +172,7 @@ namespace ZenneRo
 			DBConnection connection = null;
 			try
 			{
-				if (!DB.CreateConnection(out connection))
+				if (!DB.CreateConnection(out connection, true))
 				{
 					throw new UnableToCreateConnectionException();
 				}
@@ -253,8 +253,6 @@ namespace ZenneRo
 				var directoryInfo = new DirectoryInfo(Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, _folder.FullRelativePath));
 				ShareFactory.RemoveShareIcon(directoryInfo);
 
-				// Remove from store
-				BravazaAppContextFactory.AppContext.CurrentUser.RemoveStore(_shareStore.StoreGuid, true);
 				// Resets the counter so the post-dialog step does not prompt to remove users from
 				// a store that was just removed.
 				_removedUserCount = 0;
@@ -264,6 +262,9 @@ namespace ZenneRo
 				BravazaAppContextFactory.AppContext.CurrentUser.OwnStore.SetUserProperty(_shareStore.StoreGuid.ToString(), BravazaAppContextFactory.AppContext.DeviceId);
 				Log.DebugFormat("Unshare: Moving all items from {0}, setting storeId to {1}", _folder.EncryptedName, ownStore.StoreGuid);
 				_shareFactory.MoveContentsToOwnStore(_folder);
+
+				// Remove from store, once its items are read with its keys and moved
+				BravazaAppContextFactory.AppContext.CurrentUser.RemoveStore(_shareStore.StoreGuid, true);
 			}
 			catch (Exception e)
 			{
@@ -429,7 +430,7 @@ namespace ZenneRo
 		}
 
 		/// <summary>
-		/// Removes all users from the share that the store contains but that are not in the store._users list
+		/// Removes the participants the user checks in the remove-users dialog from the share
 		/// </summary>
 		private void RemoveUsers()
 		{
@@ -462,11 +463,10 @@ namespace ZenneRo
 			//Prompt for a list of users to remove
 			var removeUsers = new RemoveUsersDialog(usersToRemove, _nonUsers, _removedUserCount);
 			removeUsers.ShowDialog();
-			// Update is passed the users to keep, not the ones to remove. Anyone not selected in
-			// the dialog is removed from the store.
-			var usersToKeep = new HashSet<string>(removeUsers.SelectedUsers.Cast<IUser>().Select(user => user.Guid.ToString()).ToList());
+			// The users checked in the dialog are the ones removed from the store; the others stay.
+			var removedUserGuids = new HashSet<string>(removeUsers.SelectedUsers.Cast<IUser>().Select(user => user.Guid.ToString()).ToList());
 
-			_shareStore = _shareStore.Update(null, usersToKeep, null);
+			_shareStore = _shareStore.Update(null, removedUserGuids, null);
 			Analytics.NotifyEvent(ApplicationCategories.Sharing, "removeUsers", _removedUserCount);
 			Log.DebugFormat("Updated store on server, store {0} now has version {1}", _shareStore.StoreGuid, _shareStore.Version);
 			// Rewrites the metadata file with the new store version in the "<guid> <version>"
