@@ -33,6 +33,8 @@ namespace ZenneRo
         private PlainFilesystem _pfs;
         private PlainFSProvider _plainFSProvider;
         private EncryptedFSProvider _encryptedFSProvider;
+        private RetryQueue _retryPlainQueue;
+        private RetryQueue _retryEncryptedQueue;
         private SynchronizerProgress _synchronizerProgress;
         private WcfServer _wcfServer;
         private ShareFactory _shareFactory;
@@ -100,6 +102,12 @@ namespace ZenneRo
             {
                 _wcfServer.Stop();
             }
+            // The retry queues' timers would otherwise go on handing items to the disposed providers.
+            if (_retryPlainQueue != null)
+            {
+                _retryPlainQueue.Dispose();
+                _retryEncryptedQueue.Dispose();
+            }
         }
 
         /// <summary>
@@ -153,8 +161,8 @@ namespace ZenneRo
                 }
                 // Each provider gets both retry queues in opposite order, letting one side queue
                 // work for the other.
-                var retryPlainQueue = new RetryQueue();
-                var retryEncryptedQueue = new RetryQueue();
+                var retryPlainQueue = _retryPlainQueue = new RetryQueue();
+                var retryEncryptedQueue = _retryEncryptedQueue = new RetryQueue();
                 try
                 {
                     if (_progressVM != null)

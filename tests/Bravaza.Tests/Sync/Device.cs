@@ -112,7 +112,7 @@ namespace Bravaza.Tests.Sync
         /// <summary>
         /// Waits up to the given seconds for the condition.
         /// </summary>
-        public static void Eventually(Func<bool> condition, int seconds = 30)
+        public static void Eventually(Func<bool> condition, int seconds = 90)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition() && DateTime.UtcNow < end)

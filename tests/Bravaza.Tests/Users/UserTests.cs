@@ -61,7 +61,8 @@ namespace Bravaza.Tests.Users
             }
             finally
             {
-                AppDomain.Unload(domain);
+                // The domain is left loaded: under Mono, unloading a domain whose threads still
+                // wait (file watchers, queues) hangs or crashes the test host.
                 File.Delete(configuration);
             }
         }
