@@ -33,7 +33,7 @@ namespace ZenneRo
             {
                 // do nothing
             }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             {
                 // do nothing
             }
@@ -56,7 +56,7 @@ namespace ZenneRo
             }
             catch (IOException)
             { }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             { }
         }
 
