@@ -72,6 +72,7 @@ namespace Bravaza.Tests.Sharing
                 Context.LocalFsProvider = new Dropbox(Device.EncryptedRoot.Parent);
                 _synchronizer = new Synchronizer(null);
                 Assert.True(_synchronizer.Init(Device.PlainRoot, Device.EncryptedRoot));
+                Device.SettleWatchers();
                 ShareFactory = (ShareFactory)_synchronizer.ShareFactory;
                 ShareHandler = new ShareHandler(ShareFactory, Device.PlainRoot, Device.EncryptedRoot);
             }

@@ -49,6 +49,17 @@ namespace Bravaza.Tests.Sync
             _encryptedFSProvider = new EncryptedFSProvider(DB, conflictingJobsQueue, PlainRoot, EncryptedRoot, fileCryptFactory, shareFactory, _retryEncryptedQueue, _retryPlainQueue);
             _pfs.StartWatching();
             Assert.True(_pfs.InitDone.WaitOne(60000));
+            SettleWatchers();
+        }
+
+        /// <summary>
+        /// Mono's file watcher takes its first look at a folder a moment after it starts, and a
+        /// file made before that look raises no event, so a test waits that moment before it
+        /// changes the folders.
+        /// </summary>
+        public static void SettleWatchers()
+        {
+            Thread.Sleep(1500);
         }
 
         public void Stop()
