@@ -182,7 +182,7 @@ namespace Bravaza.Tests.Browser
             }
         }
 
-        private class PageRequest : IRequest, IRequestResponse
+        internal class PageRequest : IRequest, IRequestResponse
         {
             public string Url { get; set; }
 

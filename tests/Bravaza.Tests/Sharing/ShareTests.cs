@@ -12,13 +12,18 @@ using Bravaza.Model;
 using Bravaza.Model.CloudProvider;
 using Bravaza.Model.Sharing;
 using Bravaza.Model.Exceptions;
+using Bravaza.Model.Filesystem;
 using Bravaza.Model.UserContact;
 using Bravaza.Services;
+using Bravaza.Tests.Browser;
 using Bravaza.Tests.Services;
 using Bravaza.Tests.Sync;
 using Bravaza.Tests.Users;
+using CefSharp;
+using CefSharp.WinForms;
 using Xunit;
 using ZenneRo;
+using ZenneRo.Dialogs;
 
 namespace Bravaza.Tests.Sharing
 {
@@ -47,7 +52,6 @@ namespace Bravaza.Tests.Sharing
             private readonly DirectoryInfo _plainRoot;
             private readonly DirectoryInfo _encryptedRoot;
             private readonly DirectoryInfo _dbDir;
-            private Synchronizer _synchronizer;
 
             public UserProgram(string email, DirectoryInfo dropbox)
             {
@@ -70,16 +74,14 @@ namespace Bravaza.Tests.Sharing
                 Device = new Device(_plainRoot, _encryptedRoot, _dbDir);
                 Context.BravazaPath = Device.PlainRoot;
                 Context.LocalFsProvider = new Dropbox(Device.EncryptedRoot.Parent);
-                _synchronizer = new Synchronizer(null);
-                Assert.True(_synchronizer.Init(Device.PlainRoot, Device.EncryptedRoot));
-                Device.SettleWatchers();
-                ShareFactory = (ShareFactory)_synchronizer.ShareFactory;
+                Device.Start();
+                ShareFactory = (ShareFactory)Device.Synchronizer.ShareFactory;
                 ShareHandler = new ShareHandler(ShareFactory, Device.PlainRoot, Device.EncryptedRoot);
             }
 
             public void Stop()
             {
-                _synchronizer.Dispose();
+                Device.Stop();
             }
 
             /// <summary>
@@ -205,7 +207,7 @@ namespace Bravaza.Tests.Sharing
             });
         }
 
-        [Fact(Skip = "Passes alone, but in the full run under Mono one of its waits for a user's sync fails about every other run; issue 8 stays open until that is found")]
+        [Fact]
         public void ParticipantsLeaveKeepingOrDroppingTheFilesAndTheOwnerUnsharesForEveryone()
         {
             UserTests.Run(() =>
@@ -215,7 +217,8 @@ namespace Bravaza.Tests.Sharing
                 {
                     var rita = new UserProgram("rita@example.com", dropbox);
                     var sam = new UserProgram("sam@example.com", dropbox);
-                    var tom = new UserProgram("tom@example.com", dropbox);
+                    var tomDropbox = dropbox.Parent.CreateSubdirectory("tom-Dropbox");
+                    var tom = new UserProgram("tom@example.com", tomDropbox);
                     var clubPlan = Path.Combine("Club", "plan.txt");
                     rita.Start();
                     foreach (var plan in new[] { Plan, clubPlan })
@@ -230,6 +233,9 @@ namespace Bravaza.Tests.Sharing
                     var club = rita.Device.Item("Club").StoreGuid;
                     rita.Stop();
 
+                    // Tom's Dropbox holds its own copy of the shared folders, so that the files
+                    // his program deletes when he leaves are gone from his Dropbox only.
+                    rita.Device.EncryptedRoot.CopyDirectory(Path.Combine(tomDropbox.FullName, "Bravaza"));
                     tom.Start();
                     Device.Eventually(() => tom.Device.Read(Plan) == "the plan");
                     tom.OpenShareDialog("Team").LeaveShare(false);
@@ -265,6 +271,79 @@ namespace Bravaza.Tests.Sharing
                     dropbox.Parent.Delete(true);
                 }
             });
+        }
+
+        /// <summary>
+        /// The share dialog, made as InvokeShareWindow makes it once it has prepared the handler:
+        /// Dropbox's share page, read by the form's interpreter, drives the share handler.
+        /// </summary>
+        [Fact]
+        public void TheShareDialogsInviteAndUnshareReachTheStoreAndTheFolders()
+        {
+            UserTests.Run(() =>
+            {
+                var dropbox = NewDropbox();
+                var uiContext = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                try
+                {
+                    var vera = new UserProgram("vera@example.com", dropbox);
+                    new UserProgram("walt@example.com", dropbox);
+                    vera.Start();
+                    Directory.CreateDirectory(vera.Device.Plain("Team"));
+                    vera.Device.Write(Plan, "the plan");
+                    Device.Eventually(() => vera.Device.EncryptedPath(Plan) != null);
+                    var shared = new ManualResetEvent(false);
+                    vera.ShareFactory.CreateShareCompleted += (sender, args) => shared.Set();
+
+                    var form = new BrowserForm(vera.OpenShareDialog("Team"), new MailAddress("vera@example.com"), "Team", true, true);
+                    form.Show();
+                    var webView = form.Controls.OfType<System.Windows.Forms.ToolStripContainer>().Single().ContentPanel.Controls.OfType<WebView>().Single();
+                    Pump(() => webView.Address != null && webView.Address.Contains("?share=1"));
+                    Page(webView, "invite_more", "emails=walt%40example.com%2C%20nobody%40example.com&custom_message=");
+                    Pump(() => shared.WaitOne(0));
+                    var storeGuid = vera.Device.Item("Team").StoreGuid;
+                    Assert.Equal(storeGuid, vera.Device.Item(Plan).StoreGuid);
+                    Assert.StartsWith(storeGuid + " ", File.ReadAllText(Path.Combine(vera.Device.EncryptedPath("Team"), ".shared.bravaza")));
+                    Assert.Equal(2, Context.CurrentUser.GetStore(storeGuid, true).StoreUsers.Count);
+
+                    Page(webView, "unshare", "keep_files=true");
+                    Pump(() => form.IsDisposed && Context.CurrentUser.OwnStore.StoreGuid.Equals(vera.Device.Item(Plan).StoreGuid));
+                    Assert.False(File.Exists(Path.Combine(vera.Device.EncryptedPath("Team"), ".shared.bravaza")));
+                    Assert.Equal("the plan", vera.Device.Read(Plan));
+                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(storeGuid, true));
+                    vera.Stop();
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(uiContext);
+                    dropbox.Parent.Delete(true);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs the form's messages until the condition holds.
+        /// </summary>
+        private static void Pump(Func<bool> condition)
+        {
+            Assert.True(SpinWait.SpinUntil(() => { System.Windows.Forms.Application.DoEvents(); return condition(); }, 90000));
+        }
+
+        /// <summary>
+        /// A request of Dropbox's share page and its answer, as the browser reports them on its
+        /// own thread while the form's messages run.
+        /// </summary>
+        private static void Page(WebView webView, string action, string body)
+        {
+            var url = "https://www.dropbox.com/share_ajax/" + action;
+            var browser = new Thread(() =>
+            {
+                webView.RequestHandler.OnBeforeResourceLoad(webView, new DropboxShareInterpreterTests.PageRequest { Method = "POST", Url = url, Body = body });
+                webView.RequestHandler.OnResourceResponse(webView, url, 200, "OK", "text/plain", null);
+            });
+            browser.Start();
+            Pump(() => !browser.IsAlive);
         }
 
         /// <summary>

@@ -4,23 +4,17 @@ using System.Threading;
 using Bravaza.Model;
 using Bravaza.Model.Database;
 using Bravaza.Model.Filesystem;
+using ZenneRo;
 using Xunit;
 
 namespace Bravaza.Tests.Sync
 {
     /// <summary>
-    /// One device's sync: a work folder and a database on the shared encrypted folder, with the
-    /// filesystems, queues and providers joined as Synchronizer.Init joins them.
+    /// One device's sync: a work folder and a database on the shared encrypted folder, kept in
+    /// step by the program's Synchronizer while it runs.
     /// </summary>
     internal class Device
     {
-        private EncryptedFilesystem _efs;
-        private PlainFilesystem _pfs;
-        private PlainFSProvider _plainFSProvider;
-        private EncryptedFSProvider _encryptedFSProvider;
-        private RetryQueue _retryPlainQueue;
-        private RetryQueue _retryEncryptedQueue;
-
         public Device(DirectoryInfo plainRoot, DirectoryInfo encryptedRoot, DirectoryInfo dbDir)
         {
             PlainRoot = plainRoot;
@@ -29,26 +23,15 @@ namespace Bravaza.Tests.Sync
             DB = LocalDB.Instance;
         }
 
-        public DirectoryInfo PlainRoot { get; private set; }
+        public DirectoryInfo PlainRoot { get; set; }
         public DirectoryInfo EncryptedRoot { get; private set; }
         public ILocalDB DB { get; private set; }
+        public Synchronizer Synchronizer { get; private set; }
 
         public void Start()
         {
-            var shareFactory = new ShareFactory(PlainRoot, EncryptedRoot, FileCryptFactory.Instance);
-            var conflictingJobsQueue = new FSQueue();
-            var encryptedJobsFromServer = new FSQueue();
-            var fileCryptFactory = new FileCryptFactory();
-            _retryPlainQueue = new RetryQueue();
-            _retryEncryptedQueue = new RetryQueue();
-            _efs = new EncryptedFilesystem(EncryptedRoot, DB, encryptedJobsFromServer, shareFactory, fileCryptFactory);
-            _plainFSProvider = new PlainFSProvider(DB, encryptedJobsFromServer, PlainRoot, EncryptedRoot, fileCryptFactory, _retryPlainQueue, _retryEncryptedQueue);
-            _efs.StartWatching();
-            Assert.True(_efs.InitDone.WaitOne(60000));
-            _pfs = new PlainFilesystem(PlainRoot, DB, conflictingJobsQueue, shareFactory, fileCryptFactory);
-            _encryptedFSProvider = new EncryptedFSProvider(DB, conflictingJobsQueue, PlainRoot, EncryptedRoot, fileCryptFactory, shareFactory, _retryEncryptedQueue, _retryPlainQueue);
-            _pfs.StartWatching();
-            Assert.True(_pfs.InitDone.WaitOne(60000));
+            Synchronizer = new Synchronizer(null);
+            Assert.True(Synchronizer.Init(PlainRoot, EncryptedRoot));
             SettleWatchers();
         }
 
@@ -64,12 +47,7 @@ namespace Bravaza.Tests.Sync
 
         public void Stop()
         {
-            _efs.StopWatching();
-            _pfs.StopWatching();
-            _encryptedFSProvider.Dispose();
-            _plainFSProvider.Dispose();
-            _retryPlainQueue.Dispose();
-            _retryEncryptedQueue.Dispose();
+            Synchronizer.Dispose();
         }
 
         /// <summary>

@@ -5,130 +5,148 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Bravaza.Common;
 using Bravaza.Model;
+using Bravaza.Services;
+using Bravaza.Tests.Services;
+using Bravaza.Tests.Users;
 using Xunit;
 
 namespace Bravaza.Tests.Sync
 {
-    [Collection("Sync")]
-    public class SyncTests : IDisposable
+    /// <summary>
+    /// The sync jobs of a user signed in against the stand-in server, each a run of the program
+    /// as the user tests have it, with its folders under the run's %APPDATA%.
+    /// </summary>
+    [Collection("AppData")]
+    public class SyncTests : TempAppData
     {
-        private readonly DirectoryInfo _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N")));
-        private readonly TestUser _user = new TestUser();
-
-        public SyncTests()
+        private static IBravazaAppContext Context
         {
-            BravazaAppContextFactory.AppContext.BravazaPath = Dir("plainA");
+            get { return BravazaAppContextFactory.AppContext; }
         }
 
-        public void Dispose()
+        private static DirectoryInfo Dir(string name)
         {
-            _dir.Delete(true);
+            return Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "sync", name));
         }
 
-        private DirectoryInfo Dir(string name)
+        private static void SignIn()
         {
-            return Directory.CreateDirectory(Path.Combine(_dir.FullName, name));
+            UserTests.SignUp("sync@example.com");
+            UserTests.SignIn("sync@example.com");
+            Context.BravazaPath = Dir("plainA");
         }
 
         [Fact]
         public void TwoWorkFoldersOnOneEncryptedFolderKeepEachOtherInStep()
         {
-            var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
-            a.Start();
-            a.Write("note.txt", "secret note");
-            a.Write("old.txt", "old words");
-            Directory.CreateDirectory(a.Plain(Path.Combine("Projects", "Plans")));
-            a.Write(Path.Combine("Projects", "Plans", "plan.txt"), "the plan");
-            var plan = Path.Combine("Projects", "Plans", "plan.txt");
-            Device.Eventually(() => a.EncryptedPath(plan) != null && File.Exists(a.EncryptedPath(plan)) && a.EncryptedPath("note.txt") != null && a.EncryptedPath("old.txt") != null);
+            UserTests.Run(() =>
+            {
+                SignIn();
+                var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+                a.Start();
+                a.Write("note.txt", "secret note");
+                a.Write("old.txt", "old words");
+                Directory.CreateDirectory(a.Plain(Path.Combine("Projects", "Plans")));
+                a.Write(Path.Combine("Projects", "Plans", "plan.txt"), "the plan");
+                var plan = Path.Combine("Projects", "Plans", "plan.txt");
+                Device.Eventually(() => a.EncryptedPath(plan) != null && File.Exists(a.EncryptedPath(plan)) && a.EncryptedPath("note.txt") != null && a.EncryptedPath("old.txt") != null);
 
-            // Encrypted: folders are directories with a .bravaza file, every name is made from a
-            // guid, and no plain name or content is left.
-            Assert.True(File.Exists(Path.Combine(a.EncryptedPath("Projects"), ".bravaza")));
-            Assert.True(new FileInfo(a.EncryptedPath(plan)).Length > 1024);
-            var entries = a.EncryptedRoot.GetFileSystemInfos("*", SearchOption.AllDirectories);
-            Assert.Equal(7, entries.Length);
-            Assert.All(entries, e => Assert.Matches("^([0-9a-f]{10})?\\.bravaza$", e.Name));
-            var text = string.Join("", entries.OfType<FileInfo>().Select(f => Encoding.UTF8.GetString(File.ReadAllBytes(f.FullName))));
-            Assert.DoesNotContain("secret", text);
-            Assert.DoesNotContain("plan", text);
+                // Encrypted: folders are directories with a .bravaza file, every name is made from a
+                // guid, and no plain name or content is left.
+                Assert.True(File.Exists(Path.Combine(a.EncryptedPath("Projects"), ".bravaza")));
+                Assert.True(new FileInfo(a.EncryptedPath(plan)).Length > 1024);
+                var entries = a.EncryptedRoot.GetFileSystemInfos("*", SearchOption.AllDirectories);
+                Assert.Equal(7, entries.Length);
+                Assert.All(entries, e => Assert.Matches("^([0-9a-f]{10})?\\.bravaza$", e.Name));
+                var text = string.Join("", entries.OfType<FileInfo>().Select(f => Encoding.UTF8.GetString(File.ReadAllBytes(f.FullName))));
+                Assert.DoesNotContain("secret", text);
+                Assert.DoesNotContain("plan", text);
 
-            // Decrypted on a second device with an empty database.
-            var b = new Device(Dir("plainB"), a.EncryptedRoot, Dir("dbB"));
-            b.Start();
-            Device.Eventually(() => b.Read(plan) == "the plan" && b.Read("note.txt") == "secret note" && b.Read("old.txt") == "old words");
+                // Decrypted on a second device with an empty database.
+                var b = new Device(Dir("plainB"), a.EncryptedRoot, Dir("dbB"));
+                b.Start();
+                Device.Eventually(() => b.Read(plan) == "the plan" && b.Read("note.txt") == "secret note" && b.Read("old.txt") == "old words");
 
-            // A change, a rename and a delete on the second device reach the first.
-            b.Write("note.txt", "a changed note");
-            File.Move(b.Plain(plan), b.Plain(Path.Combine("Projects", "Plans", "plan-v2.txt")));
-            File.Delete(b.Plain("old.txt"));
-            Device.Eventually(() => a.Read("note.txt") == "a changed note" && a.Read(Path.Combine("Projects", "Plans", "plan-v2.txt")) == "the plan"
-                                    && !File.Exists(a.Plain(plan)) && !File.Exists(a.Plain("old.txt")));
+                // A change, a rename and a delete on the second device reach the first.
+                b.Write("note.txt", "a changed note");
+                File.Move(b.Plain(plan), b.Plain(Path.Combine("Projects", "Plans", "plan-v2.txt")));
+                File.Delete(b.Plain("old.txt"));
+                Device.Eventually(() => a.Read("note.txt") == "a changed note" && a.Read(Path.Combine("Projects", "Plans", "plan-v2.txt")) == "the plan"
+                                        && !File.Exists(a.Plain(plan)) && !File.Exists(a.Plain("old.txt")));
 
-            // A folder renamed on the first device is renamed, with its contents, on the second.
-            Directory.Move(a.Plain("Projects"), a.Plain("Work"));
-            Device.Eventually(() => b.Read(Path.Combine("Work", "Plans", "plan-v2.txt")) == "the plan" && !Directory.Exists(b.Plain("Projects")));
-            a.Stop();
-            b.Stop();
+                // A folder renamed on the first device is renamed, with its contents, on the second.
+                Directory.Move(a.Plain("Projects"), a.Plain("Work"));
+                Device.Eventually(() => b.Read(Path.Combine("Work", "Plans", "plan-v2.txt")) == "the plan" && !Directory.Exists(b.Plain("Projects")));
+                a.Stop();
+                b.Stop();
+            });
         }
 
         [Fact]
         public void ChangesMadeWhileStoppedAreFoundAtTheNextStart()
         {
-            var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
-            a.Start();
-            new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.ToList().ForEach(name => a.Write(name, name));
-            Device.Eventually(() => new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.All(name => a.EncryptedPath(name) != null));
-            var goneEncrypted = a.EncryptedPath("gone.txt");
-            a.Stop();
+            UserTests.Run(() =>
+            {
+                SignIn();
+                var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+                a.Start();
+                new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.ToList().ForEach(name => a.Write(name, name));
+                Device.Eventually(() => new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.All(name => a.EncryptedPath(name) != null));
+                var goneEncrypted = a.EncryptedPath("gone.txt");
+                a.Stop();
 
-            // In the work folder a file is changed, one deleted and one added; in the encrypted
-            // folder one is deleted, as by another device.
-            a.Write("edit.txt", "edited while stopped");
-            File.Delete(a.Plain("gone.txt"));
-            a.Write("new.txt", "added while stopped");
-            File.Delete(a.EncryptedPath("lost.txt"));
+                // In the work folder a file is changed, one deleted and one added; in the encrypted
+                // folder one is deleted, as by another device.
+                a.Write("edit.txt", "edited while stopped");
+                File.Delete(a.Plain("gone.txt"));
+                a.Write("new.txt", "added while stopped");
+                File.Delete(a.EncryptedPath("lost.txt"));
 
-            a = new Device(a.PlainRoot, a.EncryptedRoot, Dir("dbA"));
-            a.Start();
-            Device.Eventually(() => a.EncryptedPath("new.txt") != null && a.Item("gone.txt") == null && !File.Exists(goneEncrypted)
-                                    && !File.Exists(a.Plain("lost.txt")) && a.Item("lost.txt") == null);
-            Device.Eventually(() => ((Bravaza.Model.Filesystem.IFileItem)a.Item("edit.txt")).Size == "edited while stopped".Length);
-            Assert.True(File.Exists(a.EncryptedPath("keep.txt")));
-            a.Stop();
+                a = new Device(a.PlainRoot, a.EncryptedRoot, Dir("dbA"));
+                a.Start();
+                Device.Eventually(() => a.EncryptedPath("new.txt") != null && a.Item("gone.txt") == null && !File.Exists(goneEncrypted)
+                                        && !File.Exists(a.Plain("lost.txt")) && a.Item("lost.txt") == null);
+                Device.Eventually(() => ((Bravaza.Model.Filesystem.IFileItem)a.Item("edit.txt")).Size == "edited while stopped".Length);
+                Assert.True(File.Exists(a.EncryptedPath("keep.txt")));
+                a.Stop();
+            });
         }
 
         [Fact]
         public void ItemsWaitingForTheirStoreParentOrALockAreRetried()
         {
-            var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
-            a.Start();
-
-            // An encrypted file of a store the user gets a moment later.
-            var laterStore = TestUser.NewStore();
-            Encrypt(a, laterStore, "later.txt", null, a.EncryptedRoot.FullName);
-            System.Threading.Thread.Sleep(500);
-            _user.AddStore(laterStore);
-
-            // An encrypted file whose folder's .bravaza comes a moment later.
-            var folderGuid = new BravazaGuid();
-            var folder = Directory.CreateDirectory(Path.Combine(a.EncryptedRoot.FullName, folderGuid.ToString().Substring(0, 10) + ".bravaza"));
-            Encrypt(a, _user.OwnStore, "child.txt", folderGuid, folder.FullName);
-            System.Threading.Thread.Sleep(500);
-            FileCryptFactory.Instance.CreateFileCrypt(a.EncryptedRoot).EncryptFolder(_user.OwnStore, "Folder", "", new FileInfo(Path.Combine(folder.FullName, ".bravaza")),
-                                                                                      folderGuid, null, 1, DateTime.UtcNow, DateTime.UtcNow);
-
-            // A plain file that another program holds.
-            using (var locked = new FileStream(a.Plain("locked.txt"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+            UserTests.Run(() =>
             {
-                locked.Write(new byte[] { 65, 66 }, 0, 2);
-                locked.Flush();
-                System.Threading.Thread.Sleep(1500);
-                Assert.Null(a.Item("locked.txt"));
-            }
+                SignIn();
+                var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+                a.Start();
 
-            Device.Eventually(() => a.Read("later.txt") == "later.txt" && a.EncryptedPath("locked.txt") != null && a.Read(Path.Combine("Folder", "child.txt")) == "child.txt");
-            a.Stop();
+                // An encrypted file of a store the user gets a moment later.
+                var laterStore = TestUser.NewStore(null, RSACryptoService.PrivateKeyAsymmetricService);
+                Encrypt(a, laterStore, "later.txt", null, a.EncryptedRoot.FullName);
+                System.Threading.Thread.Sleep(500);
+                Context.CurrentUser.AddStore(laterStore);
+
+                // An encrypted file whose folder's .bravaza comes a moment later.
+                var folderGuid = new BravazaGuid();
+                var folder = Directory.CreateDirectory(Path.Combine(a.EncryptedRoot.FullName, folderGuid.ToString().Substring(0, 10) + ".bravaza"));
+                Encrypt(a, Context.CurrentUser.OwnStore, "child.txt", folderGuid, folder.FullName);
+                System.Threading.Thread.Sleep(500);
+                FileCryptFactory.Instance.CreateFileCrypt(a.EncryptedRoot).EncryptFolder(Context.CurrentUser.OwnStore, "Folder", "", new FileInfo(Path.Combine(folder.FullName, ".bravaza")),
+                                                                                          folderGuid, null, 1, DateTime.UtcNow, DateTime.UtcNow);
+
+                // A plain file that another program holds.
+                using (var locked = new FileStream(a.Plain("locked.txt"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                {
+                    locked.Write(new byte[] { 65, 66 }, 0, 2);
+                    locked.Flush();
+                    System.Threading.Thread.Sleep(1500);
+                    Assert.Null(a.Item("locked.txt"));
+                }
+
+                Device.Eventually(() => a.Read("later.txt") == "later.txt" && a.EncryptedPath("locked.txt") != null && a.Read(Path.Combine("Folder", "child.txt")) == "child.txt");
+                a.Stop();
+            });
         }
 
         private static void Encrypt(Device device, IStore store, string name, BravazaGuid parentGuid, string directory)

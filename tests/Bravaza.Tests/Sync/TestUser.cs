@@ -24,8 +24,8 @@ namespace Bravaza.Tests.Sync
     }
 
     /// <summary>
-    /// A signed-in user for the sync tests, until the users issue's User lands: a private key,
-    /// an own store whose secret is encrypted for that key, and the stores the user knows.
+    /// A user for the FileCrypt tests, who needs no server: a private key, an own store whose
+    /// secret is encrypted for that key, and the stores the user knows.
     /// </summary>
     internal class TestUser : IUser
     {
@@ -50,7 +50,7 @@ namespace Bravaza.Tests.Sync
             new RNGCryptoServiceProvider().GetBytes(secret);
             return new TestStore
             {
-                StoreGuid = guid ?? new BravazaGuid(), Type = StoreType.Personal, KeyPairs = new List<KeyPair> { new KeyPair(null, null) },
+                StoreGuid = guid ?? new BravazaGuid(), Type = StoreType.Personal, KeyPairs = new List<KeyPair> { new KeyPair(null, new byte[0]) },
                 Secrets = new List<byte[]> { (key ?? Key).EncryptWithPublicKey(secret) }
             };
         }
