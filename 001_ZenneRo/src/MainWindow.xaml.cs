@@ -342,6 +342,8 @@ namespace ZenneRo {
         private void ExitClick(object sender, RoutedEventArgs e)
         {
             Hide();
+            // Sync and the share window's pipe server stop before the user is signed out.
+            AppBootstrapper.Exit();
             var appContext = BravazaAppContextFactory.AppContext;
             appContext.CurrentUser.Logout();
             ((IDisposable)appContext).Dispose();
@@ -598,6 +600,18 @@ namespace ZenneRo {
         private void MainWindowLoaded(object sender, RoutedEventArgs e)
         {
             SetUpTrayApp();
+
+            // Started without a connection: the dialog stays until NotifyConnectionOk closes it.
+            if (ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus != OnlineLevel.Online)
+            {
+                _missingNetworkDialog = new NoNetworkDialog(new ExceptionDataContext
+                {
+                    Title = Properties.Resources.LoginVmNetworkErrorTitle,
+                    Heading = Properties.Resources.LoginVmServerErrorHeading,
+                    DetailedMessage = Properties.Resources.SignUpCommunicationError
+                });
+                _missingNetworkDialog.Show();
+            }
 
             var isNewVersion = NotifyIfNewVersion();
 

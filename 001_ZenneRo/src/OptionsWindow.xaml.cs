@@ -197,22 +197,7 @@ namespace ZenneRo
                             return;
                         }
 
-                        var ntFsInformation = new NtfsInformation();
-                        // GetValueOrDefault turns a missing identity into a default struct, so two
-                        // unresolved lookups compare equal and take the move path.
-                        if (ntFsInformation.GetFileIdentity(newFolder.Parent).GetValueOrDefault().VolumeSerialNumber 
-                            == ntFsInformation.GetFileIdentity(oldPath).GetValueOrDefault().VolumeSerialNumber)
-                        {
-                            // Same volume serial on the new parent and the old folder: a rename is
-                            // enough. Directory.Move cannot cross volumes, so the else branch
-                            // copies instead and flags volumeChanged for listeners.
-                            Directory.Move(oldPath.FullName, newFolder.FullName);
-                        }
-                        else
-                        {
-                            oldPath.CopyDirectory(newFolder.FullName);
-                            volumeChanged = true;
-                        }
+                        volumeChanged = oldPath.MoveOrCopyTo(newFolder);
 
                         // The app context must point at the new folder before the ReadOnly flag is
                         // set and before WorkFolderChanged handlers run, so they read the new
@@ -283,9 +268,11 @@ namespace ZenneRo
                 }
                 else
                 {
-                    // On failure or cancel the text box goes back to the old path, so the next
-                    // Apply or OK does not attempt the move again.
+                    // On failure, refusal or cancel the text box goes back to the old path, so the
+                    // next Apply or OK does not attempt the move again, and the sync that
+                    // WorkFolderChanging stopped starts again on the folder it had.
                     workFolder.Text = oldFolder.FullName;
+                    OnWorkFolderChanged(oldFolder, oldFolder, false);
                 }
 
                 FolderLock.Lock();

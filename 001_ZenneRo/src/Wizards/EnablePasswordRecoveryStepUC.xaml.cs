@@ -24,9 +24,7 @@ namespace ZenneRo.Wizards
             Loaded += PageLoaded;
 
             cbSecretQuestion.SelectionChanged += CbSecretQuestionSelectionChanged;
-            // ContextMenuClosing is routed to the lost-focus handler, so the typed question is
-            // copied back only when that event fires.
-            cbSecretQuestion.ContextMenuClosing += CbSecretQuestionLostFocus;
+            cbSecretQuestion.LostFocus += CbSecretQuestionLostFocus;
             cbSecretQuestion.DropDownOpened += CbSecretQuestionDropDownOpened;
             cbSecretQuestion.DropDownClosed += CbSecretQuestionDropDownClosed;
             _originalOwnQuestion = OwnQuestion.Content as string;
@@ -54,7 +52,9 @@ namespace ZenneRo.Wizards
 
         private void CbSecretQuestionLostFocus(object sender, RoutedEventArgs routedEventArgs)
         {
-            if (!OwnQuestion.Content.Equals(_originalOwnQuestion))
+            // Only while the box is editable, that is while the own question is chosen, is its
+            // text a typed question, which the own-question item then shows.
+            if (cbSecretQuestion.IsEditable && !cbSecretQuestion.Text.Equals(_originalOwnQuestion))
             {
                 OwnQuestion.Content = cbSecretQuestion.Text;
             }

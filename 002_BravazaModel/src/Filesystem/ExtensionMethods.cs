@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Bravaza.Model.Filesystem.Native;
 using Microsoft.Win32;
 
 namespace Bravaza.Model.Filesystem
@@ -56,6 +57,28 @@ namespace Bravaza.Model.Filesystem
             {
                 directory.CopyDirectory(Path.Combine(destination, directory.Name));
             }
+        }
+
+        /// <summary>
+        /// Moves the folder to newFolder, or copies it there when newFolder is on another volume
+        /// and returns true; the caller deletes the old tree after a copy.
+        /// </summary>
+        public static bool MoveOrCopyTo(this DirectoryInfo oldPath, DirectoryInfo newFolder)
+        {
+            var ntFsInformation = new NtfsInformation();
+            // GetValueOrDefault turns a missing identity into a default struct, so two unresolved
+            // lookups compare equal and take the move path.
+            if (ntFsInformation.GetFileIdentity(newFolder.Parent).GetValueOrDefault().VolumeSerialNumber 
+                == ntFsInformation.GetFileIdentity(oldPath).GetValueOrDefault().VolumeSerialNumber)
+            {
+                // Same volume serial on the new parent and the old folder: a rename is enough.
+                // Directory.Move cannot cross volumes, so otherwise the folder is copied and the
+                // volume change flagged for listeners.
+                Directory.Move(oldPath.FullName, newFolder.FullName);
+                return false;
+            }
+            oldPath.CopyDirectory(newFolder.FullName);
+            return true;
         }
 
         public static bool ContainsNoBravazaFiles(this DirectoryInfo directory)
