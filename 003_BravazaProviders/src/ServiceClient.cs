@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
@@ -11,7 +13,8 @@ namespace Bravaza.Providers
 {
     /// <summary>
     /// Makes the web-service clients from the configuration and hands their service faults on as
-    /// Bravaza FaultExceptions with the fault's code, the only fault type the callers catch.
+    /// Bravaza FaultExceptions with the fault's code, the only fault type the callers catch, and
+    /// their failed connections as CommunicationExceptions.
     /// </summary>
     internal static class ServiceClient
     {
@@ -55,6 +58,26 @@ namespace Bravaza.Providers
                 }
             }
             return buffer.CreateMessage();
+        }
+
+        /// <summary>
+        /// Hands a failed connection on as WCF does on Windows, as a CommunicationException, which
+        /// the callers catch; Mono's WCF lets the WebException or IOException through.
+        /// </summary>
+        private static Message Send(Func<Message> request)
+        {
+            try
+            {
+                return request();
+            }
+            catch (WebException e)
+            {
+                throw new CommunicationException(e.Message, e);
+            }
+            catch (IOException e)
+            {
+                throw new CommunicationException(e.Message, e);
+            }
         }
 
         private class FaultReadingElement : BindingElement
@@ -143,12 +166,12 @@ namespace Bravaza.Providers
 
             public Message Request(Message message)
             {
-                return ReadFault(_inner.Request(message));
+                return ReadFault(Send(() => _inner.Request(message)));
             }
 
             public Message Request(Message message, TimeSpan timeout)
             {
-                return ReadFault(_inner.Request(message, timeout));
+                return ReadFault(Send(() => _inner.Request(message, timeout)));
             }
 
             public IAsyncResult BeginRequest(Message message, AsyncCallback callback, object state)
@@ -163,7 +186,7 @@ namespace Bravaza.Providers
 
             public Message EndRequest(IAsyncResult result)
             {
-                return ReadFault(_inner.EndRequest(result));
+                return ReadFault(Send(() => _inner.EndRequest(result)));
             }
 
             public override T GetProperty<T>()

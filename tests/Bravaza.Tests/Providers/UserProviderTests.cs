@@ -1,5 +1,9 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Bravaza.Model.Exceptions;
 using Bravaza.Providers;
+using Bravaza.Providers.UserService;
 using Bravaza.Services;
 using Xunit;
 
@@ -33,6 +37,26 @@ namespace Bravaza.Tests.Providers
             Assert.Equal(FaultException.SecurityException, wrongPassword.Code);
             var unknownUser = Assert.Throws<FaultException>(() => UserProvider.Instance.PasswordLogin("nobody@example.com", "hash-1", "device-1", "Windows"));
             Assert.Equal(FaultException.NotFoundException, unknownUser.Code);
+        }
+
+        [Fact]
+        public void AConnectionTheServerDropsComesBackAsACommunicationException()
+        {
+            var dropping = new TcpListener(IPAddress.Loopback, 0);
+            dropping.Start();
+            var drop = Task.Run(() =>
+            {
+                using (var socket = dropping.AcceptSocket())
+                {
+                    socket.Receive(new byte[16]);
+                }
+            });
+            var address = new System.ServiceModel.EndpointAddress("http://127.0.0.1:" + ((IPEndPoint)dropping.LocalEndpoint).Port + "/UserService");
+            var client = ServiceClient.Create("UserService_v4_0", (binding, unused) => new UserService_v4_0Client(binding, address));
+
+            Assert.Throws<System.ServiceModel.CommunicationException>(() => client.passwordLogin("ann@example.com", "hash-1", "device-1", "Windows"));
+            drop.Wait();
+            dropping.Stop();
         }
     }
 }
