@@ -284,7 +284,6 @@ namespace Bravaza.Tests.Sharing
             {
                 var dropbox = NewDropbox();
                 var uiContext = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
                 try
                 {
                     var vera = new UserProgram("vera@example.com", dropbox);
@@ -296,8 +295,13 @@ namespace Bravaza.Tests.Sharing
                     var shared = new ManualResetEvent(false);
                     vera.ShareFactory.CreateShareCompleted += (sender, args) => shared.Set();
 
+                    // The form is made and shown on a Windows Forms thread; the test's own server calls
+                    // then run without that context, which Mono's web client would post to while
+                    // the thread waits for the answer.
+                    SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
                     var form = new BrowserForm(vera.OpenShareDialog("Team"), new MailAddress("vera@example.com"), "Team", true, true);
                     form.Show();
+                    SynchronizationContext.SetSynchronizationContext(uiContext);
                     var webView = form.Controls.OfType<System.Windows.Forms.ToolStripContainer>().Single().ContentPanel.Controls.OfType<WebView>().Single();
                     Pump(() => webView.Address != null && webView.Address.Contains("?share=1"));
                     Page(webView, "invite_more", "emails=walt%40example.com%2C%20nobody%40example.com&custom_message=");
