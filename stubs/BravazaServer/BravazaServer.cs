@@ -101,6 +101,9 @@ namespace BravazaServer
                 }
                 try
                 {
+                    // Each answer closes its connection: Mono's listener now and then drops a kept
+                    // connection that a client is about to use again, and the call then fails.
+                    context.Response.KeepAlive = false;
                     Handle(context);
                 }
                 catch (Exception e)
