@@ -24,12 +24,18 @@ namespace Bravaza.Tests.Sync
             get { return BravazaAppContextFactory.AppContext; }
         }
 
-        private static DirectoryInfo Dir(string name)
+        /// <summary>
+        /// A folder under the run's %APPDATA%.
+        /// </summary>
+        internal static DirectoryInfo Dir(string name)
         {
             return Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "sync", name));
         }
 
-        private static void SignIn()
+        /// <summary>
+        /// Signs a new user in against the run's stand-in, with plainA as the work folder.
+        /// </summary>
+        internal static void SignIn()
         {
             UserTests.SignUp("sync@example.com");
             UserTests.SignIn("sync@example.com");

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Bravaza.Model;
 using Bravaza.Model.Filesystem;
@@ -22,12 +21,9 @@ namespace Bravaza.Tests.Ui
         {
             UserTests.Run(() =>
             {
-                UserTests.SignUp("move@example.com");
-                UserTests.SignIn("move@example.com");
+                SyncTests.SignIn();
                 var context = BravazaAppContextFactory.AppContext;
-                var root = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "move"));
-                context.BravazaPath = root.CreateSubdirectory("Bravaza");
-                var device = new Device(context.BravazaPath, root.CreateSubdirectory("encrypted"), root.CreateSubdirectory("db"));
+                var device = new Device(context.BravazaPath, SyncTests.Dir("encrypted"), SyncTests.Dir("dbA"));
                 device.Start();
                 device.Write("note.txt", "before the move");
                 Device.Eventually(() => device.EncryptedPath("note.txt") != null);
@@ -35,7 +31,7 @@ namespace Bravaza.Tests.Ui
                 var oldFolder = device.PlainRoot;
 
                 device.Synchronizer.Stop();
-                var newFolder = new DirectoryInfo(Path.Combine(root.FullName, "Moved"));
+                var newFolder = new DirectoryInfo(Path.Combine(oldFolder.Parent.FullName, "Moved"));
                 Assert.False(oldFolder.MoveOrCopyTo(newFolder));
                 context.BravazaPath = device.PlainRoot = newFolder;
                 newFolder.Refresh();
