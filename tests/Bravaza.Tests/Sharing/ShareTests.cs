@@ -19,7 +19,6 @@ using Bravaza.Tests.Browser;
 using Bravaza.Tests.Services;
 using Bravaza.Tests.Sync;
 using Bravaza.Tests.Users;
-using CefSharp;
 using CefSharp.WinForms;
 using Xunit;
 using ZenneRo;
