@@ -90,20 +90,23 @@ namespace Bravaza.Model
         {
             get
             {
-                if (_ownStore == null)
+                lock (_stores)
                 {
-                    try
+                    if (_ownStore == null)
                     {
-                        _ownStore = Store.CreateFromWSStore(StoreProvider.Instance.GetOwnStore());
-                        Persist(_ownStore);
+                        try
+                        {
+                            _ownStore = Store.CreateFromWSStore(StoreProvider.Instance.GetOwnStore());
+                            Persist(_ownStore);
+                        }
+                        catch (System.ServiceModel.CommunicationException e)
+                        {
+                            Log.Warn("Reading the own store from the local database", e);
+                            _ownStore = ReadFromLocalDB(c => LocalDB.Instance.GetCurrentActiveStores(c).FirstOrDefault(s => s.Type == StoreType.Personal));
+                        }
                     }
-                    catch (System.ServiceModel.CommunicationException e)
-                    {
-                        Log.Warn("Reading the own store from the local database", e);
-                        _ownStore = ReadFromLocalDB(c => LocalDB.Instance.GetCurrentActiveStores(c).FirstOrDefault(s => s.Type == StoreType.Personal));
-                    }
+                    return _ownStore;
                 }
-                return _ownStore;
             }
         }
 
@@ -115,12 +118,20 @@ namespace Bravaza.Model
         /// <summary>
         /// Signs the user in and sets what the program reads after sign-in: the session, the
         /// user's private key, the passphrase crypto service, the current user, the device id and
-        /// the user's configuration. A wrong password is a FaultException with code 3000; a user
-        /// without a configuration on this computer gives FileNotFoundException.
+        /// the user's configuration, which is made when this computer has none yet. A wrong
+        /// password is a FaultException with code 3000.
         /// </summary>
         public static void PerformLogin(string username, SecureString password)
         {
-            var configuration = BravazaConfiguration.GetUserConfig(username);
+            BravazaConfiguration configuration;
+            try
+            {
+                configuration = BravazaConfiguration.GetUserConfig(username);
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                configuration = BravazaConfiguration.CreateNewUserConfigFile(username);
+            }
             var deviceId = configuration.GetString(BravazaConfiguration.ClientidPath);
             if (string.IsNullOrEmpty(deviceId))
             {
@@ -187,32 +198,40 @@ namespace Bravaza.Model
         /// <exception cref="StoreNotFoundException">when no store has the guid</exception>
         public IStore GetStore(BravazaGuid storeGuid, bool forceFetchFromServer = false)
         {
-            IStore store;
-            if (forceFetchFromServer || !_stores.TryGetValue(storeGuid, out store))
+            // The scanner's parallel checks ask for one store at once; one fetches and keeps it
+            // while the others wait, as parallel writes of one store row conflict.
+            lock (_stores)
             {
-                try
+                IStore store;
+                if (forceFetchFromServer || !_stores.TryGetValue(storeGuid, out store))
                 {
-                    store = Store.CreateFromWSStore(StoreProvider.Instance.GetStore(storeGuid));
-                    Persist(store);
+                    try
+                    {
+                        store = Store.CreateFromWSStore(StoreProvider.Instance.GetStore(storeGuid));
+                        Persist(store);
+                    }
+                    catch (System.ServiceModel.CommunicationException e)
+                    {
+                        Log.Warn("Reading store " + storeGuid + " from the local database", e);
+                        store = ReadFromLocalDB(c => LocalDB.Instance.GetStore(c, storeGuid));
+                    }
+                    if (store == null)
+                    {
+                        throw new StoreNotFoundException(storeGuid);
+                    }
+                    _stores[storeGuid] = store;
                 }
-                catch (System.ServiceModel.CommunicationException e)
-                {
-                    Log.Warn("Reading store " + storeGuid + " from the local database", e);
-                    store = ReadFromLocalDB(c => LocalDB.Instance.GetStore(c, storeGuid));
-                }
-                if (store == null)
-                {
-                    throw new StoreNotFoundException(storeGuid);
-                }
-                _stores[storeGuid] = store;
+                return store;
             }
-            return store;
         }
 
         public void AddStore(IStore shareStore)
         {
-            _stores[shareStore.StoreGuid] = shareStore;
-            Persist(shareStore);
+            lock (_stores)
+            {
+                _stores[shareStore.StoreGuid] = shareStore;
+                Persist(shareStore);
+            }
         }
 
         /// <summary>
@@ -221,8 +240,11 @@ namespace Bravaza.Model
         /// </summary>
         public void RemoveStore(BravazaGuid storeGuid, bool removeFromServer = false)
         {
-            GetStore(storeGuid).Delete(removeFromServer);
-            _stores.Remove(storeGuid);
+            lock (_stores)
+            {
+                GetStore(storeGuid).Delete(removeFromServer);
+                _stores.Remove(storeGuid);
+            }
         }
 
         public bool HasSecretQuestion()

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using Bravaza.Common;
 using Bravaza.Model;
 using Bravaza.Services;
+using Bravaza.Services.Configuration;
 using Bravaza.Tests.Services;
 using Bravaza.Tests.Users;
 using Xunit;
@@ -19,6 +20,13 @@ namespace Bravaza.Tests.Sync
     [Collection("AppData")]
     public class SyncTests : TempAppData
     {
+        private static readonly string Plan = Path.Combine("Projects", "Plans", "plan.txt");
+
+        /// <summary>
+        /// The sync of the run's second computer, in that computer's application domain.
+        /// </summary>
+        private static Device _other;
+
         private static IBravazaAppContext Context
         {
             get { return BravazaAppContextFactory.AppContext; }
@@ -53,14 +61,13 @@ namespace Bravaza.Tests.Sync
                 a.Write("note.txt", "secret note");
                 a.Write("old.txt", "old words");
                 Directory.CreateDirectory(a.Plain(Path.Combine("Projects", "Plans")));
-                a.Write(Path.Combine("Projects", "Plans", "plan.txt"), "the plan");
-                var plan = Path.Combine("Projects", "Plans", "plan.txt");
-                Device.Eventually(() => a.EncryptedPath(plan) != null && File.Exists(a.EncryptedPath(plan)) && a.EncryptedPath("note.txt") != null && a.EncryptedPath("old.txt") != null);
+                a.Write(Plan, "the plan");
+                Device.Eventually(() => a.EncryptedPath(Plan) != null && File.Exists(a.EncryptedPath(Plan)) && a.EncryptedPath("note.txt") != null && a.EncryptedPath("old.txt") != null);
 
                 // Encrypted: folders are directories with a .bravaza file, every name is made from a
                 // guid, and no plain name or content is left.
                 Assert.True(File.Exists(Path.Combine(a.EncryptedPath("Projects"), ".bravaza")));
-                Assert.True(new FileInfo(a.EncryptedPath(plan)).Length > 1024);
+                Assert.True(new FileInfo(a.EncryptedPath(Plan)).Length > 1024);
                 var entries = a.EncryptedRoot.GetFileSystemInfos("*", SearchOption.AllDirectories);
                 Assert.Equal(7, entries.Length);
                 Assert.All(entries, e => Assert.Matches("^([0-9a-f]{10})?\\.bravaza$", e.Name));
@@ -68,23 +75,30 @@ namespace Bravaza.Tests.Sync
                 Assert.DoesNotContain("secret", text);
                 Assert.DoesNotContain("plan", text);
 
-                // Decrypted on a second device with an empty database.
-                var b = new Device(Dir("plainB"), a.EncryptedRoot, Dir("dbB"));
-                b.Start();
-                Device.Eventually(() => b.Read(plan) == "the plan" && b.Read("note.txt") == "secret note" && b.Read("old.txt") == "old words");
-
-                // A change, a rename and a delete on the second device reach the first.
-                b.Write("note.txt", "a changed note");
-                File.Move(b.Plain(plan), b.Plain(Path.Combine("Projects", "Plans", "plan-v2.txt")));
-                File.Delete(b.Plain("old.txt"));
+                // Decrypted at its first scan on a second computer of the user, with its own
+                // settings and an empty database; its change, rename and delete reach the first.
+                UserTests.OnComputer("second", a.EncryptedRoot.FullName, () =>
+                {
+                    UserTests.SignIn("sync@example.com");
+                    Context.BravazaPath = Dir("plain");
+                    _other = new Device(Context.BravazaPath, new DirectoryInfo((string)AppDomain.CurrentDomain.GetData("shared")), BravazaConfiguration.GetDBDir());
+                    _other.Start();
+                    Device.Eventually(() => _other.Read(Plan) == "the plan" && _other.Read("note.txt") == "secret note" && _other.Read("old.txt") == "old words");
+                    _other.Write("note.txt", "a changed note");
+                    File.Move(_other.Plain(Plan), _other.Plain(Path.Combine("Projects", "Plans", "plan-v2.txt")));
+                    File.Delete(_other.Plain("old.txt"));
+                });
                 Device.Eventually(() => a.Read("note.txt") == "a changed note" && a.Read(Path.Combine("Projects", "Plans", "plan-v2.txt")) == "the plan"
-                                        && !File.Exists(a.Plain(plan)) && !File.Exists(a.Plain("old.txt")));
+                                        && !File.Exists(a.Plain(Plan)) && !File.Exists(a.Plain("old.txt")));
 
-                // A folder renamed on the first device is renamed, with its contents, on the second.
+                // A folder renamed on the first computer is renamed, with its contents, on the second.
                 Directory.Move(a.Plain("Projects"), a.Plain("Work"));
-                Device.Eventually(() => b.Read(Path.Combine("Work", "Plans", "plan-v2.txt")) == "the plan" && !Directory.Exists(b.Plain("Projects")));
+                UserTests.OnComputer("second", null, () =>
+                {
+                    Device.Eventually(() => _other.Read(Path.Combine("Work", "Plans", "plan-v2.txt")) == "the plan" && !Directory.Exists(_other.Plain("Projects")));
+                    _other.Stop();
+                });
                 a.Stop();
-                b.Stop();
             });
         }
 

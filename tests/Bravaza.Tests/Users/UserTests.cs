@@ -91,6 +91,53 @@ namespace Bravaza.Tests.Users
             }
         }
 
+        /// <summary>
+        /// Runs a part of a run's test on another computer: its own application domain, made and
+        /// started as the program starts at its first part, on the run's configuration and
+        /// stand-in, with its own %APPDATA% while a part runs. The part finds what it shares with
+        /// the run (the cloud folder) in its domain's data "shared".
+        /// </summary>
+        internal static void OnComputer(string name, string shared, CrossAppDomainDelegate part)
+        {
+            var domain = (AppDomain)AppDomain.CurrentDomain.GetData(name);
+            if (domain == null)
+            {
+                domain = AppDomain.CreateDomain(name, null, AppDomain.CurrentDomain.SetupInformation);
+                AppDomain.CurrentDomain.SetData(name, domain);
+            }
+            var appData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(appData, name));
+            try
+            {
+                domain.SetData("shared", shared);
+                domain.SetData("test", part);
+                domain.SetData("failure", null);
+                domain.DoCallBack(RunOnComputer);
+                var failure = (string)domain.GetData("failure");
+                Assert.True(failure == null, failure);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+            }
+        }
+
+        private static void RunOnComputer()
+        {
+            try
+            {
+                if (!BravazaAppContextFactory.IsInitialized())
+                {
+                    ZenneRo.Initialization.ZenneRoInitializationService.Instance.ApplicationInit(null);
+                }
+                ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("test"))();
+            }
+            catch (Exception e)
+            {
+                AppDomain.CurrentDomain.SetData("failure", e.ToString());
+            }
+        }
+
         internal static void SignUp(string email, string question = null, string answer = null)
         {
             IBravazaConfiguration configuration;
