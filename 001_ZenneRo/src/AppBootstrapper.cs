@@ -60,7 +60,8 @@ namespace ZenneRo
         /// <summary>
         /// The wizard's first page, or null when the remembered credential signs in and the cloud
         /// folder is ready. Without a remembered password the application init runs in the
-        /// background while the first page shows; a failed init shows the first page too.
+        /// background while the first page shows; a failed init or an announced update shows the
+        /// first page too, and a failed sign-in the sign-in page with its reason.
         /// </summary>
         private static InitWizardBaseVM GetFirstPage()
         {
@@ -72,15 +73,17 @@ namespace ZenneRo
             }
 
             FirstTimeVM.InitializeBravaza();
-            if (!FirstTimeVM.InitService.IsApplicationInitialized)
+            if (!FirstTimeVM.InitService.IsApplicationInitialized || FirstTimeVM.UpdateAvailable)
             {
                 return FirstTimeVM;
             }
 
             var login = new LoginVM(true) { Username = credential.DecryptedUsername };
             login.SetPassword(credential.SecurePassword);
-            if (login.LogOn(login.Username, login.Password, null) != null)
+            var failed = login.LogOn(login.Username, login.Password, null);
+            if (failed != null)
             {
+                login.FeedbackText = failed.Value.ErrorMessage;
                 return login;
             }
 

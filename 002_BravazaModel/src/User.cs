@@ -247,6 +247,14 @@ namespace Bravaza.Model
             }
         }
 
+        /// <summary>
+        /// The name, as a list of users shows each one.
+        /// </summary>
+        public override string ToString()
+        {
+            return Name;
+        }
+
         public bool HasSecretQuestion()
         {
             return !string.IsNullOrEmpty(SecretQuestion);

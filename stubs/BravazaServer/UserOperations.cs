@@ -127,6 +127,7 @@ namespace BravazaServer
             var account = BySession(request.sessionId);
             account.PrivateKey = request.privateKey;
             account.PasswordHash = request.passwordHash;
+            account.TemporaryKey = null;
             return new updatePrivateKeyResponse();
         }
 
@@ -141,7 +142,8 @@ namespace BravazaServer
 
         /// <summary>
         /// Starting a recovery makes a temporary key; the stand-in writes it to its console in place
-        /// of the e-mail.
+        /// of the e-mail. The key holds until it is removed, its attempts run out or a new private
+        /// key is uploaded, so a wrong answer can be tried again with it.
         /// </summary>
         private getSecretQuestionResponse getSecretQuestion(getSecretQuestion request)
         {
@@ -177,7 +179,6 @@ namespace BravazaServer
                     failureMessage = "Wrong authentication code"
                 });
             }
-            account.TemporaryKey = null;
             return new confirmTemporaryKeyResponse(new ConfirmTemporaryKeyResult
             {
                 privateKey = account.RecoveryKey,

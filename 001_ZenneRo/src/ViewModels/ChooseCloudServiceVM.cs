@@ -33,22 +33,29 @@ namespace ZenneRo.ViewModels
         }
 
         /// <summary>
-        /// With Dropbox installed, Dropbox becomes the context's provider and the wizard goes on to
-        /// the ready page; otherwise it shows this page.
+        /// With Dropbox installed and its folder there, Dropbox becomes the context's provider and
+        /// the wizard goes on to the ready page; otherwise it shows this page, with the missing
+        /// folder's message when Dropbox is installed.
         /// </summary>
         public static InitWizardBaseVM GetDropboxOrFinishedVM()
         {
             var dropbox = new DropboxProvider();
-            if (dropbox.IsProviderInstalled)
+            if (dropbox.IsProviderReadyToUse())
             {
                 return UseProvider(dropbox);
             }
 
-            return new ChooseCloudServiceVM();
+            var page = new ChooseCloudServiceVM();
+            if (dropbox.IsProviderInstalled)
+            {
+                page.Validate();
+            }
+            return page;
         }
 
         /// <summary>
-        /// The generic choice and a missing Dropbox each leave the page invalid with a message.
+        /// The generic choice, a missing Dropbox and a missing Dropbox folder each leave the page
+        /// invalid with a message.
         /// </summary>
         public override void Validate()
         {
@@ -60,6 +67,11 @@ namespace ZenneRo.ViewModels
             else if (!_dropbox.IsProviderInstalled)
             {
                 FeedbackText = Resources.DropboxNotInstalledDetail;
+                IsValid = false;
+            }
+            else if (!_dropbox.IsProviderReadyToUse())
+            {
+                FeedbackText = Bravaza.Model.Properties.Resources.DropboxMissingDirectoryError;
                 IsValid = false;
             }
             else

@@ -1,11 +1,14 @@
 using System.Windows;
+using Bravaza.Model;
+using ZenneRo.Dialogs;
 using ZenneRo.Properties;
 
 namespace ZenneRo.ViewModels
 {
     /// <summary>
     /// Shown when the encrypted folder in the cloud folder is not this user's. With relinking, Next
-    /// goes back to choose the cloud service; without, Next ends the program.
+    /// asks in WrongUserDialog: Delete or Merge go on to the ready page, Log out signs the user
+    /// out and goes back to the sign-in page; without, Next ends the program.
     /// </summary>
     public class WrongFilesystemConfigurationVM : InitWizardBaseVM
     {
@@ -40,7 +43,13 @@ namespace ZenneRo.ViewModels
         {
             if (_canRelink)
             {
-                return new ChooseCloudServiceVM();
+                var context = BravazaAppContextFactory.AppContext;
+                if (new WrongUserDialog { DataContext = new WrongUserDialogVM() }.ShowDialog() == true)
+                {
+                    return new BravazaReadyVM(context.LocalFsProvider);
+                }
+                context.CurrentUser.Logout();
+                return new LoginVM();
             }
 
             Application.Current.Shutdown();

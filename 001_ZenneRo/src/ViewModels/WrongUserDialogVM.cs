@@ -1,5 +1,6 @@
 using System.IO;
 using Bravaza.Model;
+using Bravaza.Model.Filesystem;
 using log4net;
 
 namespace ZenneRo.ViewModels
@@ -7,7 +8,8 @@ namespace ZenneRo.ViewModels
     /// <summary>
     /// Data context of the dialog shown when the encrypted folder holds another account's files.
     /// Delete removes those files, so the work folder is encrypted afresh; Merge keeps them, and
-    /// the next synchronization runs over both.
+    /// the next synchronization runs over both. Either way the folder is then marked as the
+    /// signed-in user's.
     /// </summary>
     public class WrongUserDialogVM
     {
@@ -29,11 +31,23 @@ namespace ZenneRo.ViewModels
             {
                 directory.Delete(true);
             }
+            MarkAsUsers();
         }
 
         public void Merge()
         {
             Log.Info("Keeping the encrypted files of the other account.");
+            MarkAsUsers();
+        }
+
+        /// <summary>
+        /// The verify file names the signed-in user, as AppBootstrapper.VerifyEncryptedAreaAccess
+        /// reads it.
+        /// </summary>
+        private static void MarkAsUsers()
+        {
+            var context = BravazaAppContextFactory.AppContext;
+            File.WriteAllText(Path.Combine(context.LocalFsProvider.EncryptedDirectory.FullName, Filenames.VerifyDotBravaza), context.CurrentUser.Guid.ToString());
         }
     }
 }

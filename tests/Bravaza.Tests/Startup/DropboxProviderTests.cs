@@ -21,12 +21,18 @@ namespace Bravaza.Tests.Startup
             Assert.False(provider.IsProviderInstalled);
             Assert.Throws<DirectoryNotFoundException>(() => provider.Initialize());
 
-            var dropbox = Directory.CreateDirectory(Path.Combine(_appData, "My Dropbox"));
+            var dropbox = new DirectoryInfo(Path.Combine(_appData, "My Dropbox"));
             var settings = Directory.CreateDirectory(Path.Combine(_appData, "Dropbox"));
             File.WriteAllLines(Path.Combine(settings.FullName, "host.db"),
                 new[] { "0123456789abcdef", Convert.ToBase64String(Encoding.UTF8.GetBytes(dropbox.FullName)) });
 
+            // Installed, its folder gone: the wizard stays on the choose page.
             Assert.True(provider.IsProviderInstalled);
+            Assert.False(provider.IsProviderReadyToUse());
+            Assert.Throws<DirectoryNotFoundException>(() => provider.Initialize());
+
+            dropbox.Create();
+            Assert.True(provider.IsProviderReadyToUse());
             provider.SetEncryptedDirectoryName("Encrypted");
             provider.Initialize();
             Assert.Equal(dropbox.FullName, provider.RootDirectory.FullName);

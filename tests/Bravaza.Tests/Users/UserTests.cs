@@ -288,10 +288,9 @@ namespace Bravaza.Tests.Users
                 user.RemoveTemporaryKey();
                 Assert.Equal(FailureSourceType.AuthenticationCode, user.ResetPasswordWithAnswer(user.Name, NewPassword.ToSecureString(), "Rex".ToSecureString(), key).FailureSource);
 
+                // After a wrong answer the page keeps the key for another try.
                 user.GetSecretQuestion();
                 Assert.Equal(FailureSourceType.AnswerSecretQuestion, user.ResetPasswordWithAnswer(user.Name, NewPassword.ToSecureString(), "Max".ToSecureString(), mailedKey()).FailureSource);
-
-                user.GetSecretQuestion();
                 Assert.Null(user.ResetPasswordWithAnswer(user.Name, NewPassword.ToSecureString(), "Rex".ToSecureString(), mailedKey()));
                 SignIn(user.Name, NewPassword);
                 Assert.Equal(FaultException.SecurityException, Code(() => User.PerformLogin(user.Name, Password.ToSecureString())));
@@ -312,6 +311,7 @@ namespace Bravaza.Tests.Users
 
                 Assert.Equal(FaultException.NotFoundException, Code(() => factory.GetUserByEmail("nobody@example.com")));
                 var ida = factory.GetUserByEmail("ida@example.com");
+                Assert.Equal("ida@example.com", ida.ToString());
                 factory.PublicKeyCache = BravazaConfiguration.FetchPublicKeys();
                 var halByGuid = factory.GetUserByGuid(hal.Guid);
                 Assert.Equal("hal@example.com", halByGuid.Name);
