@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows;
@@ -11,7 +12,8 @@ using ZenneRo.Helpers;
 namespace ZenneRo
 {
     /// <summary>
-    /// Interaction logic for App.xaml
+    /// The program's start and exit: App hands over to AppBootstrapper, and acts on ExitAndRestart
+    /// when the main window closes.
     /// </summary>
     public partial class App : Application
     {
@@ -41,6 +43,31 @@ namespace ZenneRo
         /// When set, the program starts again after the main window has closed.
         /// </summary>
         public static bool ExitAndRestart { get; set; }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            Log.Info("Bravaza starting.");
+            var mainWindow = AppBootstrapper.Run();
+            if (mainWindow == null)
+            {
+                Shutdown();
+                return;
+            }
+
+            mainWindow.Closed += MainWindowClosed;
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            AppBootstrapper.Exit();
+            Log.Info("Bravaza exiting.");
+            if (_restarting)
+            {
+                Process.Start(Assembly.GetEntryAssembly().Location);
+            }
+            base.OnExit(e);
+        }
 
         /// <summary>
         /// Adds the program to, or removes it from, the programs that start when the current user
@@ -99,6 +126,18 @@ namespace ZenneRo
             _restarting = true;
             Log.Info("Bravaza restarting.");
             Current.Shutdown();
+        }
+
+        private static void MainWindowClosed(object sender, EventArgs e)
+        {
+            if (ExitAndRestart)
+            {
+                Restart();
+            }
+            else
+            {
+                Current.Shutdown();
+            }
         }
 
         private static void WorkFolderGone(object sender, FileSystemEventArgs e)

@@ -28,14 +28,6 @@ namespace Bravaza.Providers
             get { return _instance ?? (_instance = new StoreProvider()); }
         }
 
-        /// <summary>
-        /// The client; its endpoint address may be changed before the first call.
-        /// </summary>
-        internal StoreService_v2_0Client Client
-        {
-            get { return _client; }
-        }
-
         private static string SessionId
         {
             get { return LoginSession.Instance.SessionId; }

@@ -18,14 +18,6 @@ namespace Bravaza.Providers
             get { return _instance ?? (_instance = new UserProvider()); }
         }
 
-        /// <summary>
-        /// The client; its endpoint address may be changed before the first call.
-        /// </summary>
-        internal UserService_v4_0Client Client
-        {
-            get { return _client; }
-        }
-
         private static string SessionId
         {
             get { return LoginSession.Instance.SessionId; }

@@ -22,11 +22,6 @@ namespace ZenneRo.ViewModels
 
         public bool GenericSelected { get; set; }
 
-        public ProviderButtonState DropboxState
-        {
-            get { return _dropbox.IsProviderInstalled ? ProviderButtonState.Dropbox : ProviderButtonState.DropboxNotInstalled; }
-        }
-
         public override string WizardTitle
         {
             get { return Resources.ChooseCloudServiceTitle; }

@@ -22,8 +22,8 @@ namespace Bravaza.Services.Analytics
 
             this.notificationType = notificationType;
             this.category = category;
-            // Kept now, because the client sets Key again on the shared category for later
-            // notifications.
+            // The key is read when the notification is made: the client sets Key again on the
+            // shared category for later notifications.
             this.categoryKey = category == null ? null : category.Key;
             this.parameters = parameters;
             this.values = values;

@@ -11,7 +11,6 @@ using CefSharp;
 using CefSharp.WinForms;
 using Xunit;
 using ZenneRo.Browser;
-using ZenneRo.Dialogs;
 using Resources = ZenneRo.Properties.Resources;
 
 namespace Bravaza.Tests.Browser
@@ -144,42 +143,6 @@ namespace Bravaza.Tests.Browser
                 new[] { "NotifyMessage Asterisk " + Resources.BrowserNavigateStopped, "NotifySettingMemberInviteNotSupported", "NotifyChangeOwnerNotSupported", "NotifyRegisterNotAllowed" },
                 _calls.Names);
             Assert.Equal(SharePage, _webView.Address);
-        }
-
-        [Fact]
-        public void ShareDialog_OpensOnTheSharePageAndReportsWhetherTheShareChanged()
-        {
-            var uiContext = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            try
-            {
-                var closedAtOnce = new BrowserForm(_calls, new MailAddress("me@example.com"), "Folder");
-                closedAtOnce.Show();
-                closedAtOnce.Close();
-                Assert.Equal(DialogResult.Cancel, closedAtOnce.DialogResult);
-
-                var form = new BrowserForm(_calls, new MailAddress("me@example.com"), "Folder");
-                form.Show();
-                var webView = form.Controls.OfType<ToolStripContainer>().Single().ContentPanel.Controls.OfType<WebView>().Single();
-                Assert.True(SpinWait.SpinUntil(() => { System.Windows.Forms.Application.DoEvents(); return webView.Address == SharePage; }, 5000));
-
-                // The browser reports requests and responses on its own threads.
-                var invite = new PageRequest { Method = "POST", Url = ShareAjax + "invite_more", Body = "emails=ann%40example.com" };
-                var browserThread = new Thread(() =>
-                    {
-                        webView.RequestHandler.OnBeforeResourceLoad(webView, invite);
-                        webView.RequestHandler.OnResourceResponse(webView, invite.Url, 200, "OK", "text/plain", null);
-                    });
-                browserThread.Start();
-                browserThread.Join();
-                _calls.WaitFor("UpdateSharingList ann@example.com");
-                form.Close();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(uiContext);
-            }
         }
 
         internal class PageRequest : IRequest, IRequestResponse

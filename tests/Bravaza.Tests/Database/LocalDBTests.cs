@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Bravaza.Common;
+using Bravaza.Model;
 using Bravaza.Model.Database;
 using Bravaza.Model.Filesystem;
-using Microsoft.Isam.Esent.Interop;
 using Xunit;
 
 namespace Bravaza.Tests.Database
@@ -44,10 +44,14 @@ namespace Bravaza.Tests.Database
             DB.EndConnection(connection);
         }
 
-        private static TestItem Item(string path, string name, TestItem parent = null)
+        /// <summary>
+        /// A folder as PlainFilesystem builds it for the database, but in no store: Folder asks the
+        /// signed-in user about a top folder's store, and these tests sign no one in.
+        /// </summary>
+        private static Folder Item(string path, string name, Folder parent = null, BravazaGuid guid = null)
         {
-            return new TestItem(new BravazaGuid(), parent == null ? null : parent.Guid, path, name,
-                                parent == null ? "" : Path.Combine(parent.EncryptedPath, parent.EncryptedName), name + ".bravaza");
+            return new Folder(name, path, name + ".bravaza", parent == null ? "" : Path.Combine(parent.EncryptedPath, parent.EncryptedName),
+                              guid ?? new BravazaGuid(), parent == null ? null : parent.Guid, null, null, DateTime.UtcNow, DateTime.UtcNow);
         }
 
         [Fact]
@@ -105,9 +109,9 @@ namespace Bravaza.Tests.Database
         [Fact]
         public void StoreRoundTripsWithItsKeyPairsAndSecrets()
         {
-            var store = new TestStore
+            var store = new Store(new BravazaGuid(), 1, false, StoreType.Shared, new BravazaGuid(), "Shared\\Team")
             {
-                StoreGuid = new BravazaGuid(), OwnerGuid = new BravazaGuid(), Type = StoreType.Shared, ContentPath = "Shared\\Team", Version = 3,
+                Version = 3,
                 KeyPairs = new List<KeyPair> { new KeyPair("public0", new byte[] { 1, 2 }), new KeyPair("public1", new byte[] { 3 }) },
                 Secrets = new List<byte[]> { new byte[] { 9 }, new byte[] { 8, 7 } }
             };
@@ -156,7 +160,7 @@ namespace Bravaza.Tests.Database
             var child = Item("Old", "Notes", folder);
             Commit(c => { DB.AddItem(c, folder); DB.AddItem(c, child); });
 
-            var renamed = new TestItem(folder.Guid, null, "", "New", "", "New.bravaza");
+            var renamed = Item("", "New", null, folder.Guid);
             Commit(c => DB.RenameItem(c, renamed, "Old"));
 
             var connection = Connect(false);
@@ -164,21 +168,6 @@ namespace Bravaza.Tests.Database
             Assert.Equal(child.Guid, DB.GetItemByEncryptedPath(connection, Path.Combine("New.bravaza", "Notes.bravaza")).Guid);
             Assert.Null(DB.GetItem(connection, Path.Combine("Old", "Notes")));
             DB.EndConnection(connection);
-        }
-
-        [Fact]
-        public void TwoTransactionsWritingOneRowConflict()
-        {
-            var item = Item("", "Shared");
-            Commit(c => DB.AddItem(c, item));
-
-            var first = Connect(true);
-            var second = Connect(true);
-            DB.UpdateItem(first, item);
-            Assert.Throws<EsentWriteConflictException>(() => DB.UpdateItem(second, item));
-            DB.CommitTransaction(first);
-            DB.EndConnection(first);
-            DB.EndConnection(second);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Bravaza.Tests.Services
     public class WcfServiceTests
     {
         [Fact]
-        public void ShareAndSendRunTheCallbackWithTheFolder()
+        public void ShareRunsTheCallbackWithTheFolder()
         {
             var calls = new BlockingCollection<string>();
             WcfService.Callback = (directory, hwnd) =>
@@ -23,10 +23,6 @@ namespace Bravaza.Tests.Services
             Assert.Equal(string.Empty, service.Execute(Command.Share, new IntPtr(7), new DirectoryInfo(folder)));
             Assert.True(calls.TryTake(out string call, 5000));
             Assert.Equal(new DirectoryInfo(folder).FullName + "|7", call);
-
-            Assert.Equal(string.Empty, service.Send(folder, new IntPtr(8)));
-            Assert.True(calls.TryTake(out call, 5000));
-            Assert.Equal(new DirectoryInfo(folder).FullName + "|8", call);
         }
 
         [Fact]

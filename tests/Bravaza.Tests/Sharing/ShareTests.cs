@@ -9,7 +9,7 @@ using System.Text;
 using System.Threading;
 using Bravaza.Common;
 using Bravaza.Model;
-using Bravaza.Model.CloudProvider;
+using Bravaza.Model.CloudProvider.CloudConnect;
 using Bravaza.Model.Sharing;
 using Bravaza.Model.Exceptions;
 using Bravaza.Model.Filesystem;
@@ -17,6 +17,7 @@ using Bravaza.Model.UserContact;
 using Bravaza.Services;
 using Bravaza.Tests.Browser;
 using Bravaza.Tests.Services;
+using Bravaza.Tests.Startup;
 using Bravaza.Tests.Sync;
 using Bravaza.Tests.Users;
 using CefSharp.WinForms;
@@ -27,13 +28,20 @@ using ZenneRo.Dialogs;
 namespace Bravaza.Tests.Sharing
 {
     /// <summary>
-    /// The share jobs of two or three users on the stand-in server, each a run of the program as
-    /// the user tests have it.
+    /// The share jobs of two or three users on the stand-in server, each user's program on a
+    /// computer of its own (UserTests.OnComputer, named after the user) in a run as the user
+    /// tests have it.
     /// </summary>
     [Collection("AppData")]
     public class ShareTests : TempAppData
     {
         private static readonly string Plan = Path.Combine("Team", "plan.txt");
+        private static readonly string ClubPlan = Path.Combine("Club", "plan.txt");
+
+        /// <summary>
+        /// The user's program on the computer a part runs on.
+        /// </summary>
+        private static UserProgram _program;
 
         private static IBravazaAppContext Context
         {
@@ -41,24 +49,20 @@ namespace Bravaza.Tests.Sharing
         }
 
         /// <summary>
-        /// A user's program on this computer: its work folder and database on the Dropbox folder
-        /// all users share, signed in and synchronizing through Synchronizer.Init while it runs.
-        /// Two programs in one run take turns, as LocalDB and the signed-in user are one each.
+        /// A user's program on his computer: signed in, the encrypted folder inside the Dropbox
+        /// folder that Dropbox's host.db names (the run's shared folder), and synchronizing
+        /// through Synchronizer.Init while it runs.
         /// </summary>
         private sealed class UserProgram
         {
-            private readonly string _email;
-            private readonly DirectoryInfo _plainRoot;
-            private readonly DirectoryInfo _encryptedRoot;
-            private readonly DirectoryInfo _dbDir;
-
-            public UserProgram(string email, DirectoryInfo dropbox)
+            public UserProgram()
             {
-                _email = email;
-                UserTests.SignUp(email);
-                _plainRoot = dropbox.Parent.CreateSubdirectory(email);
-                _encryptedRoot = dropbox.CreateSubdirectory("Bravaza");
-                _dbDir = dropbox.Parent.CreateSubdirectory(email + "-db");
+                UserTests.SignIn(AppDomain.CurrentDomain.FriendlyName + "@example.com");
+                DropboxProviderTests.Install(new DirectoryInfo((string)AppDomain.CurrentDomain.GetData("shared")));
+                Context.LocalFsProvider = new DropboxProvider();
+                Context.LocalFsProvider.Initialize();
+                Context.BravazaPath = SyncTests.Dir("plain");
+                Device = new Device(Context.BravazaPath, Context.LocalFsProvider.EncryptedDirectory);
             }
 
             public Device Device { get; private set; }
@@ -67,15 +71,16 @@ namespace Bravaza.Tests.Sharing
 
             public ShareFactory ShareFactory { get; private set; }
 
-            public void Start()
+            /// <summary>
+            /// Starts the program of this computer's user, signing him in the first time.
+            /// </summary>
+            public static UserProgram Start()
             {
-                UserTests.SignIn(_email);
-                Device = new Device(_plainRoot, _encryptedRoot, _dbDir);
-                Context.BravazaPath = Device.PlainRoot;
-                Context.LocalFsProvider = new Dropbox(Device.EncryptedRoot.Parent);
-                Device.Start();
-                ShareFactory = (ShareFactory)Device.Synchronizer.ShareFactory;
-                ShareHandler = new ShareHandler(ShareFactory, Device.PlainRoot, Device.EncryptedRoot);
+                _program = _program ?? new UserProgram();
+                _program.Device.Start();
+                _program.ShareFactory = (ShareFactory)_program.Device.Synchronizer.ShareFactory;
+                _program.ShareHandler = new ShareHandler(_program.ShareFactory, _program.Device.PlainRoot, _program.Device.EncryptedRoot);
+                return _program;
             }
 
             public void Stop()
@@ -117,32 +122,29 @@ namespace Bravaza.Tests.Sharing
             {
                 typeof(ShareFactory).GetMethod("ShareIconCheck", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ShareFactory, new object[] { null });
             }
+
+            /// <summary>
+            /// The store named in the encrypted folder's .shared.bravaza.
+            /// </summary>
+            public BravazaGuid SharedStore(string path)
+            {
+                return new BravazaGuid(File.ReadAllText(Path.Combine(Device.EncryptedPath(path), ".shared.bravaza")).Split(' ')[0]);
+            }
+
+            /// <summary>
+            /// Writes the file in a new folder and waits until it is encrypted.
+            /// </summary>
+            public void WriteInFolder(string path, string text)
+            {
+                Directory.CreateDirectory(Device.Plain(Path.GetDirectoryName(path)));
+                Device.Write(path, text);
+                Device.Eventually(() => Device.EncryptedPath(path) != null);
+            }
         }
 
         private static Collection<MailAddress> Addresses(params string[] addresses)
         {
             return new Collection<MailAddress>(addresses.Select(a => new MailAddress(a)).ToList());
-        }
-
-        /// <summary>
-        /// The Dropbox folder, always in the cloud.
-        /// </summary>
-        private sealed class Dropbox : ILocalFileSystemProvider
-        {
-            public Dropbox(DirectoryInfo root)
-            {
-                RootDirectory = root;
-            }
-
-            public event EventHandler Installed { add { } remove { } }
-            public DirectoryInfo RootDirectory { get; private set; }
-            public DirectoryInfo EncryptedDirectory { get { throw new NotSupportedException(); } }
-            public bool IsProviderInstalled { get { return true; } }
-            public void Initialize() { throw new NotSupportedException(); }
-            public void SetEncryptedDirectoryName(string directoryName) { throw new NotSupportedException(); }
-            public void MoveSharedToMeFolderIntoBravaza(object sender = null) { throw new NotSupportedException(); }
-            public bool IsProviderReadyToUse() { return true; }
-            public bool AssertAvailableInCloud(DirectoryInfo dir) { return true; }
         }
 
         private static DirectoryInfo NewDropbox()
@@ -158,45 +160,47 @@ namespace Bravaza.Tests.Sharing
                 var dropbox = NewDropbox();
                 try
                 {
-                    var rita = new UserProgram("rita@example.com", dropbox);
-                    var sam = new UserProgram("sam@example.com", dropbox);
-                    var tom = new UserProgram("tom@example.com", dropbox);
-                    rita.Start();
-                    Directory.CreateDirectory(rita.Device.Plain("Team"));
-                    rita.Device.Write(Plan, "the plan");
-                    Device.Eventually(() => rita.Device.EncryptedPath(Plan) != null);
-                    var oldDir = rita.Device.EncryptedPath("Team");
-
-                    rita.Share("Team", "sam@example.com", "nobody@example.com");
-                    var storeGuid = rita.Device.Item("Team").StoreGuid;
-                    Assert.NotEqual(Context.CurrentUser.OwnStore.StoreGuid, storeGuid);
-                    Assert.StartsWith(storeGuid + " ", File.ReadAllText(Path.Combine(rita.Device.EncryptedPath("Team"), ".shared.bravaza")));
-                    Assert.Equal(storeGuid, rita.Device.Item(Plan).StoreGuid);
-                    Assert.False(Directory.Exists(oldDir));
-
-                    // The dialog on the share again: addresses of participants are not added twice.
-                    var dialog = rita.OpenShareDialog("Team");
-                    Assert.NotNull(dialog.PrepareShare());
-                    dialog.UpdateSharingList(Addresses("sam@example.com", "tom@example.com"));
-                    Assert.Equal(3, Context.CurrentUser.GetStore(storeGuid, true).StoreUsers.Count);
-
-                    var desktopIni = Path.Combine(rita.Device.Plain("Team"), "desktop.ini");
-                    Assert.False(File.Exists(desktopIni));
-                    rita.CheckShareIcons();
-                    Assert.True(File.Exists(desktopIni));
-                    var team = new DirectoryInfo(rita.Device.Plain("Team"));
-                    team.Attributes &= ~FileAttributes.ReadOnly;
-                    rita.CheckShareIcons();
-                    team.Refresh();
-                    Assert.True(team.Attributes.HasFlag(FileAttributes.ReadOnly));
-                    rita.Stop();
-
-                    foreach (var user in new[] { sam, tom })
+                    new[] { "rita", "sam", "tom" }.ToList().ForEach(user => UserTests.SignUp(user + "@example.com"));
+                    UserTests.OnComputer("rita", dropbox.FullName, () =>
                     {
-                        user.Start();
-                        Device.Eventually(() => user.Device.Read(Plan) == "the plan");
-                        Assert.Equal(storeGuid, user.Device.Item("Team").StoreGuid);
-                        user.Stop();
+                        var rita = UserProgram.Start();
+                        rita.WriteInFolder(Plan, "the plan");
+                        var oldDir = rita.Device.EncryptedPath("Team");
+
+                        rita.Share("Team", "sam@example.com", "nobody@example.com");
+                        var storeGuid = rita.Device.Item("Team").StoreGuid;
+                        Assert.NotEqual(Context.CurrentUser.OwnStore.StoreGuid, storeGuid);
+                        Assert.Equal(storeGuid, rita.SharedStore("Team"));
+                        Assert.Equal(storeGuid, rita.Device.Item(Plan).StoreGuid);
+                        Assert.False(Directory.Exists(oldDir));
+
+                        // The dialog on the share again: addresses of participants are not added twice.
+                        var dialog = rita.OpenShareDialog("Team");
+                        Assert.NotNull(dialog.PrepareShare());
+                        dialog.UpdateSharingList(Addresses("sam@example.com", "tom@example.com"));
+                        Assert.Equal(3, Context.CurrentUser.GetStore(storeGuid, true).StoreUsers.Count);
+
+                        var desktopIni = Path.Combine(rita.Device.Plain("Team"), "desktop.ini");
+                        Assert.False(File.Exists(desktopIni));
+                        rita.CheckShareIcons();
+                        Assert.True(File.Exists(desktopIni));
+                        var team = new DirectoryInfo(rita.Device.Plain("Team"));
+                        team.Attributes &= ~FileAttributes.ReadOnly;
+                        rita.CheckShareIcons();
+                        team.Refresh();
+                        Assert.True(team.Attributes.HasFlag(FileAttributes.ReadOnly));
+                        rita.Stop();
+                    });
+
+                    foreach (var user in new[] { "sam", "tom" })
+                    {
+                        UserTests.OnComputer(user, dropbox.FullName, () =>
+                        {
+                            var program = UserProgram.Start();
+                            Device.Eventually(() => program.Device.Read(Plan) == "the plan");
+                            Assert.Equal(program.SharedStore("Team"), program.Device.Item("Team").StoreGuid);
+                            program.Stop();
+                        });
                     }
                 }
                 finally
@@ -214,56 +218,65 @@ namespace Bravaza.Tests.Sharing
                 var dropbox = NewDropbox();
                 try
                 {
-                    var rita = new UserProgram("rita@example.com", dropbox);
-                    var sam = new UserProgram("sam@example.com", dropbox);
-                    var tomDropbox = dropbox.Parent.CreateSubdirectory("tom-Dropbox");
-                    var tom = new UserProgram("tom@example.com", tomDropbox);
-                    var clubPlan = Path.Combine("Club", "plan.txt");
-                    rita.Start();
-                    foreach (var plan in new[] { Plan, clubPlan })
+                    new[] { "rita", "sam", "tom" }.ToList().ForEach(user => UserTests.SignUp(user + "@example.com"));
+                    UserTests.OnComputer("rita", dropbox.FullName, () =>
                     {
-                        Directory.CreateDirectory(rita.Device.Plain(Path.GetDirectoryName(plan)));
-                        rita.Device.Write(plan, "the plan");
-                        Device.Eventually(() => rita.Device.EncryptedPath(plan) != null);
-                    }
-                    rita.Share("Team", "sam@example.com", "tom@example.com");
-                    rita.Share("Club", "sam@example.com");
-                    var team = rita.Device.Item("Team").StoreGuid;
-                    var club = rita.Device.Item("Club").StoreGuid;
-                    rita.Stop();
+                        var rita = UserProgram.Start();
+                        rita.WriteInFolder(Plan, "the plan");
+                        rita.WriteInFolder(ClubPlan, "the plan");
+                        rita.Share("Team", "sam@example.com", "tom@example.com");
+                        rita.Share("Club", "sam@example.com");
+                        rita.Stop();
+                    });
 
                     // Tom's Dropbox holds its own copy of the shared folders, so that the files
                     // his program deletes when he leaves are gone from his Dropbox only.
-                    rita.Device.EncryptedRoot.CopyDirectory(Path.Combine(tomDropbox.FullName, "Bravaza"));
-                    tom.Start();
-                    Device.Eventually(() => tom.Device.Read(Plan) == "the plan");
-                    tom.OpenShareDialog("Team").LeaveShare(false);
-                    Assert.False(Directory.Exists(tom.Device.Plain("Team")));
-                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(team, true));
-                    tom.Stop();
+                    var tomDropbox = dropbox.Parent.CreateSubdirectory("tom-Dropbox");
+                    new DirectoryInfo(Path.Combine(dropbox.FullName, "Bravaza")).CopyDirectory(Path.Combine(tomDropbox.FullName, "Bravaza"));
+                    UserTests.OnComputer("tom", tomDropbox.FullName, () =>
+                    {
+                        var tom = UserProgram.Start();
+                        Device.Eventually(() => tom.Device.Read(Plan) == "the plan");
+                        var team = tom.Device.Item("Team").StoreGuid;
+                        tom.OpenShareDialog("Team").LeaveShare(false);
+                        Assert.False(Directory.Exists(tom.Device.Plain("Team")));
+                        Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(team, true));
+                        tom.Stop();
+                    });
 
-                    sam.Start();
-                    Device.Eventually(() => sam.Device.Read(Plan) == "the plan" && sam.Device.Read(clubPlan) == "the plan");
-                    sam.OpenShareDialog("Team").LeaveShare(true);
-                    Assert.Equal(Context.CurrentUser.OwnStore.StoreGuid, sam.Device.Item(Plan).StoreGuid);
-                    Assert.Equal("the plan", sam.Device.Read(Plan));
-                    sam.Stop();
+                    UserTests.OnComputer("sam", dropbox.FullName, () =>
+                    {
+                        var sam = UserProgram.Start();
+                        Device.Eventually(() => sam.Device.Read(Plan) == "the plan" && sam.Device.Read(ClubPlan) == "the plan");
+                        AppDomain.CurrentDomain.SetData("club", sam.Device.Item("Club").StoreGuid.ToString());
+                        sam.OpenShareDialog("Team").LeaveShare(true);
+                        Assert.Equal(Context.CurrentUser.OwnStore.StoreGuid, sam.Device.Item(Plan).StoreGuid);
+                        Assert.Equal("the plan", sam.Device.Read(Plan));
+                        sam.Stop();
+                    });
 
-                    rita.Start();
-                    Assert.Single(Context.CurrentUser.GetStore(team, true).StoreUsers);
-                    rita.OpenShareDialog("Club").Unshare(true);
-                    Assert.Equal(Context.CurrentUser.OwnStore.StoreGuid, rita.Device.Item(clubPlan).StoreGuid);
-                    Assert.False(File.Exists(Path.Combine(rita.Device.EncryptedPath("Club"), ".shared.bravaza")));
-                    Assert.Equal("the plan", rita.Device.Read(clubPlan));
-                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(club, true));
-                    rita.Stop();
+                    UserTests.OnComputer("rita", dropbox.FullName, () =>
+                    {
+                        var rita = UserProgram.Start();
+                        Assert.Single(Context.CurrentUser.GetStore(rita.Device.Item("Team").StoreGuid, true).StoreUsers);
+                        var club = rita.Device.Item("Club").StoreGuid;
+                        rita.OpenShareDialog("Club").Unshare(true);
+                        Assert.Equal(Context.CurrentUser.OwnStore.StoreGuid, rita.Device.Item(ClubPlan).StoreGuid);
+                        Assert.False(File.Exists(Path.Combine(rita.Device.EncryptedPath("Club"), ".shared.bravaza")));
+                        Assert.Equal("the plan", rita.Device.Read(ClubPlan));
+                        Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(club, true));
+                        rita.Stop();
+                    });
 
                     // The partaker's program drops the items of the store that is gone and leaves
                     // the plain files alone.
-                    sam.Start();
-                    Device.Eventually(() => sam.Device.Item("Club") == null);
-                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(club, true));
-                    sam.Stop();
+                    UserTests.OnComputer("sam", dropbox.FullName, () =>
+                    {
+                        var sam = UserProgram.Start();
+                        Device.Eventually(() => sam.Device.Item("Club") == null);
+                        Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(new BravazaGuid((string)AppDomain.CurrentDomain.GetData("club")), true));
+                        sam.Stop();
+                    });
                 }
                 finally
                 {
@@ -282,44 +295,51 @@ namespace Bravaza.Tests.Sharing
             UserTests.Run(() =>
             {
                 var dropbox = NewDropbox();
-                var uiContext = SynchronizationContext.Current;
                 try
                 {
-                    var vera = new UserProgram("vera@example.com", dropbox);
-                    new UserProgram("walt@example.com", dropbox);
-                    vera.Start();
-                    Directory.CreateDirectory(vera.Device.Plain("Team"));
-                    vera.Device.Write(Plan, "the plan");
-                    Device.Eventually(() => vera.Device.EncryptedPath(Plan) != null);
-                    var shared = new ManualResetEvent(false);
-                    vera.ShareFactory.CreateShareCompleted += (sender, args) => shared.Set();
+                    UserTests.SignUp("vera@example.com");
+                    UserTests.SignUp("walt@example.com");
+                    UserTests.OnComputer("vera", dropbox.FullName, () =>
+                    {
+                        var uiContext = SynchronizationContext.Current;
+                        try
+                        {
+                            var vera = UserProgram.Start();
+                            vera.WriteInFolder(Plan, "the plan");
+                            var shared = new ManualResetEvent(false);
+                            vera.ShareFactory.CreateShareCompleted += (sender, args) => shared.Set();
 
-                    // The form is made and shown on a Windows Forms thread; the test's own server calls
-                    // then run without that context, which Mono's web client would post to while
-                    // the thread waits for the answer.
-                    SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
-                    var form = new BrowserForm(vera.OpenShareDialog("Team"), new MailAddress("vera@example.com"), "Team", true, true);
-                    form.Show();
-                    SynchronizationContext.SetSynchronizationContext(uiContext);
-                    var webView = form.Controls.OfType<System.Windows.Forms.ToolStripContainer>().Single().ContentPanel.Controls.OfType<WebView>().Single();
-                    Pump(() => webView.Address != null && webView.Address.Contains("?share=1"));
-                    Page(webView, "invite_more", "emails=walt%40example.com%2C%20nobody%40example.com&custom_message=");
-                    Pump(() => shared.WaitOne(0));
-                    var storeGuid = vera.Device.Item("Team").StoreGuid;
-                    Assert.Equal(storeGuid, vera.Device.Item(Plan).StoreGuid);
-                    Assert.StartsWith(storeGuid + " ", File.ReadAllText(Path.Combine(vera.Device.EncryptedPath("Team"), ".shared.bravaza")));
-                    Assert.Equal(2, Context.CurrentUser.GetStore(storeGuid, true).StoreUsers.Count);
+                            // The form is made and shown on a Windows Forms thread; the test's own
+                            // server calls then run without that context, which Mono's web client
+                            // would post to while the thread waits for the answer.
+                            SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                            var form = new BrowserForm(vera.OpenShareDialog("Team"), new MailAddress("vera@example.com"), "Team", true, true);
+                            form.Show();
+                            SynchronizationContext.SetSynchronizationContext(uiContext);
+                            var webView = form.Controls.OfType<System.Windows.Forms.ToolStripContainer>().Single().ContentPanel.Controls.OfType<WebView>().Single();
+                            Pump(() => webView.Address != null && webView.Address.Contains("?share=1"));
+                            Page(webView, "invite_more", "emails=walt%40example.com%2C%20nobody%40example.com&custom_message=");
+                            Pump(() => shared.WaitOne(0));
+                            var storeGuid = vera.Device.Item("Team").StoreGuid;
+                            Assert.Equal(storeGuid, vera.Device.Item(Plan).StoreGuid);
+                            Assert.Equal(storeGuid, vera.SharedStore("Team"));
+                            Assert.Equal(2, Context.CurrentUser.GetStore(storeGuid, true).StoreUsers.Count);
 
-                    Page(webView, "unshare", "keep_files=true");
-                    Pump(() => form.IsDisposed && Context.CurrentUser.OwnStore.StoreGuid.Equals(vera.Device.Item(Plan).StoreGuid));
-                    Assert.False(File.Exists(Path.Combine(vera.Device.EncryptedPath("Team"), ".shared.bravaza")));
-                    Assert.Equal("the plan", vera.Device.Read(Plan));
-                    Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(storeGuid, true));
-                    vera.Stop();
+                            Page(webView, "unshare", "keep_files=true");
+                            Pump(() => form.IsDisposed && Context.CurrentUser.OwnStore.StoreGuid.Equals(vera.Device.Item(Plan).StoreGuid));
+                            Assert.False(File.Exists(Path.Combine(vera.Device.EncryptedPath("Team"), ".shared.bravaza")));
+                            Assert.Equal("the plan", vera.Device.Read(Plan));
+                            Assert.Throws<StoreNotFoundException>(() => Context.CurrentUser.GetStore(storeGuid, true));
+                            vera.Stop();
+                        }
+                        finally
+                        {
+                            SynchronizationContext.SetSynchronizationContext(uiContext);
+                        }
+                    });
                 }
                 finally
                 {
-                    SynchronizationContext.SetSynchronizationContext(uiContext);
                     dropbox.Parent.Delete(true);
                 }
             });
@@ -369,28 +389,37 @@ namespace Bravaza.Tests.Sharing
         {
             UserTests.Run(() =>
             {
-                UserTests.SignUp("olga@example.com");
-                UserTests.SignUp("pete@example.com");
-                UserTests.SignUp("quin@example.com");
-                UserTests.SignIn("olga@example.com");
-                var store = Store.Create(new IUser[0], new BravazaGuid());
-                Context.CurrentUser.AddStore(store);
+                new[] { "olga", "pete", "quin" }.ToList().ForEach(user => UserTests.SignUp(user + "@example.com"));
+                var store = UserTests.OnComputer("olga", null, () =>
+                {
+                    UserTests.SignIn("olga@example.com");
+                    var own = Store.Create(new IUser[0], new BravazaGuid());
+                    Context.CurrentUser.AddStore(own);
 
-                // MainWindow.ShareWithAnyoneClick, for a key typed with spaces and capitals.
-                string secret = "Abcd Efgh Ijkl Mnop".Replace(" ", String.Empty).Trim().ToLower();
-                var salt = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(secret)));
-                Assert.True(store.AddSecrets(salt, store.CreateSecrets(Encoding.ASCII.GetBytes(secret))));
-                Assert.False(store.AddSecrets(salt, store.CreateSecrets(Encoding.ASCII.GetBytes(secret))));
+                    // MainWindow.ShareWithAnyoneClick, for a key typed with spaces and capitals.
+                    string secret = "Abcd Efgh Ijkl Mnop".Replace(" ", String.Empty).Trim().ToLower();
+                    var salt = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(secret)));
+                    Assert.True(own.AddSecrets(salt, own.CreateSecrets(Encoding.ASCII.GetBytes(secret))));
+                    Assert.False(own.AddSecrets(salt, own.CreateSecrets(Encoding.ASCII.GetBytes(secret))));
+                    AppDomain.CurrentDomain.SetData("result", own.StoreGuid + " " + own.OwnerGuid);
+                });
 
-                UserTests.SignIn("pete@example.com");
-                Assert.Empty(Store.GetSecrets(Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes("guessed")))));
-                var joined = Join("ABCD EFGH IJKL MNOP");
-                Assert.Equal(store.StoreGuid, joined.StoreGuid);
-                Assert.Equal(store.OwnerGuid, joined.OwnerGuid);
-                Assert.Single(Context.CurrentUser.GetStore(store.StoreGuid).CreateSecrets(new byte[] { 7 }));
+                UserTests.OnComputer("pete", store, () =>
+                {
+                    UserTests.SignIn("pete@example.com");
+                    var shared = ((string)AppDomain.CurrentDomain.GetData("shared")).Split(' ');
+                    Assert.Empty(Store.GetSecrets(Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes("guessed")))));
+                    var joined = Join("ABCD EFGH IJKL MNOP");
+                    Assert.Equal(new BravazaGuid(shared[0]), joined.StoreGuid);
+                    Assert.Equal(new BravazaGuid(shared[1]), joined.OwnerGuid);
+                    Assert.Single(Context.CurrentUser.GetStore(joined.StoreGuid).CreateSecrets(new byte[] { 7 }));
+                });
 
-                UserTests.SignIn("quin@example.com");
-                Assert.Equal(3019, Assert.Throws<FaultException>(() => Join("abcdefghijklmnop")).Code);
+                UserTests.OnComputer("quin", null, () =>
+                {
+                    UserTests.SignIn("quin@example.com");
+                    Assert.Equal(3019, Assert.Throws<FaultException>(() => Join("abcdefghijklmnop")).Code);
+                });
             });
         }
     }

@@ -14,6 +14,15 @@ namespace Bravaza.Tests.Startup
     [Collection("AppData")]
     public class DropboxProviderTests : TempAppData
     {
+        /// <summary>
+        /// Dropbox's desktop client on this computer, its settings naming the folder.
+        /// </summary>
+        internal static void Install(DirectoryInfo folder)
+        {
+            var settings = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "Dropbox"));
+            File.WriteAllLines(Path.Combine(settings.FullName, "host.db"), new[] { "0123456789abcdef", Convert.ToBase64String(Encoding.UTF8.GetBytes(folder.FullName)) });
+        }
+
         [Fact]
         public void FindsTheDropboxFolderFromItsSettingsAndKeepsTheEncryptedFolderInside()
         {
@@ -22,9 +31,7 @@ namespace Bravaza.Tests.Startup
             Assert.Throws<DirectoryNotFoundException>(() => provider.Initialize());
 
             var dropbox = new DirectoryInfo(Path.Combine(_appData, "My Dropbox"));
-            var settings = Directory.CreateDirectory(Path.Combine(_appData, "Dropbox"));
-            File.WriteAllLines(Path.Combine(settings.FullName, "host.db"),
-                new[] { "0123456789abcdef", Convert.ToBase64String(Encoding.UTF8.GetBytes(dropbox.FullName)) });
+            Install(dropbox);
 
             // Installed, its folder gone: the wizard stays on the choose page.
             Assert.True(provider.IsProviderInstalled);

@@ -10,22 +10,24 @@ using Xunit;
 namespace Bravaza.Tests.Sync
 {
     /// <summary>
-    /// One device's sync: a work folder and a database on the shared encrypted folder, kept in
-    /// step by the program's Synchronizer while it runs.
+    /// One computer's sync: a work folder on the shared encrypted folder, kept in step by the
+    /// program's Synchronizer, with the program's local database, while it runs.
     /// </summary>
     internal class Device
     {
-        public Device(DirectoryInfo plainRoot, DirectoryInfo encryptedRoot, DirectoryInfo dbDir)
+        public Device(DirectoryInfo plainRoot, DirectoryInfo encryptedRoot)
         {
             PlainRoot = plainRoot;
             EncryptedRoot = encryptedRoot;
-            LocalDB.CreateInstance(dbDir, plainRoot);
-            DB = LocalDB.Instance;
         }
 
         public DirectoryInfo PlainRoot { get; set; }
         public DirectoryInfo EncryptedRoot { get; private set; }
-        public ILocalDB DB { get; private set; }
+
+        public ILocalDB DB
+        {
+            get { return LocalDB.Instance; }
+        }
         public Synchronizer Synchronizer { get; private set; }
 
         public void Start()

@@ -1,12 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Bravaza.Common;
 using Bravaza.Model;
 using Bravaza.Services;
-using Bravaza.Services.Configuration;
 using Bravaza.Tests.Services;
 using Bravaza.Tests.Users;
 using Xunit;
@@ -56,7 +57,7 @@ namespace Bravaza.Tests.Sync
             UserTests.Run(() =>
             {
                 SignIn();
-                var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+                var a = new Device(Dir("plainA"), Dir("encrypted"));
                 a.Start();
                 a.Write("note.txt", "secret note");
                 a.Write("old.txt", "old words");
@@ -81,7 +82,7 @@ namespace Bravaza.Tests.Sync
                 {
                     UserTests.SignIn("sync@example.com");
                     Context.BravazaPath = Dir("plain");
-                    _other = new Device(Context.BravazaPath, new DirectoryInfo((string)AppDomain.CurrentDomain.GetData("shared")), BravazaConfiguration.GetDBDir());
+                    _other = new Device(Context.BravazaPath, new DirectoryInfo((string)AppDomain.CurrentDomain.GetData("shared")));
                     _other.Start();
                     Device.Eventually(() => _other.Read(Plan) == "the plan" && _other.Read("note.txt") == "secret note" && _other.Read("old.txt") == "old words");
                     _other.Write("note.txt", "a changed note");
@@ -108,7 +109,7 @@ namespace Bravaza.Tests.Sync
             UserTests.Run(() =>
             {
                 SignIn();
-                var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+                var a = new Device(Dir("plainA"), Dir("encrypted"));
                 a.Start();
                 new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.ToList().ForEach(name => a.Write(name, name));
                 Device.Eventually(() => new[] { "keep.txt", "edit.txt", "gone.txt", "lost.txt" }.All(name => a.EncryptedPath(name) != null));
@@ -122,7 +123,6 @@ namespace Bravaza.Tests.Sync
                 a.Write("new.txt", "added while stopped");
                 File.Delete(a.EncryptedPath("lost.txt"));
 
-                a = new Device(a.PlainRoot, a.EncryptedRoot, Dir("dbA"));
                 a.Start();
                 Device.Eventually(() => a.EncryptedPath("new.txt") != null && a.Item("gone.txt") == null && !File.Exists(goneEncrypted)
                                         && !File.Exists(a.Plain("lost.txt")) && a.Item("lost.txt") == null);
@@ -138,11 +138,16 @@ namespace Bravaza.Tests.Sync
             UserTests.Run(() =>
             {
                 SignIn();
-                var a = new Device(Dir("plainA"), Dir("encrypted"), Dir("dbA"));
+                var a = new Device(Dir("plainA"), Dir("encrypted"));
                 a.Start();
 
                 // An encrypted file of a store the user gets a moment later.
-                var laterStore = TestUser.NewStore(null, RSACryptoService.PrivateKeyAsymmetricService);
+                var secret = new byte[32];
+                new RNGCryptoServiceProvider().GetBytes(secret);
+                var laterStore = new Store(new BravazaGuid(), 0, false, StoreType.Personal, Context.CurrentUser.Guid, null)
+                {
+                    Secrets = new List<byte[]> { RSACryptoService.PrivateKeyAsymmetricService.EncryptWithPublicKey(secret) }
+                };
                 Encrypt(a, laterStore, "later.txt", null, a.EncryptedRoot.FullName);
                 System.Threading.Thread.Sleep(500);
                 Context.CurrentUser.AddStore(laterStore);

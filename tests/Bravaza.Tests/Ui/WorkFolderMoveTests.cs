@@ -23,7 +23,7 @@ namespace Bravaza.Tests.Ui
             {
                 SyncTests.SignIn();
                 var context = BravazaAppContextFactory.AppContext;
-                var device = new Device(context.BravazaPath, SyncTests.Dir("encrypted"), SyncTests.Dir("dbA"));
+                var device = new Device(context.BravazaPath, SyncTests.Dir("encrypted"));
                 device.Start();
                 device.Write("note.txt", "before the move");
                 Device.Eventually(() => device.EncryptedPath("note.txt") != null);

@@ -1,11 +1,11 @@
-using System;
 using System.IO;
-using System.Text;
 using Bravaza.Common;
 using Bravaza.Model;
 using Bravaza.Model.CloudProvider.CloudConnect;
 using Bravaza.Model.Filesystem;
 using Bravaza.Tests.Services;
+using Bravaza.Tests.Startup;
+using Bravaza.Tests.Sync;
 using Bravaza.Tests.Users;
 using Xunit;
 using ZenneRo.ViewModels;
@@ -26,9 +26,7 @@ namespace Bravaza.Tests.Ui
             {
                 UserTests.SignUp("wes@example.com");
                 UserTests.SignIn("wes@example.com");
-                var appData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-                var settings = Directory.CreateDirectory(Path.Combine(appData, "Dropbox"));
-                File.WriteAllLines(Path.Combine(settings.FullName, "host.db"), new[] { "x", Convert.ToBase64String(Encoding.UTF8.GetBytes(Directory.CreateDirectory(Path.Combine(appData, "Box")).FullName)) });
+                DropboxProviderTests.Install(SyncTests.Dir("Dropbox"));
                 var context = BravazaAppContextFactory.AppContext;
                 context.LocalFsProvider = new DropboxProvider();
                 context.LocalFsProvider.Initialize();

@@ -16,6 +16,7 @@ using Bravaza.Services.Configuration;
 using Bravaza.Tests.Providers;
 using Bravaza.Tests.Services;
 using Xunit;
+using ZenneRo.Initialization;
 
 namespace Bravaza.Tests.Users
 {
@@ -38,7 +39,7 @@ namespace Bravaza.Tests.Users
 
         /// <summary>
         /// The run's configuration is the program's, with the server's address on a free port, so
-        /// that the connection monitor finds the run's stand-in too.
+        /// that the program's clients and connection monitor find the run's stand-in.
         /// </summary>
         internal static void Run(CrossAppDomainDelegate test)
         {
@@ -54,10 +55,7 @@ namespace Bravaza.Tests.Users
             try
             {
                 domain.SetData("port", port);
-                domain.SetData("test", test);
-                domain.DoCallBack(RunInDomain);
-                var failure = (string)domain.GetData("failure");
-                Assert.True(failure == null, failure);
+                RunIn(domain, test, RunInDomain);
             }
             finally
             {
@@ -68,36 +66,12 @@ namespace Bravaza.Tests.Users
         }
 
         /// <summary>
-        /// Runs the test with a new local database and context, and hands a failure back as text,
-        /// as the assertions' exceptions do not cross application domains.
+        /// Runs a part of a run's test on another computer: its own application domain, made at
+        /// its first part, on the run's configuration and stand-in, with its own %APPDATA% while a
+        /// part runs. The part finds what it shares with the run (the cloud folder) in its
+        /// domain's data "shared", and may hand a text back in its data "result".
         /// </summary>
-        private static void RunInDomain()
-        {
-            var dbDir = BravazaConfiguration.GetDBDir();
-            dbDir.Create();
-            LocalDB.CreateInstance(dbDir, dbDir);
-            BravazaAppContextFactory.AppContext = new TestAppContext(new Uri(StandIn.Server.BaseAddress));
-            try
-            {
-                ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("test"))();
-            }
-            catch (Exception e)
-            {
-                AppDomain.CurrentDomain.SetData("failure", e.ToString());
-            }
-            finally
-            {
-                StandIn.Server.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// Runs a part of a run's test on another computer: its own application domain, made and
-        /// started as the program starts at its first part, on the run's configuration and
-        /// stand-in, with its own %APPDATA% while a part runs. The part finds what it shares with
-        /// the run (the cloud folder) in its domain's data "shared".
-        /// </summary>
-        internal static void OnComputer(string name, string shared, CrossAppDomainDelegate part)
+        internal static string OnComputer(string name, string shared, CrossAppDomainDelegate part)
         {
             var domain = (AppDomain)AppDomain.CurrentDomain.GetData(name);
             if (domain == null)
@@ -110,11 +84,9 @@ namespace Bravaza.Tests.Users
             try
             {
                 domain.SetData("shared", shared);
-                domain.SetData("test", part);
-                domain.SetData("failure", null);
-                domain.DoCallBack(RunOnComputer);
-                var failure = (string)domain.GetData("failure");
-                Assert.True(failure == null, failure);
+                domain.SetData("result", null);
+                RunIn(domain, part, RunOnComputer);
+                return (string)domain.GetData("result");
             }
             finally
             {
@@ -122,13 +94,45 @@ namespace Bravaza.Tests.Users
             }
         }
 
+        /// <summary>
+        /// A failure comes back as text, as the assertions' exceptions do not cross application
+        /// domains.
+        /// </summary>
+        private static void RunIn(AppDomain domain, CrossAppDomainDelegate part, CrossAppDomainDelegate runner)
+        {
+            domain.SetData("test", part);
+            domain.SetData("failure", null);
+            domain.DoCallBack(runner);
+            var failure = (string)domain.GetData("failure");
+            Assert.True(failure == null, failure);
+        }
+
+        /// <summary>
+        /// The run's computer serves the run's stand-in while its test runs.
+        /// </summary>
+        private static void RunInDomain()
+        {
+            var server = StandIn.Server;
+            try
+            {
+                RunOnComputer();
+            }
+            finally
+            {
+                server.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The program's application init runs at a computer's first part, as the program starts.
+        /// </summary>
         private static void RunOnComputer()
         {
             try
             {
                 if (!BravazaAppContextFactory.IsInitialized())
                 {
-                    ZenneRo.Initialization.ZenneRoInitializationService.Instance.ApplicationInit(null);
+                    ZenneRoInitializationService.Instance.ApplicationInit(null);
                 }
                 ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("test"))();
             }
