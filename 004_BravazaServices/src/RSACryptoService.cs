@@ -70,16 +70,7 @@ namespace Bravaza.Services
             certificateGenerator.SetPublicKey(keys.Public);
             var certificate = certificateGenerator.Generate(new Asn1SignatureFactory("SHA256WithRSA", keys.Private, random));
 
-            var store = new Pkcs12StoreBuilder()
-                .SetKeyAlgorithm(PkcsObjectIdentifiers.PbeWithShaAnd3KeyTripleDesCbc)
-                .SetCertAlgorithm(PkcsObjectIdentifiers.PbewithShaAnd40BitRC2Cbc)
-                .Build();
-            store.SetKeyEntry("bravaza", new AsymmetricKeyEntry(keys.Private), new[] { new X509CertificateEntry(certificate) });
-            using (var stream = new MemoryStream())
-            {
-                store.Save(stream, password.ToCharArray(), random);
-                return stream.ToArray();
-            }
+            return SavePkcs12(keys.Private, certificate, password, random);
         }
 
         /// <summary>
@@ -113,11 +104,29 @@ namespace Bravaza.Services
         }
 
         /// <summary>
-        /// Exports the certificate and its private key again as PKCS#12 under a new password.
+        /// Exports the certificate and its private key again as PKCS#12 under a new password,
+        /// written as CreateKeyContainer writes it. X509Certificate2.Export under Mono pads the
+        /// key's values into malformed integers when a value's top byte is zero, and such a
+        /// container opens without its private key.
         /// </summary>
         public byte[] GeneratePkcs12FromRawData(SecureString password)
         {
-            return _certificate.Export(X509ContentType.Pkcs12, password);
+            var keys = DotNetUtilities.GetRsaKeyPair(_rsa.ExportParameters(true));
+            return SavePkcs12(keys.Private, DotNetUtilities.FromX509Certificate(_certificate), password.Unwrap(), new SecureRandom());
+        }
+
+        private static byte[] SavePkcs12(AsymmetricKeyParameter privateKey, Org.BouncyCastle.X509.X509Certificate certificate, string password, SecureRandom random)
+        {
+            var store = new Pkcs12StoreBuilder()
+                .SetKeyAlgorithm(PkcsObjectIdentifiers.PbeWithShaAnd3KeyTripleDesCbc)
+                .SetCertAlgorithm(PkcsObjectIdentifiers.PbewithShaAnd40BitRC2Cbc)
+                .Build();
+            store.SetKeyEntry("bravaza", new AsymmetricKeyEntry(privateKey), new[] { new X509CertificateEntry(certificate) });
+            using (var stream = new MemoryStream())
+            {
+                store.Save(stream, password.ToCharArray(), random);
+                return stream.ToArray();
+            }
         }
 
         public byte[] EncryptWithPublicKey(byte[] data)

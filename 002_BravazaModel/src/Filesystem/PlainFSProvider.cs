@@ -114,15 +114,18 @@ namespace Bravaza.Model.Filesystem
                 FileSystemInfo fsInfo;
                 if (args.Item.OperationArgs.ChangeType == WatcherChangeTypes.Deleted)
                 {
-                    if (item is IFolder)
+                    // The encrypted copy is looked for where the database has the item now: the
+                    // event's item was read when the event came, and may predate a move.
+                    var current = oldItem ?? item;
+                    if (current is IFolder)
                     {
                         fsInfo =
-                            new DirectoryInfo(Path.Combine(_encryptedRoot.FullName, item.EncryptedPath, item.EncryptedName));
+                            new DirectoryInfo(Path.Combine(_encryptedRoot.FullName, current.EncryptedPath, current.EncryptedName));
                     }
                     else
                     {
                         fsInfo =
-                            new FileInfo(Path.Combine(_encryptedRoot.FullName, item.EncryptedPath, item.EncryptedName));
+                            new FileInfo(Path.Combine(_encryptedRoot.FullName, current.EncryptedPath, current.EncryptedName));
                     }
 
                     // The pending/finished commit pair marks the path as being written by this

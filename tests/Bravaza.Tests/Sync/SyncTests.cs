@@ -7,6 +7,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Bravaza.Common;
 using Bravaza.Model;
+using Bravaza.Model.Database;
+using Bravaza.Model.Filesystem;
 using Bravaza.Services;
 using Bravaza.Tests.Services;
 using Bravaza.Tests.Users;
@@ -172,6 +174,55 @@ namespace Bravaza.Tests.Sync
                 Device.Eventually(() => a.Read("later.txt") == "later.txt" && a.EncryptedPath("locked.txt") != null && a.Read(Path.Combine("Folder", "child.txt")) == "child.txt");
                 a.Stop();
             });
+        }
+
+        /// <summary>
+        /// A deleted encrypted file reaches the plain side as the item was read when the event
+        /// came; an unshare may have moved the item's encrypted copy meanwhile.
+        /// </summary>
+        [Fact]
+        public void ADeletedEncryptedFileDeletesItsPlainFileOnlyWhereTheItemNowIs()
+        {
+            UserTests.Run(() =>
+            {
+                SignIn();
+                var a = new Device(Dir("plainA"), Dir("encrypted"));
+                a.Start();
+                a.Write("note.txt", "kept");
+                Device.Eventually(() => a.EncryptedPath("note.txt") != null && File.Exists(a.EncryptedPath("note.txt")));
+                a.Stop();
+                var oldEncrypted = a.EncryptedPath("note.txt");
+                var stale = a.Item("note.txt");
+                var moved = a.Item("note.txt");
+                moved.EncryptedPath = Directory.CreateDirectory(Path.Combine(a.EncryptedRoot.FullName, "0123456789.bravaza")).Name;
+                DBConnection connection;
+                Assert.True(a.DB.CreateConnection(out connection, true));
+                a.DB.UpdateItem(connection, moved);
+                a.DB.CommitTransaction(connection);
+                a.DB.EndConnection(connection);
+                File.Move(oldEncrypted, a.EncryptedPath("note.txt"));
+
+                // The provider as Synchronizer.Init joins it, on the queue the encrypted side fills.
+                var queue = new FSQueue();
+                using (var retryPlain = new RetryQueue())
+                using (var retryEncrypted = new RetryQueue())
+                using (new PlainFSProvider(a.DB, queue, a.PlainRoot, a.EncryptedRoot, new FileCryptFactory(), retryPlain, retryEncrypted))
+                {
+                    queue.Put(Deleted(a, stale));
+                    Assert.Equal("kept", a.Read("note.txt"));
+                    Assert.NotNull(a.Item("note.txt"));
+
+                    File.Delete(a.EncryptedPath("note.txt"));
+                    queue.Put(Deleted(a, a.Item("note.txt")));
+                    Assert.False(File.Exists(a.Plain("note.txt")));
+                    Assert.Null(a.Item("note.txt"));
+                }
+            });
+        }
+
+        private static QueuedItem Deleted(Device device, IFilesystemObject item)
+        {
+            return new QueuedItem(item, new FileSystemEventArgs(WatcherChangeTypes.Deleted, Path.Combine(device.EncryptedRoot.FullName, item.EncryptedPath), item.EncryptedName), 0);
         }
 
         private static void Encrypt(Device device, IStore store, string name, BravazaGuid parentGuid, string directory)
