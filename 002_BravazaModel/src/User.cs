@@ -118,8 +118,8 @@ namespace Bravaza.Model
         /// <summary>
         /// Signs the user in and sets what the program reads after sign-in: the session, the
         /// user's private key, the passphrase crypto service, the current user, the device id and
-        /// the user's configuration, which is made when this computer has none yet. A wrong
-        /// password is a FaultException with code 3000.
+        /// the user's configuration, which is made when this computer has none yet, and the user's
+        /// key on this computer. A wrong password is a FaultException with code 3000.
         /// </summary>
         public static void PerformLogin(string username, SecureString password)
         {
@@ -142,6 +142,8 @@ namespace Bravaza.Model
 
             var login = UserProvider.Instance.PasswordLogin(username, UserFactory.PasswordHash(password), deviceId, DeviceType);
             RSACryptoService.PrivateKeyAsymmetricService = AsymmetricFactory.GetAsymmetricService(login.privateKey, password);
+            // The options window's password change reads the key from this computer.
+            RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, login.privateKey, null, username);
             RijndaelSymmetric.CreatePassphraseSymmetricService(password);
 
             var context = BravazaAppContextFactory.AppContext;

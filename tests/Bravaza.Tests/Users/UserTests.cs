@@ -256,20 +256,25 @@ namespace Bravaza.Tests.Users
             Run(() =>
             {
                 SignUp("eve@example.com");
-                SignIn("eve@example.com");
 
-                // OptionsWindow: check the current password, then rewrap the key under the new one.
-                string userName = Context.CurrentUser.Name;
-                User.PerformLogin(userName, Password.ToSecureString());
-                byte[] currentCert = RSACryptoService.ReadPfxFromStore(BravazaConfiguration.GetAppDataDir(), userName, null);
-                var asymmetricCryptService = AsymmetricFactory.GetAsymmetricService(currentCert, Password.ToSecureString());
-                byte[] newCert = ((RSACryptoService)asymmetricCryptService).GeneratePkcs12FromRawData(NewPassword.ToSecureString());
-                RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, newCert, null, userName);
-                UserProvider.Instance.UploadEncryptedKey(newCert, UserFactory.PasswordHash(NewPassword.ToSecureString()), LoginSession.Instance.SessionId);
+                // On a computer that eve signs in on for the first time.
+                OnComputer("second", null, () =>
+                {
+                    SignIn("eve@example.com");
 
-                SignIn(userName, NewPassword);
+                    // OptionsWindow: check the current password, then rewrap the key under the new one.
+                    string userName = Context.CurrentUser.Name;
+                    User.PerformLogin(userName, Password.ToSecureString());
+                    byte[] currentCert = RSACryptoService.ReadPfxFromStore(BravazaConfiguration.GetAppDataDir(), userName, null);
+                    var asymmetricCryptService = AsymmetricFactory.GetAsymmetricService(currentCert, Password.ToSecureString());
+                    byte[] newCert = ((RSACryptoService)asymmetricCryptService).GeneratePkcs12FromRawData(NewPassword.ToSecureString());
+                    RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, newCert, null, userName);
+                    UserProvider.Instance.UploadEncryptedKey(newCert, UserFactory.PasswordHash(NewPassword.ToSecureString()), LoginSession.Instance.SessionId);
+                });
+
+                SignIn("eve@example.com", NewPassword);
                 Assert.Single(Context.CurrentUser.OwnStore.CreateSecrets(new byte[] { 7 }));
-                Assert.Equal(FaultException.SecurityException, Code(() => User.PerformLogin(userName, Password.ToSecureString())));
+                Assert.Equal(FaultException.SecurityException, Code(() => User.PerformLogin("eve@example.com", Password.ToSecureString())));
             });
         }
 
