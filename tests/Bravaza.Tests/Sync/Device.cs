@@ -28,6 +28,7 @@ namespace Bravaza.Tests.Sync
         {
             get { return LocalDB.Instance; }
         }
+
         public Synchronizer Synchronizer { get; private set; }
 
         public void Start()

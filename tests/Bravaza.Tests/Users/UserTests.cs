@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Bravaza.Common;
 using Bravaza.Model;
-using Bravaza.Model.Database;
 using Bravaza.Model.Exceptions;
 using Bravaza.Model.UserContact;
 using Bravaza.Providers;
