@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Security;
@@ -10,7 +10,7 @@ namespace Bravaza.Services
     /// </summary>
     public static class AsymmetricFactory
     {
-        private static readonly Dictionary<string, IAsymmetricCryptService> RsaInstanceMap = new Dictionary<string, IAsymmetricCryptService>();
+        private static readonly ConcurrentDictionary<string, IAsymmetricCryptService> RsaInstanceMap = new ConcurrentDictionary<string, IAsymmetricCryptService>();
         private static readonly object CreateLock = new object();
 
         public static IAsymmetricCryptService GetAsymmetricService(string certificate)
@@ -28,7 +28,7 @@ namespace Bravaza.Services
                 return RsaInstanceMap[certificate];
             }
 
-            // Only the creation is locked; the lookup above reads the dictionary without it.
+            // Only the creation is locked; the lookup above reads the concurrent map without it.
             lock (CreateLock)
             {
                 var publicKeyCertificate = new X509Certificate2(rawData);

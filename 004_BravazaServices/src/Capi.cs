@@ -61,11 +61,9 @@ namespace Bravaza.Services
         {
             public uint dwParam;
             /// <summary>
-            /// SizeParamIndex applies to method parameters only. Inside a struct this array is not
-            /// sized by cbData.
+            /// Unmanaged buffer of cbData bytes; an array field cannot be marshalled as a pointer.
             /// </summary>
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeParamIndex = 2)]
-            public byte[] pbData;
+            public IntPtr pbData;
             public uint cbData;
             public uint dwFlags;
         }
@@ -74,9 +72,9 @@ namespace Bravaza.Services
         public struct CERT_EXTENSION
         {
             /// <summary>
-            /// LPTStr with CharSet.Unicode marshals as a wide string.
+            /// The native OID is a narrow (ANSI) string, whatever the struct's CharSet.
             /// </summary>
-            [MarshalAs(UnmanagedType.LPTStr)]
+            [MarshalAs(UnmanagedType.LPStr)]
             public string pszObjId;
             [MarshalAs(UnmanagedType.Bool)]
             public bool fCritical;

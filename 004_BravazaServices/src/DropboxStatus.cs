@@ -16,6 +16,7 @@ namespace Bravaza.Services
     {
         static SafeFileHandle pipe;
         static Request _request;
+        const int ConnectTimeout = 5000;
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern SafeFileHandle CreateFile(
@@ -37,8 +38,9 @@ namespace Bravaza.Services
             using (var pipeClient = new NamedPipeClientStream(".", "DropboxPipe_" + Process.GetCurrentProcess().SessionId, PipeDirection.InOut))
             {
                 Console.Write("Attempting to connect to pipe...");
-                // Connect with no timeout blocks until the server accepts.
-                pipeClient.Connect();
+                // A sync client that is not running does not accept, so Connect gives up with a
+                // TimeoutException after ConnectTimeout milliseconds.
+                pipeClient.Connect(ConnectTimeout);
 
                 pipeClient.ReadMode = PipeTransmissionMode.Byte;
                 Console.WriteLine("Connected to pipe.");
@@ -74,7 +76,10 @@ namespace Bravaza.Services
                 using (var sr = new StreamReader(pipeClient))
                 {
                     char[] b = new char[1000];
-                    sr.Read(b, 0, 1000);
+                    // The reply may arrive in pieces; read until the status char is in.
+                    int read = 0, count;
+                    while (read < 5 && (count = sr.Read(b, read, 1000 - read)) > 0)
+                        read += count;
 
                     // The status digit is taken from the fifth char of the reply; anything other
                     // than '0', '1' or '2' is returned as that single char.

@@ -64,7 +64,7 @@ namespace Bravaza.Services {
                 };
 
             var instance = new RijndaelSymmetric();
-            instance._sa.Key = pdkdf.GetBytes(KeyLength);
+            instance._sa.Key = instance._instanceKey = pdkdf.GetBytes(KeyLength);
             instance._sa.IV = Encoding.UTF8.GetBytes(IVString);
 
             _instance = instance;
@@ -101,11 +101,18 @@ namespace Bravaza.Services {
         /// </summary>
         private SymmetricAlgorithm _sa;
 
+        /// <summary>
+        /// The key of the methods that take none; calls with their own key or a new key leave it
+        /// as it is.
+        /// </summary>
+        private byte[] _instanceKey;
+
         public event System.ComponentModel.ProgressChangedEventHandler CryptProgressEvent;
 
         private RijndaelSymmetric(int bufferSize) {
             _bufferSize = bufferSize;
             InitializeAlgorithm();
+            _instanceKey = _sa.Key;
         }
 
         public RijndaelSymmetric() : this(DefaultBuffersize) {
@@ -166,7 +173,7 @@ namespace Bravaza.Services {
         /// <param name="data">byte array containing the data to encrypt</param>
         /// <returns>encrypted data as byte array</returns>
         public byte[] Encrypt(byte[] data) {
-            return Encrypt(data, _sa.Key);
+            return Encrypt(data, _instanceKey);
         }
 
         /// <summary>
@@ -212,7 +219,7 @@ namespace Bravaza.Services {
         /// <param name="decryptedString"></param>
         /// <returns>a Base64 encoded string</returns>
         public string EncryptToBase64(string decryptedString) {
-            return Convert.ToBase64String(EncryptUTF8Text(decryptedString, _sa.Key));
+            return Convert.ToBase64String(EncryptUTF8Text(decryptedString, _instanceKey));
         }
 
         /// <summary>
@@ -240,7 +247,7 @@ namespace Bravaza.Services {
         /// <param name="encryptedData">bytes to be decrypted</param>
         /// <returns>decrypted data</returns>
         public byte[] Decrypt(byte[] encryptedData) {
-            return Decrypt(encryptedData, _sa.Key);
+            return Decrypt(encryptedData, _instanceKey);
         }
 
         /// <summary>
@@ -261,7 +268,7 @@ namespace Bravaza.Services {
         /// <param name="encryptedString">Base64 encoded string to be decrypted</param>
         /// <returns>decrypted text</returns>
         public String DecryptBase64(string encryptedString) {
-            return DecryptUTF8(Convert.FromBase64String(encryptedString), _sa.Key);
+            return DecryptUTF8(Convert.FromBase64String(encryptedString), _instanceKey);
         }
 
         /// <summary>

@@ -49,8 +49,7 @@ namespace Bravaza.Services.Analytics
         private readonly System.Threading.Timer timer;
         /// <summary>
         /// Holds notifications until ProcessNotificationInParallel drains it; 150 is only the
-        /// initial capacity, not a limit. Queue&lt;T&gt; is not thread-safe, so enqueueing while a
-        /// flush is iterating the queue can throw or lose items.
+        /// initial capacity, not a limit. Queue&lt;T&gt; is not thread-safe, so each use locks it.
         /// </summary>
         private readonly Queue<AnalyticsNotification> queuedNotifications = new Queue<AnalyticsNotification>(150);
 
@@ -160,7 +159,7 @@ namespace Bravaza.Services.Analytics
                 longPayload.Add("ev", eventValue.Value);
             }
             AnalyticsNotification notification = new AnalyticsNotification("event", category, payload, longPayload);
-            queuedNotifications.Enqueue(notification);
+            lock (queuedNotifications) queuedNotifications.Enqueue(notification);
         }
 
         /// <summary>
@@ -185,7 +184,7 @@ namespace Bravaza.Services.Analytics
             // Exceptions carry no category and no numeric values, so an empty long payload is
             // passed.
             var notification = new AnalyticsNotification("exception", null, payload, new PairList<string, long>());
-            queuedNotifications.Enqueue(notification);
+            lock (queuedNotifications) queuedNotifications.Enqueue(notification);
         }
 
         /// <summary>
@@ -197,7 +196,7 @@ namespace Bravaza.Services.Analytics
             PairList<string, string> payload = GetCommonParams("appview");
             payload.Add("cd", viewName);
             var notification = new AnalyticsNotification("appview", null, payload, new PairList<string, long>());
-            queuedNotifications.Enqueue(notification);
+            lock (queuedNotifications) queuedNotifications.Enqueue(notification);
         }
 
         public void NotifyTiming(IAnalyticsCategory category, string timingName, long? timeUsed = null,
@@ -221,7 +220,7 @@ namespace Bravaza.Services.Analytics
                 longPayload.Add("srt", serverTime.Value);
             }
             AnalyticsNotification notification = new AnalyticsNotification("timing", category, payload, longPayload);
-            queuedNotifications.Enqueue(notification);
+            lock (queuedNotifications) queuedNotifications.Enqueue(notification);
         }
 
         /// <summary>
@@ -280,10 +279,16 @@ namespace Bravaza.Services.Analytics
             // Concurrent so that the parallel loop bodies can record failures without locking.
             var exceptions = new ConcurrentQueue<Exception>();
 
-            // Enumerates the caller's Queue directly, so an Enqueue on another thread during the
-            // loop invalidates the enumerator. Each notification gets its own request, and they
-            // run in no fixed order.
-            Parallel.ForEach(notifications, notification =>
+            // Takes what is queued now; what is enqueued meanwhile waits for the next flush. The
+            // queue is cleared even when sends fail, so failed notifications are dropped and never
+            // retried. Each notification gets its own request, and they run in no fixed order.
+            AnalyticsNotification[] sending;
+            lock (notifications)
+            {
+                sending = notifications.ToArray();
+                notifications.Clear();
+            }
+            Parallel.ForEach(sending, notification =>
                     {
                         try
                         {
@@ -334,9 +339,6 @@ namespace Bravaza.Services.Analytics
                             exceptions.Enqueue(e);
                         }
                     });
-            // The queue is cleared even when sends failed, so failed notifications are dropped and
-            // never retried.
-            notifications.Clear();
             if (exceptions.Count > 0)
                 throw new AggregateException(exceptions);
         }

@@ -55,18 +55,16 @@ namespace Bravaza.Services.Analytics
             }
 
             var tid = (TrackingIdentity)obj;
-            // Ordinal and case-sensitive. On a default-constructed instance the field is null, so
-            // this throws NullReferenceException.
-            return trackingId.Equals(tid.trackingId);
+            // Ordinal and case-sensitive; default-constructed instances (a null id) are equal.
+            return string.Equals(trackingId, tid.trackingId);
         }
 
         /// <summary>Returns a hash code for this instance.</summary>
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.</returns>
         public override int GetHashCode()
         {
-            // A default-constructed instance has a null id, so this throws instead of returning a
-            // hash.
-            return trackingId.GetHashCode();
+            // A default-constructed instance has a null id, which hashes to 0.
+            return trackingId == null ? 0 : trackingId.GetHashCode();
         }
 
         #endregion

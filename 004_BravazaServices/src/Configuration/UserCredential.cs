@@ -35,6 +35,8 @@ namespace Bravaza.Services.Configuration
       get
       {
         CheckEncryptState();
+        if (this.Username == null)
+          return null;
         try
         {
           // Unprotect fails with the wrong seed or under another Windows user, because the scope
@@ -161,8 +163,8 @@ namespace Bravaza.Services.Configuration
     /// </summary>
     public override string ToString()
     {
-      // Falls back to a placeholder when decryption fails. With no seed set, CheckEncryptState
-      // throws instead.
+      // Falls back to a placeholder when there is no username or decryption fails. With no seed
+      // set, CheckEncryptState throws instead.
       return DecryptedUsername ?? "<username not decrypted>";
     }
 

@@ -91,5 +91,32 @@ namespace Bravaza.Tests.Services
                 Assert.Equal(new[] { "menu", "user" }, new[] { logout["el"], logout["ec"] });
             }
         }
+
+        [Fact]
+        public void EventsNotifiedOnAnotherThreadWhileFlushesRunAreEachSentOnce()
+        {
+            using (var server = new BravazaServer.BravazaServer())
+            {
+                server.Start();
+                IAnalyticsClient client = new StandInAnalyticsClient(server, TimeSpan.FromHours(1));
+                var notifier = new Thread(() =>
+                {
+                    for (int i = 0; i < 100; i++)
+                    {
+                        client.NotifyEvent(ApplicationCategories.User, "e" + i);
+                        Thread.Sleep(1);
+                    }
+                });
+                notifier.Start();
+                while (notifier.IsAlive)
+                {
+                    client.FlushNotifications();
+                }
+                client.FlushNotifications();
+
+                var sent = WaitForHits(server, 100).Select(h => h["ea"]).OrderBy(a => a);
+                Assert.Equal(Enumerable.Range(0, 100).Select(i => "e" + i).OrderBy(a => a), sent);
+            }
+        }
     }
 }

@@ -106,7 +106,7 @@ namespace Bravaza.Tests.Services
         {
             string[] read = null;
             Run(run => read = run.Forget("bob@example.com", "pw"));
-            Assert.Equal(new[] { "bob@example.com", "no password", "forgotten" }, read);
+            Assert.Equal(new[] { "bob@example.com", "no password", "forgotten", "<username not decrypted>" }, read);
         }
 
         public class ProgramRun : MarshalByRefObject
@@ -156,7 +156,9 @@ namespace Bravaza.Tests.Services
                 known = BravazaConfiguration.PersistedUsername;
                 string withoutPassword = known.SecurePassword == null ? "no password" : "password kept";
                 BravazaConfiguration.StoreCredential(known);
-                return new[] { known.DecryptedUsername, withoutPassword, BravazaConfiguration.PersistedUsername == null ? "forgotten" : "kept" };
+                string name = known.DecryptedUsername;
+                known.DecryptedUsername = string.Empty;
+                return new[] { name, withoutPassword, BravazaConfiguration.PersistedUsername == null ? "forgotten" : "kept", known.ToString() };
             }
         }
     }

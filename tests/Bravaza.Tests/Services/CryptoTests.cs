@@ -58,6 +58,17 @@ namespace Bravaza.Tests.Services
             }
         }
 
+        [Fact]
+        public void APassphraseServiceKeepsItsOwnKeyAfterEncryptingAStorePathWithANewKey()
+        {
+            var service = RijndaelSymmetric.CreatePassphraseSymmetricService(SecurityExtensions.ToSecureString("secret pw"));
+            string own = service.EncryptToBase64("own text");
+            byte[] userSecret;
+            byte[] path = service.EncryptUTF8TextNewKey("content path", out userSecret);
+            Assert.Equal("content path", service.DecryptUTF8(path, userSecret));
+            Assert.Equal("own text", service.DecryptBase64(own));
+        }
+
         private static void OpensEncryptsDecryptsAndReexports(byte[] pkcs12)
         {
             var service = RSACryptoService.CreateFromKeyContainer(pkcs12, "0a1b2c");
