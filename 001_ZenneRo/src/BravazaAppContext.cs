@@ -188,7 +188,7 @@ namespace ZenneRo
             catch (Exception ex)
             {
                 Log.WarnFormat("Unable to copy {0} into {1} due to: {2}",
-                    Resources.GettingStartedWithBravaza, path, ex);
+                    nameof(Resources.GettingStartedWithBravaza), path, ex);
             }
         }
 

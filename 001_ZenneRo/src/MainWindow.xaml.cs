@@ -193,13 +193,16 @@ namespace ZenneRo {
                 return;
 
             // Change(-1, -1) disables the timer; a tick already queued can still run, but it
-            // checks progressRunning before touching the icon.
-            progressIconTimer.Change(-1, -1);
-            progressRunning = false;
-            iconIndexCount = 0;
-            // Restores the icon to match the current connection state, because the last animation
-            // frame would otherwise stay.
-            NotifyIcon.Icon = ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus == OnlineLevel.Online ? _okIcon : _noConnectionIcon;
+            // checks progressRunning under the same lock before touching the icon.
+            lock (progressIcons)
+            {
+                progressIconTimer.Change(-1, -1);
+                progressRunning = false;
+                iconIndexCount = 0;
+                // Restores the icon to match the current connection state, because the last
+                // animation frame would otherwise stay.
+                NotifyIcon.Icon = ConnectionMonitorFactory.ConnectionMonitor.OnlineStatus == OnlineLevel.Online ? _okIcon : _noConnectionIcon;
+            }
         }
 
         #endregion
@@ -210,10 +213,13 @@ namespace ZenneRo {
         /// </summary>
         void TimerTick(object state)
         {
-            if (progressRunning)
+            lock (progressIcons)
             {
-                NotifyIcon.Icon = progressIcons[iconIndexCount % NumberOfProgressIcons];
-                iconIndexCount++;
+                if (progressRunning)
+                {
+                    NotifyIcon.Icon = progressIcons[iconIndexCount % NumberOfProgressIcons];
+                    iconIndexCount++;
+                }
             }
         }
 

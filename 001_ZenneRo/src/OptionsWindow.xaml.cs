@@ -225,6 +225,8 @@ namespace ZenneRo
                     catch (UnableToCreateConnectionException)
                     {
                         MessageBox.Show("Error when updating local database after moving files", "System error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        // The files are moved and the context points at the new folder already.
+                        success = true;
                     }
                 }
             }
@@ -450,11 +452,10 @@ namespace ZenneRo
 
             byte[] newCert = ((RSACryptoService)asymmetricCryptService).GeneratePkcs12FromRawData(newPassword);
 
-            // The new certificate is stored locally before the upload. If the upload fails, the
-            // local copy is already protected by the new password while the server holds the old
-            // one.
-            RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, newCert,null, userName);
+            // The new certificate is uploaded before it is stored locally, so a failed upload leaves
+            // both copies under the old password.
             UserProvider.Instance.UploadEncryptedKey(newCert, UserFactory.PasswordHash(newPassword),LoginSession.Instance.SessionId);
+            RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, newCert,null, userName);
 
 
             // Stay logged in after changing pass

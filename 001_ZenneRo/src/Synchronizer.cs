@@ -476,9 +476,9 @@ namespace ZenneRo
             {
                 // Casting directly means a UserState of any other type throws here.
                 var progressArgs = (ReportProgressArgument)args.UserState;
-                // If the guid is the same, set our own common guid instead. The progress 
-                // should not be confused with independent sync operation.
-                if (_combinedJobGuid.Equals(progressArgs.OperationGuid))
+                // If the share start was recast under the combined guid, set that guid instead. The
+                // progress should not be confused with independent sync operation.
+                if (!_combinedJobGuid.Equals(progressArgs.OperationGuid))
                 {
                     progressArgs = new ReportProgressArgument { OperationGuid = _combinedJobGuid };
                 }

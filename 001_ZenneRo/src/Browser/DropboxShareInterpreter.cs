@@ -252,8 +252,12 @@ namespace ZenneRo.Browser
             this.showNotSynced = false;
             this.showShareInstructions = false;
             this.HasShareChanged = false;
-            // Unlike Dispose, this clears the map without taking the lock.
-            this.requestStates.Clear();
+            lock (this.requestStates)
+            {
+                this.requestStates.Clear();
+            }
+            // The alias is dropped, so polling for it ends too.
+            this.StopAliasPolling();
             this.emailAlias = null;
             this.statusText = string.Empty;
 
@@ -335,10 +339,13 @@ namespace ZenneRo.Browser
                 }
 
                 // Tracked with no data so the response handler can react, for example by setting
-                // the share header. Add throws if the same url is still pending.
+                // the share header. A url that is still pending keeps its one entry.
                 if (IsShareOptions(postUrl) || IsBrowsedToSharingDirectoryResource(postUrl))
                 {
-                    this.requestStates.Add(postUrl, new PostRequestState(null));
+                    lock (this.requestStates)
+                    {
+                        this.requestStates[postUrl] = new PostRequestState(null);
+                    }
                 }
 
                 if (IsShareDirectoryAction(postUrl))
@@ -364,16 +371,22 @@ namespace ZenneRo.Browser
                         // The keep_files choice is captured now because the response handler only
                         // sees the url, not the body.
                         var canKeepFiles = CanKeepFiles(request.Body);
-                        if (!this.requestStates.ContainsKey(postUrl))
+                        lock (this.requestStates)
                         {
-                            this.requestStates.Add(postUrl, new PostRequestState(canKeepFiles));
+                            if (!this.requestStates.ContainsKey(postUrl))
+                            {
+                                this.requestStates.Add(postUrl, new PostRequestState(canKeepFiles));
+                            }
                         }
                     }
                     else if (IsCancelInvite(postUrl))
                     {
-                        if (!this.requestStates.ContainsKey(postUrl))
+                        lock (this.requestStates)
                         {
-                            this.requestStates.Add(postUrl, new PostRequestState(null));
+                            if (!this.requestStates.ContainsKey(postUrl))
+                            {
+                                this.requestStates.Add(postUrl, new PostRequestState(null));
+                            }
                         }
                     }
                     else if (IsMemberInvite(postUrl))
@@ -747,8 +760,11 @@ namespace ZenneRo.Browser
                 }
             }
 
-            // Throws if the same invite url is still pending.
-            this.requestStates.Add(postUrl, new PostRequestState(mails));
+            // A second invite to the same url while the first is pending replaces its addresses.
+            lock (this.requestStates)
+            {
+                this.requestStates[postUrl] = new PostRequestState(mails);
+            }
         }
 
         private void CheckAndModifyMemberInvite(IRequest request)

@@ -230,7 +230,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyRegisterNotAllowed()
         {
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserRegistrationStopped,
                     Resources.BrowserRegistrationTitle));
@@ -242,7 +242,7 @@ namespace ZenneRo.Dialogs
             // The message names the sharer's address, not the login address passed in.
             var message = string.Format(Resources.BrowserLoginEmailMismatchInfo, sharer.Address);
 
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     message,
                     Resources.BrowserLoginEmailMistmatchTitle,
@@ -259,7 +259,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyOwnerCannotLeaveShare()
         {
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserSharingOwnerLeaveMessage,
                     Resources.BrowserSharingOwnerLeaveTitle,
@@ -272,7 +272,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifySettingMemberInviteNotSupported()
         {
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserMemberInviteBlockInfo,
                     Resources.BrowserMemberInviteBlockTitle,
@@ -283,7 +283,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyChangeOwnerNotSupported()
         {
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserChangeOwnerInfo,
                     Resources.BrowserChangeOwnerTitle,
@@ -314,7 +314,7 @@ namespace ZenneRo.Dialogs
                 }
             };
 
-            messages.Enqueue(message);
+            lock (messages) messages.Enqueue(message);
             ShowDialogMessages();
         }
 
@@ -336,7 +336,7 @@ namespace ZenneRo.Dialogs
         public void NotifyShareInstructions(string encryptedDirectoryName)
         {
             var message = string.Format(Resources.BrowserSharingHandling, decryptedDirectoryName, encryptedDirectoryName);
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     message,
                     Resources.BrowserSharingInstructionTitle,
@@ -348,7 +348,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyNewShare()
         {
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserNewSharingInfo,
                     Resources.BrowserNewSharingTitle,
@@ -360,7 +360,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyMessage(MessageBoxIcon icon, string message)
         {
-            messages.Enqueue(
+            lock (messages) messages.Enqueue(
                 new DialogMessage(
                     message,
                     Resources.BrowserNavigateBlockTitle,
@@ -469,7 +469,7 @@ namespace ZenneRo.Dialogs
             Load -= BrowserFormLoaded;
             if (messages != null)
             {
-                messages.Clear();
+                lock (messages) messages.Clear();
             }
 
             if (webView != null)
@@ -747,7 +747,8 @@ namespace ZenneRo.Dialogs
                         // before the task starts can schedule another loop, which then finds the
                         // queue empty or shares the messages.
                         isShowingMessage = true;
-                        var message = messages.Dequeue();
+                        DialogMessage message;
+                        lock (messages) message = messages.Dequeue();
                         DialogResult result;
                         // Messages with a key use the native box with a "don't show again" check
                         // box, which shows no custom buttons or icon and reports a response from

@@ -117,6 +117,8 @@ namespace ZenneRo.Initialization
                 // Rethrowing the inner exception replaces its original stack trace, which is why
                 // the traces are logged first. Init is no longer running, so it can be tried again.
                 IsAppInitRunning = false;
+                var applicationInitializationError = ApplicationInitializationError;
+                if (applicationInitializationError != null) applicationInitializationError(this, ae.InnerExceptions[0]);
                 throw ae.InnerExceptions[0];
             }
 

@@ -38,9 +38,8 @@ namespace ZenneRo.UserControls
                     break;
 
                 case InlineMessageType.None:
-                    // None gets an empty path, so the Uri built below gets no image location.
-                    imageSourceUrlPath = string.Empty;
-                    break;
+                    // None shows no image.
+                    return null;
 
                 // Values outside the four known kinds show the warning icon.
                 default:

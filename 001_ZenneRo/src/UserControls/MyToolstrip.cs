@@ -12,7 +12,7 @@ namespace ZenneRo.UserControls
             base.OnPaintBackground(e);
             // The image is anchored to the content panel's bottom edge; a taller image gives a
             // negative top and is clipped.
-            Rectangle rect = new Rectangle(this.Location.X, this.ContentPanel.Height - backgroundImage.Height,
+            Rectangle rect = new Rectangle(0, this.ContentPanel.Height - backgroundImage.Height,
                                        backgroundImage.Width, backgroundImage.Height);
             e.Graphics.DrawImage(backgroundImage, rect);
         }

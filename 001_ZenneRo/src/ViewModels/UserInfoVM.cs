@@ -487,8 +487,9 @@ namespace ZenneRo.ViewModels
             }
             finally
             {
-                // Busy is cleared on success and on failure alike.
+                // Busy is cleared and the actions enabled again on success and on failure alike.
                 IsBusy = false;
+                ActionsEnabled = true;
             }
         }
 
@@ -600,6 +601,11 @@ namespace ZenneRo.ViewModels
                     FeedbackText = Resources.NewUserWizardInvalidEmailText;
                     ValidationResult = new ValidationResult(false, Resources.NewUserWizardInvalidEmailText);
                 }
+                else
+                {
+                    FeedbackText = Resources.SignUpUnknownError;
+                    ValidationResult = new ValidationResult(false, Resources.SignUpUnknownError);
+                }
                 return false;
             }
             catch (Exception)
@@ -607,6 +613,7 @@ namespace ZenneRo.ViewModels
                 IsBusy = false;
                 IsFirstNameFocused = true;
                 FeedbackText = Resources.SignUpUnknownError;
+                ValidationResult = new ValidationResult(false, Resources.SignUpUnknownError);
 
                 return false;
             }

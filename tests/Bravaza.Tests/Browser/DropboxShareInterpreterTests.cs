@@ -109,6 +109,18 @@ namespace Bravaza.Tests.Browser
         }
 
         [Fact]
+        public void ShareOptions_SentAgainBeforeItsAnswerSetsTheHeaderOnce()
+        {
+            var interpreter = Open(true);
+            const string shareOptions = "https://www.dropbox.com/share_options/EncryptedName";
+            Assert.False(Send(interpreter, "POST", shareOptions, ""));
+            Assert.False(Send(interpreter, "POST", shareOptions, ""));
+            Answer(interpreter, shareOptions, 200);
+            Answer(interpreter, shareOptions, 200);
+            Assert.Equal(new[] { "SetShareHeader" }, _calls.Names);
+        }
+
+        [Fact]
         public void Login_WithAnotherAddressAsksForTheAliasAndReportsItsFailure()
         {
             var interpreter = Open(true);

@@ -267,8 +267,8 @@ namespace Bravaza.Tests.Users
                     byte[] currentCert = RSACryptoService.ReadPfxFromStore(BravazaConfiguration.GetAppDataDir(), userName, null);
                     var asymmetricCryptService = AsymmetricFactory.GetAsymmetricService(currentCert, Password.ToSecureString());
                     byte[] newCert = ((RSACryptoService)asymmetricCryptService).GeneratePkcs12FromRawData(NewPassword.ToSecureString());
-                    RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, newCert, null, userName);
                     UserProvider.Instance.UploadEncryptedKey(newCert, UserFactory.PasswordHash(NewPassword.ToSecureString()), LoginSession.Instance.SessionId);
+                    RSACryptoService.StoreCertificate(BravazaConfiguration.GetAppDataDir(), null, newCert, null, userName);
                 });
 
                 SignIn("eve@example.com", NewPassword);
