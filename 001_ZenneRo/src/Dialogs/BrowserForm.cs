@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -64,7 +65,7 @@ namespace ZenneRo.Dialogs
 
         private readonly DirectoryInfo bravazaTempDirectory;
 
-        private readonly Queue<DialogMessage> messages;
+        private readonly ConcurrentQueue<DialogMessage> messages;
 
         /// <summary>
         /// Fixed prefix for the keys of suppressible messages, so a key stays the same across runs
@@ -132,7 +133,7 @@ namespace ZenneRo.Dialogs
             this.isShareOwner = isShareOwner;
             // Created only by this constructor; the parameterless one leaves the queue null, which
             // OnClosing allows for.
-            messages = new Queue<DialogMessage>(10);
+            messages = new ConcurrentQueue<DialogMessage>();
             try
             {
                 InitializeCef();
@@ -230,7 +231,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyRegisterNotAllowed()
         {
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserRegistrationStopped,
                     Resources.BrowserRegistrationTitle));
@@ -242,7 +243,7 @@ namespace ZenneRo.Dialogs
             // The message names the sharer's address, not the login address passed in.
             var message = string.Format(Resources.BrowserLoginEmailMismatchInfo, sharer.Address);
 
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     message,
                     Resources.BrowserLoginEmailMistmatchTitle,
@@ -259,7 +260,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyOwnerCannotLeaveShare()
         {
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserSharingOwnerLeaveMessage,
                     Resources.BrowserSharingOwnerLeaveTitle,
@@ -272,7 +273,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifySettingMemberInviteNotSupported()
         {
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserMemberInviteBlockInfo,
                     Resources.BrowserMemberInviteBlockTitle,
@@ -283,7 +284,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyChangeOwnerNotSupported()
         {
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserChangeOwnerInfo,
                     Resources.BrowserChangeOwnerTitle,
@@ -314,7 +315,7 @@ namespace ZenneRo.Dialogs
                 }
             };
 
-            lock (messages) messages.Enqueue(message);
+            messages.Enqueue(message);
             ShowDialogMessages();
         }
 
@@ -336,7 +337,7 @@ namespace ZenneRo.Dialogs
         public void NotifyShareInstructions(string encryptedDirectoryName)
         {
             var message = string.Format(Resources.BrowserSharingHandling, decryptedDirectoryName, encryptedDirectoryName);
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     message,
                     Resources.BrowserSharingInstructionTitle,
@@ -348,7 +349,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyNewShare()
         {
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     Resources.BrowserNewSharingInfo,
                     Resources.BrowserNewSharingTitle,
@@ -360,7 +361,7 @@ namespace ZenneRo.Dialogs
 
         public void NotifyMessage(MessageBoxIcon icon, string message)
         {
-            lock (messages) messages.Enqueue(
+            messages.Enqueue(
                 new DialogMessage(
                     message,
                     Resources.BrowserNavigateBlockTitle,
@@ -469,7 +470,10 @@ namespace ZenneRo.Dialogs
             Load -= BrowserFormLoaded;
             if (messages != null)
             {
-                lock (messages) messages.Clear();
+                DialogMessage dropped;
+                while (messages.TryDequeue(out dropped))
+                {
+                }
             }
 
             if (webView != null)
@@ -741,14 +745,13 @@ namespace ZenneRo.Dialogs
                 () =>
                 {
                     bool stopGlobalProgress = false;
-                    while (messages.Count > 0)
+                    DialogMessage message;
+                    while (messages.TryDequeue(out message))
                     {
                         // The flag is set on the UI thread inside the task. A second call made
                         // before the task starts can schedule another loop, which then finds the
                         // queue empty or shares the messages.
                         isShowingMessage = true;
-                        DialogMessage message;
-                        lock (messages) message = messages.Dequeue();
                         DialogResult result;
                         // Messages with a key use the native box with a "don't show again" check
                         // box, which shows no custom buttons or icon and reports a response from
