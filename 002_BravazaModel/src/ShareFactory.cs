@@ -310,11 +310,12 @@ namespace Bravaza.Model
                 }
 
                 var encryptedShareRoot = Path.Combine(_encryptedRoot.FullName, sharedFolder.EncryptedPath, sharedFolder.EncryptedName);
-                // The pattern matches only entries whose name is exactly ten characters plus
-                // ".bravaza", the same form CreateEmptyShareRootFolder and MoveContentsToOwnStore
-                // build from the first ten characters of a guid; the metafiles ".bravaza" and
-                // ".shared.bravaza" are not matched.
-                var itemlist = Directory.GetFileSystemEntries(encryptedShareRoot, "??????????.bravaza", SearchOption.AllDirectories).ToList();
+                // Items are named with ten characters plus ".bravaza", the same form
+                // CreateEmptyShareRootFolder and MoveContentsToOwnStore build from the first ten
+                // characters of a guid. A "?" in the pattern also matches no character, so the
+                // metafiles ".bravaza" and ".shared.bravaza" are left out by the name length.
+                var itemlist = Directory.GetFileSystemEntries(encryptedShareRoot, "??????????.bravaza", SearchOption.AllDirectories)
+                    .Where(entry => Path.GetFileNameWithoutExtension(entry).Length == 10).ToList();
                 // The whole tree is listed before anything is moved, so the total stays fixed
                 // while items are rewritten into the new root.
                 rpa.TotalNumberOfFiles = itemlist.Count;
@@ -399,19 +400,19 @@ namespace Bravaza.Model
                 try
                 {
                     // The old encrypted folder is deleted only when the share actually moved to a
-                    // different path, and the commit happens only if that delete does not throw;
-                    // an IOException from the delete skips the commit and is only logged.
+                    // different path; an IOException from the delete is only logged, and the
+                    // commit below keeps the moved items' share root and store either way.
                     if (!oldRoot.Equals(newDir.FullName.Remove(0, _encryptedRoot.FullName.Length + 1)))
                     {
                         Action deleteOldDir = () => DeleteOldDir(encryptedShareRoot);
                         deleteOldDir.TryUpToNTimes(3, 1000);
                     }
-                    DB.CommitTransaction(connection);
                 }
                 catch (IOException ioe)
                 {
                     Log.Warn("Could not delete old encrypted folder " + encryptedShareRoot, ioe);
                 }
+                DB.CommitTransaction(connection);
             }
             catch (DirectoryNotFoundException)
             {

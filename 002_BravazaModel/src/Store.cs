@@ -145,6 +145,7 @@ namespace Bravaza.Model
             BravazaGuid ownerGuid = null;
             Collection<StoreUser> users = new Collection<StoreUser>();
             var userSecrets = new List<byte[]>();
+            Dictionary<string, string> userProperties = null;
 
             if (wsStore.storeUsers != null)
             {
@@ -172,6 +173,7 @@ namespace Bravaza.Model
                     if (wsStoreUser.storeUserGuid.Equals(BravazaAppContextFactory.AppContext.CurrentUser.Guid.ToString()))
                     {
                         userSecrets = new List<byte[]>(wsStoreUser.secrets);
+                        userProperties = users.Last().Properties;
                     }
                 }
             }
@@ -224,9 +226,10 @@ namespace Bravaza.Model
 
                 try
                 {
-                    // With the server's store properties used as the user properties, this makes
-                    // no extra call; a missing userSecret leaves the path null.
-                    store._contentPath = store.GetContentPathFromUserProps(store.Properties);
+                    // The content path is kept in the current user's own store-user properties,
+                    // so this makes no extra call; the store's properties stand in when the user
+                    // is not among the store users. A missing userSecret leaves the path null.
+                    store._contentPath = store.GetContentPathFromUserProps(userProperties ?? store.Properties);
                 }
                 catch (CryptographicException)
                 {

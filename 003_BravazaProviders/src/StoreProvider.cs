@@ -210,8 +210,8 @@ namespace Bravaza.Providers
         }
 
         /// <summary>
-        /// Store.CreateFromWSStore reads a store's properties as the current user's store-user
-        /// properties (user secret and content path), so those are put there.
+        /// A store's properties are read as the current user's store-user properties (user
+        /// secret and content path, see GetUserProperties), so those are put there.
         /// </summary>
         private StoreService.Store WithUserProperties(StoreService.Store store)
         {

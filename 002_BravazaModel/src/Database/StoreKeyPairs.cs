@@ -87,6 +87,7 @@ namespace Bravaza.Model.Database
                 }
             };
             Api.JetCreateIndex2(session, _storesTableId, indices, indices.Length);
+            Api.JetCloseTable(session, _storesTableId);
 
             // The constructor reopens the table and resolves the column ids again by name.
             return new StoreKeyPairs(instance, dbFile, session, dbid);

@@ -129,7 +129,10 @@ namespace Bravaza.Model.Filesystem
             {
                 Log.Warn("Unable to handle " + args.Item.OperationArgs.ChangeType + " of " + item.FullRelativePath + " - undoing database update", e);
                 OnFileConflict(args.Item, e);
-                _retryQueue.Put(args.Item);
+                // Dispose drops the queue; a retry pass that was still running drops the event.
+                var retryQueue = _retryQueue;
+                if (retryQueue != null)
+                    retryQueue.Put(args.Item);
             }
             finally
             {

@@ -22,7 +22,7 @@ namespace Bravaza.Model.Filesystem
 
         private static readonly ConcurrentDictionary<BravazaGuid, AutoResetEvent> DeleteWaits = new ConcurrentDictionary<BravazaGuid, AutoResetEvent>();
 		private static readonly ConcurrentDictionary<string, AutoResetEvent> SpecialDeleteWaits = new ConcurrentDictionary<string, AutoResetEvent>();
-		private static string specialFileDestination;
+		private static readonly ConcurrentDictionary<string, string> SpecialFileDestinations = new ConcurrentDictionary<string, string>();
 
         private static ILog logger;
         private readonly IFileCryptFactory _fileCryptFactory;
@@ -171,21 +171,20 @@ namespace Bravaza.Model.Filesystem
 		        {
                     // A marker delete may be half of a move, so it is judged on a worker thread
                     // after a wait, which keeps the event thread from blocking; a fault in that
-                    // task is rethrown in the continuation.
+                    // task is logged by the continuation.
                     Task.Factory.StartNew(() => HandleSpecialFileDeletion(e))
-                        .ContinueWith(task => { throw task.Exception.GetBaseException(); }, TaskContinuationOptions.OnlyOnFaulted);
+                        .ContinueWith(task => Log.Error("Error when handling the deletion of " + e.FullPath, task.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
 		        }
 		        else
 		        {
 		            // A create or change on a marker path that still has a pending delete wait
-		            // means the file came back; the destination is recorded before Set so the
-		            // waiting thread can read it.
-		            if(SpecialDeleteWaits.ContainsKey(e.FullPath))
+		            // means the file came back; the destination is recorded under the waited path
+		            // before Set so the waiting thread reads its own.
+		            AutoResetEvent specialDeleteWait;
+		            if(SpecialDeleteWaits.TryGetValue(e.FullPath, out specialDeleteWait))
 		            {
-		                // specialFileDestination is one static field shared by all pending marker
-		                // deletes, so two overlapping waits can read each other's destination.
-		                specialFileDestination = e.FullPath;
-		                SpecialDeleteWaits[e.FullPath].Set();
+		                SpecialFileDestinations[e.FullPath] = e.FullPath;
+		                specialDeleteWait.Set();
 		            }
 		        }
             }
@@ -198,11 +197,12 @@ namespace Bravaza.Model.Filesystem
                         throw new UnableToCreateConnectionException();
                     // A create for an item whose delete is still waiting in ReceiveCreateEvent is
                     // treated as the second half of a move or rename.
-                    if (e.ChangeType == WatcherChangeTypes.Created && knownItem != null && DeleteWaits.ContainsKey(knownItem.Guid))
+                    AutoResetEvent deleteWait;
+                    if (e.ChangeType == WatcherChangeTypes.Created && knownItem != null && DeleteWaits.TryGetValue(knownItem.Guid, out deleteWait))
                     {
                         // Set releases the pending delete so that it becomes a move rather than a
                         // removal of the item.
-                        DeleteWaits[knownItem.Guid].Set(); // Deal with DELETE, if this is part of a MOVE or RENAME operation
+                        deleteWait.Set(); // Deal with DELETE, if this is part of a MOVE or RENAME operation
                                                            // Get the newly created, non-temporary version of the object
                         IFilesystemObject createdItem = DecryptDescriptor(connection, e.FullPath);
                         if (createdItem == null)
@@ -320,6 +320,8 @@ namespace Bravaza.Model.Filesystem
 			if (SpecialDeleteWaits[args.FullPath].WaitOne(DeleteSpecialFileTimeout))
 			{
 				SpecialDeleteWaits.TryRemove(args.FullPath, out temp);
+				string specialFileDestination;
+				SpecialFileDestinations.TryRemove(args.FullPath, out specialFileDestination);
 				Log.DebugFormat("Metadatafile wasn't deleted after all. It was moved to {0}", specialFileDestination);
 				if (specialFileDestination == null)
 					return;
@@ -330,7 +332,6 @@ namespace Bravaza.Model.Filesystem
 				// The rename uses root-relative paths, with the destination's root prefix and
 				// separator removed.
 				Queue.Put(null, new RenamedEventArgs(WatcherChangeTypes.Renamed, RootFolder.FullName, specialFileDestination.Remove(0, RootFolder.FullName.Length + 1), args.Name));
-				specialFileDestination = string.Empty;
 			}
 			else
 			{
@@ -371,8 +372,10 @@ namespace Bravaza.Model.Filesystem
 						if (ClaimMoveOperation(folder.StoreGuid.ToString()))
 						{
 							// The move starts once after KickOutCheckWait (5000 ms), with period
-							// -1 meaning no repeat; the timer is not kept in any field.
-							new Timer(MoveToOwnStore, folder, KickOutCheckWait, -1);
+							// -1 meaning no repeat; its own callback holds the timer, so it is not
+							// collected before it fires, and disposes it then.
+							Timer moveTimer = null;
+							moveTimer = new Timer(state => { moveTimer.Dispose(); MoveToOwnStore(state); }, folder, KickOutCheckWait, -1);
 						}
 						else
 						{

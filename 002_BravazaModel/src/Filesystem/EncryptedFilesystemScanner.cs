@@ -204,10 +204,11 @@ namespace Bravaza.Model.Filesystem
                                 if (dbItem.Type == "Folder") 
                                 {
                                     // The folder is deleted recursively, which removes its whole
-                                    // plain subtree.
-                                    Directory.Delete(deletePath, true);
+                                    // plain subtree; a plain copy that is already gone is skipped.
+                                    if (Directory.Exists(deletePath))
+                                        Directory.Delete(deletePath, true);
                                 }
-                                else
+                                else if (File.Exists(deletePath))
                                 {
                                     File.Delete(deletePath);
                                 }

@@ -74,7 +74,8 @@ namespace Bravaza.Model.Filesystem
         public bool HasItem(BravazaGuid guid)
         {
             // Checks a snapshot of the queue, so items taken during the check don't disturb it.
-            return this._queue.ToArray().Any(item => item.Item.Guid.Equals(guid));
+            // Null items and items without an Item, which Put also queues, never match.
+            return this._queue.ToArray().Any(item => item != null && item.Item != null && item.Item.Guid.Equals(guid));
         }
 
         /// <summary>

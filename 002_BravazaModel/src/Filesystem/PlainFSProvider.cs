@@ -477,8 +477,11 @@ namespace Bravaza.Model.Filesystem
                                 args.Item.OperationArgs.ChangeType);
             }
             // Events are always put in this provider's own retry queue. Its ItemInserted event
-            // calls HandleEvent again.
-            _retryQueue.Put(args.Item);
+            // calls HandleEvent again. Dispose drops the queue, and a retry pass that was still
+            // running then drops the event.
+            var retryQueue = _retryQueue;
+            if (retryQueue != null)
+                retryQueue.Put(args.Item);
         }
 
         private bool DeleteOnLocalFilesystem(Collection<IFilesystemObject> item)
@@ -494,7 +497,7 @@ namespace Bravaza.Model.Filesystem
                 {
                     File.Delete(fullPath);
                 }
-                catch (IOException e)
+                catch (Exception e)
                 {
                     try
                     {
@@ -636,11 +639,12 @@ namespace Bravaza.Model.Filesystem
                         finally
                         {
                             // The temp file is always removed. When the item moved, the old plain
-                            // copy is deleted even if decryption failed. The ordinal comparison
-                            // means a case-only path change counts as a move.
+                            // copy is deleted even if decryption failed. The comparison ignores
+                            // case, as Windows paths do, so after a case-only rename the file just
+                            // written is not deleted as the old copy.
                             targetFileInfo.Delete();
                             if (oldItem != null &&
-                                !fullSrcPath.Equals(fullDstPath, StringComparison.Ordinal))
+                                !fullSrcPath.Equals(fullDstPath, StringComparison.OrdinalIgnoreCase))
                             {
                                 var oldInfo = new FileInfo(fullSrcPath);
                                 if (oldInfo.Exists)

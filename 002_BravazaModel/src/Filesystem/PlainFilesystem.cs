@@ -99,10 +99,11 @@ namespace Bravaza.Model.Filesystem
                 return;
             }
 
-            if (e.ChangeType == WatcherChangeTypes.Created && knownItem != null && DeleteWaits.ContainsKey(knownItem.Guid))
+            AutoResetEvent deleteWait;
+            if (e.ChangeType == WatcherChangeTypes.Created && knownItem != null && DeleteWaits.TryGetValue(knownItem.Guid, out deleteWait))
             {
                 // The pending delete of this item is half of a move.
-                DeleteWaits[knownItem.Guid].Set();
+                deleteWait.Set();
             }
 
             var relativePath = RelativePath(e.FullPath);

@@ -70,7 +70,7 @@ namespace Bravaza.Model.Filesystem
             }
 
             // Works on a snapshot, so items added or taken during the scan may be missed.
-            return _queue.ToArray().Any(item => item.Item.Guid.Equals(guid));
+            return _queue.ToArray().Any(item => item != null && item.Item != null && item.Item.Guid.Equals(guid));
         }
 
         public void Dispose()

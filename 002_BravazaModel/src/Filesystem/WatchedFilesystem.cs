@@ -29,7 +29,7 @@ namespace Bravaza.Model.Filesystem
         private readonly IFilesystemScanner _scanner;
         private readonly ILocalDB _db;
         private readonly IShareFactory _shareFactory;
-        private bool _listen = true;
+        private CancellationTokenSource _listen = new CancellationTokenSource();
 
         #region Properties
 
@@ -154,11 +154,12 @@ namespace Bravaza.Model.Filesystem
 
         public void StartWatching()
         {
-            _listen = true;
+            _listen = new CancellationTokenSource();
+            var listen = _listen.Token;
 #pragma warning disable 0219
-            // Each call starts a new listener task. Calling it again without StopWatching leaves
-            // two listeners taking from the same queue.
-            Task.Factory.StartNew(EventListener);
+            // Each call starts a new listener task with its own token. Calling it again without
+            // StopWatching leaves two listeners taking from the same queue.
+            Task.Factory.StartNew(() => EventListener(listen));
             Watcher.EnableRaisingEvents = true;
             Log.Debug("*** Started watching file system events under " + RootFolder.FullName + "***");
         }
@@ -166,8 +167,9 @@ namespace Bravaza.Model.Filesystem
         public void StopWatching()
         {
             Watcher.EnableRaisingEvents = false;
-            // A listener blocked in Take only sees this flag after it takes its next item.
-            _listen = false;
+            // This ends the listener's Take, so a later StartWatching does not leave it running
+            // beside the new one.
+            _listen.Cancel();
             Log.Debug("*** Stopped watching file system events under " + RootFolder.FullName + "***");
         }
 
@@ -304,16 +306,25 @@ namespace Bravaza.Model.Filesystem
         /// <summary>
         /// A queue event listener prevents more than 1 server HunkChange from taking place (first has to finish before new one can begin) and also gathers multiple events to be sure a complete operation or set of operations should take place. It also treates all different kinds of possible events in order to initiate the correct HunkChange. 
         /// </summary>
-        private void EventListener()
+        private void EventListener(CancellationToken listen)
         {
             ReportProgressArgument reportProgressArgument = null;
             int progressCount = 0;
 
-            while (_listen)
+            while (!listen.IsCancellationRequested)
             {
-                // Take blocks until an item arrives. Each pass ends in the finally block, so
-                // progress and completion are reported even when the item is skipped or fails.
-                QueuedItem queuedItem = _eventQueue.Take();  // Blocking
+                // Take blocks until an item arrives or StopWatching cancels it. Each pass ends in
+                // the finally block, so progress and completion are reported even when the item
+                // is skipped or fails.
+                QueuedItem queuedItem;
+                try
+                {
+                    queuedItem = _eventQueue.Take(listen);  // Blocking
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
                 if (queuedItem.QueuedDelay > TimeSpan.Zero)
                 {
                     var sleepUntil = queuedItem.QueuedTime + queuedItem.QueuedDelay;
@@ -496,11 +507,18 @@ namespace Bravaza.Model.Filesystem
                     {
                         Log.Debug("Directory not found when trying to delete " + queuedItem.OperationArgs.FullPath + " - OK!");
                     }
+                    else if (!Directory.Exists(Path.GetDirectoryName(queuedItem.OperationArgs.FullPath)))
+                    {
+                        // The event's own folder is gone, so the path cannot come back without
+                        // events of its own; the event is dropped.
+                        Log.DebugFormat("Folder of {0} is gone - dropping its {1} event", queuedItem.OperationArgs.FullPath, queuedItem.OperationArgs.ChangeType);
+                    }
                     else
                     {
                         Log.DebugFormat("Directory not found when performing {0} on {1} - retrying", queuedItem.OperationArgs.ChangeType, queuedItem.OperationArgs.FullPath);
-                        // This retry has no TryCount limit. The sleep blocks the listener thread,
-                        // so it throttles how often the event comes back.
+                        // This retry has no TryCount limit while the event's folder exists. The
+                        // sleep blocks the listener thread, so it throttles how often the event
+                        // comes back.
                         Thread.Sleep(500);
                         QueueUniqueEvent(queuedItem);
                     }
