@@ -189,9 +189,9 @@ namespace ZenneRo
                             return;
                         }
                         
-                        // Prefix test on the raw path: a sibling such as "C:\Bravaza2" also
-                        // starts with "C:\Bravaza" and is refused.
-                        if (workFolder.Text.StartsWith(BravazaAppContextFactory.AppContext.BravazaPath.FullName, StringComparison.OrdinalIgnoreCase))
+                        // A folder inside the current one is refused; a sibling such as
+                        // "C:\Bravaza2" is not inside "C:\Bravaza".
+                        if (newFolder.IsChildOf(BravazaAppContextFactory.AppContext.BravazaPath))
                         {
                             MessageBox.Show(Properties.Resources.CannotMoveWorkFolderIntoItself);
                             return;

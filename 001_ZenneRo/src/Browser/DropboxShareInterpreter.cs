@@ -46,8 +46,8 @@ namespace ZenneRo.Browser
         private static readonly string MemberInvite = ShareAjax + "change_sf_perm";
         private static readonly string ChangeOwner = ShareAjax + "change_sf_owner";
         private static readonly string CommentParam = "custom_message=";
-        private static readonly string AllowMemberInvite = "&allow_other_members_to_share=all";
-        private static readonly string DontAllowMemberInvite = "&allow_other_members_to_share=me";
+        private static readonly string AllowMemberInvite = "allow_other_members_to_share=all";
+        private static readonly string DontAllowMemberInvite = "allow_other_members_to_share=me";
 
         private const string ReloginUrl = "http://bravaza.com/relogin";
         private const int DelayMilliseconds = 2000;
@@ -714,9 +714,16 @@ namespace ZenneRo.Browser
                     // Need to sleep a bit so that any possible parallel thread has
                     // time to notify about not synced properly.
                     Thread.Sleep(WaitForSyncRequest);
-                    if (this.showShareInstructions)
+                    // Two calls within the sleep both get here; the flag is taken under the lock,
+                    // so only one of them shows the instructions.
+                    bool show;
+                    lock (this.requestStates)
                     {
-                        this.hasShownSharingInfo = true;
+                        show = this.showShareInstructions && !this.hasShownSharingInfo;
+                        this.hasShownSharingInfo |= show;
+                    }
+                    if (show)
+                    {
                         Log.Info("> Notify about adding recipients");
                         this.shareUi.NotifyShareInstructions(this.directory);
                     }
@@ -770,8 +777,8 @@ namespace ZenneRo.Browser
         private void CheckAndModifyMemberInvite(IRequest request)
         {
             var body = request.Body;
-            // Matches only when the parameter is preceded by '&'. It is forced to "me" so that
-            // only the owner can invite.
+            // Matches the parameter wherever it stands in the body, first or after '&'. It is
+            // forced to "me" so that only the owner can invite.
             if (body.Contains(AllowMemberInvite))
             {
                 this.shareUi.NotifyMemberInviteRestrictions();

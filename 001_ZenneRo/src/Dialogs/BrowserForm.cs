@@ -657,7 +657,13 @@ namespace ZenneRo.Dialogs
                         }
 
                         Log.Debug("Dropbox share interpreter got initialized and share got prepared.");
-                    });
+                    }).ContinueWith(
+                        task =>
+                            {
+                                Log.Error("Failure while preparing the share", task.Exception.GetBaseException());
+                                ShowInitFailureAndClose();
+                            },
+                        TaskContinuationOptions.OnlyOnFaulted);
             
             Win32UiUtilities.TrySetWindowForeground(Handle);
             // Forces the first layout so the browser fills the area below the header.
@@ -801,6 +807,11 @@ namespace ZenneRo.Dialogs
                 if (toolStripContainer1 != null)
                 {
                     toolStripContainer1.Dispose();
+                }
+
+                if (borderPen != null)
+                {
+                    borderPen.Dispose();
                 }
             }
 

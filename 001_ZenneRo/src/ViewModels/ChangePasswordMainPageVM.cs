@@ -363,10 +363,10 @@ namespace ZenneRo.ViewModels
             }
             finally
             {
-                // Runs on every path. Next is enabled again and the answer field gets focus, on
-                // top of any focus flag set above.
+                // Runs on every path. Next is enabled again and the answer field gets focus,
+                // unless a wrong code put the focus on the code field above.
                 this._canGoNext = true;
-                IsAnswerFocused = true;
+                IsAnswerFocused = !IsCodeFocused;
                 NotifyAllFocusProperties();
                 Notify(() => IsValid);
             }
