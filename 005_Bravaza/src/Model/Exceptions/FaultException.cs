@@ -68,7 +68,17 @@ namespace Bravaza.Model.Exceptions
         }
 
 
-        protected FaultException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        protected FaultException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            _code = info.GetInt32("Code");
+        }
+
+        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Code", _code);
+        }
 
         public int Code
         {
