@@ -95,6 +95,9 @@ namespace Bravaza.Tests.Services
         [Fact]
         public void EventsNotifiedOnAnotherThreadWhileFlushesRunAreEachSentOnce()
         {
+            // Each flush sends its hits in parallel, each blocking a pool thread on its answer;
+            // enough pool threads keep the sends from queueing behind each other.
+            ThreadPool.SetMinThreads(64, 64);
             using (var server = new BravazaServer.BravazaServer())
             {
                 server.Start();
