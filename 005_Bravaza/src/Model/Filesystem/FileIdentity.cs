@@ -41,10 +41,10 @@ namespace Bravaza.Model.Filesystem
         public FileIdentity(uint highIdentity, uint lowIdentity, uint volumeSerialNumber)
         {
             // not simply a cast, as that does not fill the higher bits with the same value
-            long _high = highIdentity;
+            long high = highIdentity;
             // Example: high 0x1 and low 0x2 give 0x0000000100000002. A high value above 0x7FFFFFFF
             // makes the id negative.
-            _fileIdentity = (_high << 32);
+            _fileIdentity = (high << 32);
             // The uint is widened to long without sign extension, so the low half never spills
             // into the high half.
             _fileIdentity += lowIdentity;
