@@ -8,21 +8,21 @@ namespace Bravaza.Services
 {
     public class WcfServer
     {
-        private ServiceHost _svh;
+        private ServiceHost _serviceHost;
 
         static WcfServer instance;
 
         public void Start()
         {
-            _svh = new ServiceHost(typeof(WcfService), new Uri("net.pipe://localhost"));
-            _svh.AddServiceEndpoint(typeof(IWcfService), new NetNamedPipeBinding(), "bravaza");
-            _svh.Open();
+            _serviceHost = new ServiceHost(typeof(WcfService), new Uri("net.pipe://localhost"));
+            _serviceHost.AddServiceEndpoint(typeof(IWcfService), new NetNamedPipeBinding(), "bravaza");
+            _serviceHost.Open();
             Console.WriteLine("Server : running");
         }
 
         public void Stop() {
-            if(_svh != null)
-                _svh.Close();
+            if(_serviceHost != null)
+                _serviceHost.Close();
             instance = null;
         }
 
