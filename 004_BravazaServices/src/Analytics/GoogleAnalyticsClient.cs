@@ -36,7 +36,7 @@ namespace Bravaza.Services.Analytics
         private readonly string appName;
         private readonly string clientIdentity;
         private readonly Version clientVersion;
-        private readonly IConnectionMonitor cm;
+        private readonly IConnectionMonitor connectionMonitor;
 
         /// <summary>
         /// Cache of common parameters keyed by notification type ("event", "exception", "appview",
@@ -82,7 +82,7 @@ namespace Bravaza.Services.Analytics
             this.appName = appName;
             this.clientIdentity = clientIdentity ?? Guid.NewGuid().ToString();
             this.clientVersion = clientVersion;
-            cm = connectionMonitor;
+            this.connectionMonitor = connectionMonitor;
             timer = new System.Threading.Timer(ProcessNotificationQueue, queuedNotifications,
                                                UseInitialDelay ? reportingInterval : TimeSpan.Zero, reportingInterval);
         }
@@ -350,8 +350,7 @@ namespace Bravaza.Services.Analytics
         /// <returns>The request for the provided URI</returns>
         protected virtual HttpWebRequest CreateRequest(Uri uri)
         {
-            var request = WebRequest.Create(uri) as HttpWebRequest;
-            return request;
+            return WebRequest.Create(uri) as HttpWebRequest;
         }
 
         private void WritePayloadToRequest(HttpWebRequest request, string payload)
@@ -402,7 +401,7 @@ namespace Bravaza.Services.Analytics
                 throw new ArgumentException("The Time callback got invalid type. Expected BlockingCollection.", "state");
             // Skips the whole flush while offline. The queue keeps growing until the connection
             // comes back.
-            if(cm.OnlineStatus < OnlineLevel.Online) return;
+            if(connectionMonitor.OnlineStatus < OnlineLevel.Online) return;
             try
             {
                 ProcessNotificationInParallel(notificationQueue);
