@@ -45,7 +45,7 @@ namespace Bravaza.Services
         public static IAsymmetricCryptService GetAsymmetricService(byte[] privateKey, SecureString password)
         {
             // Load the .pfx file.
-            X509Certificate2 test = new X509Certificate2(privateKey, password, X509KeyStorageFlags.Exportable);
+            X509Certificate2 certificate = new X509Certificate2(privateKey, password, X509KeyStorageFlags.Exportable);
 
             // Parameters for HSM.
             CspParameters cspParameters = new CspParameters();
@@ -57,7 +57,7 @@ namespace Bravaza.Services
             cspParameters.KeyPassword = null;
 
             // Throws when the data holds no private key or a key that is not RSA.
-            return new RSACryptoService((RSACryptoServiceProvider)(test.PrivateKey), test);
+            return new RSACryptoService((RSACryptoServiceProvider)(certificate.PrivateKey), certificate);
         }
     }
 }

@@ -58,13 +58,13 @@ namespace Bravaza.Services {
             }
 
             var salt = Encoding.UTF8.GetBytes(Salt);
-            var pdkdf = new PasswordDeriveBytes(passphrase.GetBytes(), salt) {
+            var pbkdf = new PasswordDeriveBytes(passphrase.GetBytes(), salt) {
                     IterationCount = IterationCount,
                     HashName = Hashname
                 };
 
             var instance = new RijndaelSymmetric();
-            instance._sa.Key = instance._instanceKey = pdkdf.GetBytes(KeyLength);
+            instance._sa.Key = instance._instanceKey = pbkdf.GetBytes(KeyLength);
             instance._sa.IV = Encoding.UTF8.GetBytes(IVString);
 
             _instance = instance;
@@ -344,7 +344,7 @@ namespace Bravaza.Services {
                     throw new ArgumentNullException("sourceStream", "Source stream is null!");
                 }
 
-                var sf = new FileOperationProgress() {
+                var progress = new FileOperationProgress() {
                         FileNumber = 1,
                         TotalNumberOfFiles = 1,
                         FileSize = sourceStream.Length,
@@ -367,7 +367,7 @@ namespace Bravaza.Services {
                         totalRead += bytesRead;
 
                         cs.Write(inBlock, 0, bytesRead);
-                        OnCryptProgress(Convert.ToInt32((totalRead * 100) / maxOffset), sf);
+                        OnCryptProgress(Convert.ToInt32((totalRead * 100) / maxOffset), progress);
 
                         md5.TransformBlock(inBlock, 0, bytesRead, inBlock, 0);
                     }
