@@ -359,8 +359,8 @@ namespace Bravaza.Services.Configuration
         if (!deviceConfigurationFile.Exists)
         {
           // Check for legacy configuration files
-          var yooDirAppData = new FileInfo(Path.Combine(localAppData.FullName, "branonix_device.config"));
-          if (yooDirAppData.Exists)
+          var legacyDeviceConfigurationFile = new FileInfo(Path.Combine(localAppData.FullName, "branonix_device.config"));
+          if (legacyDeviceConfigurationFile.Exists)
           {
             // The legacy file is renamed rather than copied, so after the first run only the new
             // name exists.
@@ -599,9 +599,7 @@ namespace Bravaza.Services.Configuration
       var localAppData = GetAppDataDir();
       // GetFileInDirectory rejects user names that would place the file outside the app data
       // directory, such as "..\\x".
-      var userConfig = GetFileInDirectory(localAppData.FullName, username + ConfigExtension);
-
-      return userConfig;     
+      return GetFileInDirectory(localAppData.FullName, username + ConfigExtension);
     }
 
     /// <summary>
@@ -650,8 +648,8 @@ namespace Bravaza.Services.Configuration
     /// <returns>FileInfo to the Bravaza app data directory</returns>
     public static DirectoryInfo GetAppDataDir()
     {
-      string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-      var directoryInfo = new DirectoryInfo(Path.Combine(file, DirectoryAppData));
+      string applicationData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+      var directoryInfo = new DirectoryInfo(Path.Combine(applicationData, DirectoryAppData));
       if (!directoryInfo.Exists)
       {
         directoryInfo.Create();
@@ -696,9 +694,9 @@ namespace Bravaza.Services.Configuration
 
         var userDeviceConfigFile = UserDeviceConfigFilePath(username);
         // Constructing the configuration replaces the shared Instance.
-        var c = new BravazaConfiguration(userconfig, userDeviceConfigFile);
-        c.Save();
-        return c;
+        var configuration = new BravazaConfiguration(userconfig, userDeviceConfigFile);
+        configuration.Save();
+        return configuration;
       }
       return null;
     }
@@ -716,14 +714,14 @@ namespace Bravaza.Services.Configuration
       {
         // Looks for an old-location config by turning the "Zenvivik" segment of the local app data
         // path into "Zenvivik AS".
-        var localAppData = GetFileInDirectory(
+        var oldConfigFile = GetFileInDirectory(
             System.Windows.Forms.Application.LocalUserAppDataPath.Replace("Zenvivik", "Zenvivik AS"), 
             userName + ConfigExtension
           );
-        if(localAppData.Exists)
+        if(oldConfigFile.Exists)
         {
           // We found the old configuration file, try and copy it
-          userConfig = MoveConfigurationFiles(userName, userConfig, localAppData);                     
+          userConfig = MoveConfigurationFiles(userName, userConfig, oldConfigFile);                     
         }
         else
         {
@@ -737,8 +735,7 @@ namespace Bravaza.Services.Configuration
         CreateNewUserDeviceConfigFile(userName);
       }
 
-      var conf = new BravazaConfiguration(userConfig, userDeviceConfig);
-      return conf;
+      return new BravazaConfiguration(userConfig, userDeviceConfig);
     }
 
     /// <summary>
