@@ -41,9 +41,7 @@ namespace Bravaza.Services
             Resources.Culture = cultureInfo;
             base.Validate(value, cultureInfo);
 
-            var str = value as string;
-
-            return Validate(str, cultureInfo);
+            return Validate(value as string, cultureInfo);
         }
 
         /// <summary>

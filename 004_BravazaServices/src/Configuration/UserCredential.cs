@@ -91,8 +91,7 @@ namespace Bravaza.Services.Configuration
         CheckEncryptState();
         // The password is decrypted through SecurityExtensions, not through the DPAPI seed, though
         // the seed is still checked first.
-        SecureString res = SecurityExtensions.DecryptSecure(this.PasswordBase64, false);
-        return res;
+        return SecurityExtensions.DecryptSecure(this.PasswordBase64, false);
       }
       set
       {
