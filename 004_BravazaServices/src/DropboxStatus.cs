@@ -56,14 +56,14 @@ namespace Bravaza.Services
 
                 // The path goes in as UTF-16, two bytes per char, so a path longer than 262 chars
                 // overruns the 524-byte buffer and throws.
-                byte[] buff = Encoding.Unicode.GetBytes(path);
+                byte[] pathBytes = Encoding.Unicode.GetBytes(path);
                 int i;
                 // Unused bytes stay zero, which ends the string for the reader.
-                for (i = 0; i < buff.Length; i++)
-                    _request.Buffer[i] = buff[i];
+                for (i = 0; i < pathBytes.Length; i++)
+                    _request.Buffer[i] = pathBytes[i];
 
-                byte[] buff2 = new byte[540];
-                MemoryStream memStream = new MemoryStream(buff2);
+                byte[] frame = new byte[540];
+                MemoryStream memStream = new MemoryStream(frame);
                 memStream.Write(BitConverter.GetBytes(_request.requestInfo), 0, sizeof(int));
                 memStream.Write(BitConverter.GetBytes(_request.processId), 0, sizeof(int));
                 memStream.Write(BitConverter.GetBytes(_request.threadId), 0, sizeof(int));
@@ -71,19 +71,19 @@ namespace Bravaza.Services
                 memStream.Write(_request.Buffer, 0, 524);
 
                 // The whole 540-byte frame is sent in one write.
-                pipeClient.Write(buff2, 0, 540);
+                pipeClient.Write(frame, 0, 540);
 
                 using (var sr = new StreamReader(pipeClient))
                 {
-                    char[] b = new char[1000];
+                    char[] reply = new char[1000];
                     // The reply may arrive in pieces; read until the status char is in.
                     int read = 0, count;
-                    while (read < 5 && (count = sr.Read(b, read, 1000 - read)) > 0)
+                    while (read < 5 && (count = sr.Read(reply, read, 1000 - read)) > 0)
                         read += count;
 
                     // The status digit is taken from the fifth char of the reply; anything other
                     // than '0', '1' or '2' is returned as that single char.
-                    char status = b[4];
+                    char status = reply[4];
 
                     if (status == '0')
                         return "PIPE_ERROR";
