@@ -15,7 +15,7 @@ namespace Bravaza.Services
         /// Creates the self sign certificate.
         /// </summary>
         [DllImport("crypt32.dll", SetLastError = true)]
-        public extern static IntPtr CertCreateSelfSignCertificate(IntPtr hProv, ref Capi.CRYPTOAPI_BLOB pSubjectIssuerBlob, uint dwFlagsm, ref Capi.CRYPT_KEY_PROV_INFO pKeyProvInfo, IntPtr pSignatureAlgorithm, IntPtr pStartTime, IntPtr pEndTime, IntPtr other);
+        public extern static IntPtr CertCreateSelfSignCertificate(IntPtr hProv, ref Capi.CRYPTOAPI_BLOB pSubjectIssuerBlob, uint dwFlags, ref Capi.CRYPT_KEY_PROV_INFO pKeyProvInfo, IntPtr pSignatureAlgorithm, IntPtr pStartTime, IntPtr pEndTime, IntPtr pExtensions);
         
         /// <summary>
         /// Converts an X.500 string to an encoded certificate name.
@@ -26,15 +26,15 @@ namespace Bravaza.Services
         /// <param name="pvReserved">The pv reserved.</param>
         /// <param name="pbEncoded">The pb encoded.</param>
         /// <param name="pcbEncoded">The PCB encoded.</param>
-        /// <param name="other">The other.</param>
+        /// <param name="ppszError">The other.</param>
         [DllImport("crypt32.dll", SetLastError = true)]
-        public extern static bool CertStrToName(uint dwCertEncodingType, string pszX500, uint dwStrType, IntPtr pvReserved, [Out][In] byte[] pbEncoded, ref uint pcbEncoded, IntPtr other);
+        public extern static bool CertStrToName(uint dwCertEncodingType, string pszX500, uint dwStrType, IntPtr pvReserved, [Out][In] byte[] pbEncoded, ref uint pcbEncoded, IntPtr ppszError);
 
         /// <summary>
         /// Frees the certificate context.
         /// </summary>
-        /// <param name="hCertStore">The h cert store.</param>
+        /// <param name="pCertContext">The h cert store.</param>
         [DllImport("crypt32.dll", SetLastError = true)]
-        public extern static bool CertFreeCertificateContext(IntPtr hCertStore);
+        public extern static bool CertFreeCertificateContext(IntPtr pCertContext);
     }    
 }
