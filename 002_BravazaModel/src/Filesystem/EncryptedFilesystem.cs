@@ -415,7 +415,7 @@ namespace Bravaza.Model.Filesystem
 			}
 			catch (Exceptions.FaultException ex)
 			{
-				Log.DebugFormat("FaultException when trying to get or set userProperty: {0}", ((Exception)ex).Message);
+				Log.DebugFormat("FaultException when trying to get or set userProperty: {0}", ex.Message);
 			}
 			catch (CommunicationException ex)
 			{

@@ -342,7 +342,7 @@ namespace Bravaza.Model.Filesystem
 
             // A name is compared only when nothing else has changed. The comparison is ordinal, so
             // a change in case alone counts as a change.
-            if (!changed && !((IDeletable)knownItem).InternalName.Equals(fileCrypt.GetProperty("name"), StringComparison.Ordinal))
+            if (!changed && !knownItem.InternalName.Equals(fileCrypt.GetProperty("name"), StringComparison.Ordinal))
             {
                 changed = true;
             }

@@ -602,15 +602,15 @@ namespace Bravaza.Model.Filesystem
                         // item, it is treated as up to date and is not decrypted again.
                         if (fileInfo.Exists)
                         {
-                            if (fileInfo.LastWriteTimeUtc.Equals(((IFilesystemObject) newFileItem).ModifiedDateTime))
+                            if (fileInfo.LastWriteTimeUtc.Equals(newFileItem.ModifiedDateTime))
                             {
                                 if (fileInfo.Length.Equals(newFileItem.Size))
                                 {
                                     Log.InfoFormat(
                                         "File {0} exists and is unchanged! --> don't update {1} ",
                                         fileInfo.FullName,
-                                        Path.Combine(((IFilesystemObject) newFileItem).EncryptedPath,
-                                                     ((IFilesystemObject) newFileItem).EncryptedName));
+                                        Path.Combine(newFileItem.EncryptedPath,
+                                                     newFileItem.EncryptedName));
                                     return true;
                                 }
                             }

@@ -403,7 +403,7 @@ namespace Bravaza.Model.Filesystem
                         {
                             if (task.Exception != null)
                             {
-                                Log.ErrorFormat("Error when handling a delete operation on {0}: {1}", ((IShareable)item).Guid, task.Exception.InnerException);
+                                Log.ErrorFormat("Error when handling a delete operation on {0}: {1}", item.Guid, task.Exception.InnerException);
                             }
                         }, TaskContinuationOptions.OnlyOnFaulted);
                     }
