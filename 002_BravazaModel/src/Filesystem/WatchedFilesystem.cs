@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Bravaza.Common;
 using Bravaza.Model.Database;
 using Bravaza.Model.Exceptions;
+using Bravaza.Model.Synchronization;
 using Bravaza.Services;
 using log4net;
 
@@ -643,7 +644,7 @@ namespace Bravaza.Model.Filesystem
 
             // Only sharing violations (32) and lock violations (33) are retried. Any other
             // IOException drops the item.
-            if (HR == 32 || HR == 33) // https://msdn.microsoft.com/en-us/library/windows/desktop/ms681382
+            if (HR == (int) Win32ErrorCodes.ERROR_SHARING_VIOLATION || HR == (int) Win32ErrorCodes.ERROR_LOCK_VIOLATION) // https://msdn.microsoft.com/en-us/library/windows/desktop/ms681382
             {
                 // The process cannot access the file because it is being used by another process.
                 // The process cannot access the file because another process has locked a portion of the file.
