@@ -132,11 +132,9 @@ namespace Bravaza.Model
                 _storeProvider = storeProvider;
             }
 
-            Store retVal;
             // The current user is passed as the creator of the new shared store.
             var wsStore = StoreProvider.CreateSharedStore(storeGuid, BravazaAppContextFactory.AppContext.CurrentUser.Guid, participants);
-            retVal = CreateFromWSStore(wsStore);
-            return retVal;
+            return CreateFromWSStore(wsStore);
         }
 
         public static Store CreateFromWSStore(Providers.StoreService.Store wsStore)

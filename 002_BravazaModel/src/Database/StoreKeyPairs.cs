@@ -169,8 +169,7 @@ namespace Bravaza.Model.Database
                     {
                         do
                         {
-                            var keyPair = GetFromCurrentRow(session, storeKeyPairsTable);
-                            keyPairs.Add(keyPair);
+                            keyPairs.Add(GetFromCurrentRow(session, storeKeyPairsTable));
                         } while (Api.TryMoveNext(session, storeKeyPairsTable));
                     }
                 }
@@ -217,8 +216,7 @@ namespace Bravaza.Model.Database
             var encodedPrivateKey = Api.RetrieveColumnAsString(session, table, _privateKeyColumn, Encoding.Unicode);
             
             // The private key is stored as Base64 text because every value column is LongText.
-            var keyPair = new KeyPair(publicKey, Convert.FromBase64String(encodedPrivateKey));
-            return keyPair;
+            return new KeyPair(publicKey, Convert.FromBase64String(encodedPrivateKey));
         }
 
         private byte[] GetSecretFromCurrentRow(Session session, Table table)

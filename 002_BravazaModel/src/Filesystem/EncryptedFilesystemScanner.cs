@@ -292,8 +292,7 @@ namespace Bravaza.Model.Filesystem
         {
             bool changed = false;
             // A difference under one second counts as unchanged, in either direction.
-            var encCreatedDiff = (item.CreationTimeUtc - knownItem.EncryptedCreated);
-            if (Math.Abs(encCreatedDiff.TotalSeconds) >= 1)
+            if (Math.Abs((item.CreationTimeUtc - knownItem.EncryptedCreated).TotalSeconds) >= 1)
             {
                 changed = true;
             }
@@ -331,10 +330,9 @@ namespace Bravaza.Model.Filesystem
                     changed = true;
                 }
 
-                var createdDiff = (createdFromFile - knownItem.CreatedDateTime);
                 // Here the limit is strictly greater than one second, while
                 // EncryptedPropertiesChanged uses one second or more.
-                if (Math.Abs(createdDiff.TotalSeconds) > 1 || Math.Abs((modifiedFromFile - knownItem.ModifiedDateTime).TotalSeconds) > 1)
+                if (Math.Abs((createdFromFile - knownItem.CreatedDateTime).TotalSeconds) > 1 || Math.Abs((modifiedFromFile - knownItem.ModifiedDateTime).TotalSeconds) > 1)
                 {
                     changed = true;
                 }

@@ -87,8 +87,7 @@ namespace Bravaza.Model.Filesystem
             }
             finally
             {
-                var ed = DateTime.Now;
-                Log.InfoFormat("Time used handling {0} tasks in {1} startup: {2:F3} s", tasks.Count, GetType(), (ed - startTime).TotalSeconds);
+                Log.InfoFormat("Time used handling {0} tasks in {1} startup: {2:F3} s", tasks.Count, GetType(), (DateTime.Now - startTime).TotalSeconds);
             }
 
             DBConnection connection = null;

@@ -198,9 +198,8 @@ namespace Bravaza.Model.Filesystem
         public override IFilesystemObject SetModified(DateTime modified)
         {
             this.ModifiedDateTime = modified;
-            Folder returnValue = new Folder(
+            return new Folder(
                 this.InternalName, this.Path, this.EncryptedName, this.EncryptedPath, this.Guid, this.ParentGuid, this.StoreGuid, this.NativeId, this.CreatedDateTime, this.ModifiedDateTime, this.EncryptedCreated, this.EncryptedModified) { DescriptorVersion = this.DescriptorVersion };
-            return returnValue;
         }
 
         public override void UpdateEncryptedProperties(DirectoryInfo encryptedRoot)

@@ -210,14 +210,12 @@ namespace Bravaza.Model.Filesystem
         {
             // Startup changes and watcher events are queued the same way, so the duplicate check
             // applies to both.
-            var queuedItem = new QueuedItem(null, args, 0);
-            QueueUniqueEvent(queuedItem);
+            QueueUniqueEvent(new QueuedItem(null, args, 0));
         }
 
         private void EventReceiver(object sender, FileSystemEventArgs e)
         {
-            var queuedItem = new QueuedItem(null, e, 0);
-            QueueUniqueEvent(queuedItem);
+            QueueUniqueEvent(new QueuedItem(null, e, 0));
         }
 
         /// <summary>
@@ -271,8 +269,7 @@ namespace Bravaza.Model.Filesystem
             {
                 try
                 {
-                    var min = _eventQueue.Min(x => x.QueuedTime + x.QueuedDelay);
-                    return min;
+                    return _eventQueue.Min(x => x.QueuedTime + x.QueuedDelay);
                 }
                 catch (InvalidOperationException)
                 {
@@ -434,8 +431,7 @@ namespace Bravaza.Model.Filesystem
                                         // one separator removed. For example, root C:\B and path
                                         // C:\B\x\y.txt give x\y.txt.
                                         var fsea = new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, path.Remove(0, RootFolder.FullName.Length + 1));
-                                        var qi = new QueuedItem(null, fsea, 0);
-                                        QueueUniqueEvent(qi);
+                                        QueueUniqueEvent(new QueuedItem(null, fsea, 0));
                                         count++;
                                     }
                                 }
