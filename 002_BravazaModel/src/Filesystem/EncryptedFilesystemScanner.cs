@@ -84,7 +84,7 @@ namespace Bravaza.Model.Filesystem
 
             // This is the path relative to the root. It relies on FullName starting with the root
             // path followed by one separator.
-            var itemName = item.FullName.Remove(0, RootFolder.FullName.Length + 1);
+            var relativePath = item.FullName.Remove(0, RootFolder.FullName.Length + 1);
             var fileCrypt = _fileCryptFactory.CreateFileCrypt(RootFolder);
             // A folder's metadata is stored in a .bravaza file inside it. If that file is
             // missing, the folder is skipped.
@@ -213,7 +213,7 @@ namespace Bravaza.Model.Filesystem
                                     File.Delete(deletePath);
                                 }
 
-                                changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, itemName));
+                                changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, relativePath));
                                 DB.CommitTransaction(connection);
                                 return;
                             }
@@ -225,7 +225,7 @@ namespace Bravaza.Model.Filesystem
                         if (IsEncrypted(item))
                         {
                             // The item is unknown (new???) and should be added in this sync session
-                            changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, itemName));
+                            changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, relativePath));
                         }
                         // Non-encrypted items that are not in the database are skipped without any
                         // event.
@@ -241,16 +241,16 @@ namespace Bravaza.Model.Filesystem
                     // for this item in the same scan.
                     if (PropertiesChanged(fileCrypt, dbItem))
                     {
-                        changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, itemName));
+                        changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, relativePath));
                     }
                     else if (!parentName.Equals(itemParent, StringComparison.Ordinal) || !dbItem.EncryptedName.Equals(item.Name, StringComparison.Ordinal))
                     {
                         var oldFullPath = Path.Combine(dbItem.EncryptedPath, dbItem.EncryptedName);
-                        changes.Enqueue(new RenamedEventArgs(WatcherChangeTypes.Renamed, RootFolder.FullName, itemName, oldFullPath));
+                        changes.Enqueue(new RenamedEventArgs(WatcherChangeTypes.Renamed, RootFolder.FullName, relativePath, oldFullPath));
                         // This is recorded so that deleted children under the old path can be
                         // redirected when Changes runs its final pass.
-                        PathChanges[oldFullPath] = itemName;
-                        Log.DebugFormat("Found move/rename of {0} to {1}", oldFullPath, itemName);
+                        PathChanges[oldFullPath] = relativePath;
+                        Log.DebugFormat("Found move/rename of {0} to {1}", oldFullPath, relativePath);
                     }
                     else if (item is DirectoryInfo && File.Exists(Path.Combine(item.FullName, ".shared.bravaza")))
                     {
@@ -267,14 +267,14 @@ namespace Bravaza.Model.Filesystem
                                 ?? BravazaAppContextFactory.AppContext.CurrentUser.GetStore(storeGuid, false);
                             if (store.Version < storeVersion)
                             {
-                                Log.DebugFormat("Found store root that has version increased from {0} to {1} at {2}", store.Version, storeVersion, itemName);
-                                changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, itemName));
+                                Log.DebugFormat("Found store root that has version increased from {0} to {1} at {2}", store.Version, storeVersion, relativePath);
+                                changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, relativePath));
                             }
                         }
                         catch (Exception ex)
                         {
-                            Log.Warn("Got exception when examining .shared.bravaza in folder " + itemName, ex);
-                            changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, itemName));
+                            Log.Warn("Got exception when examining .shared.bravaza in folder " + relativePath, ex);
+                            changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, relativePath));
                         }
                     }
 
@@ -303,10 +303,10 @@ namespace Bravaza.Model.Filesystem
 
             if (!changed)
             {
-                var fi = knownItem as FileItem;
+                var knownFile = knownItem as FileItem;
                 // The cast assumes that a FileItem in the database always matches a file on disk.
                 // A folder found where a file was recorded would throw here.
-                if (fi != null && fi.EncryptedSize != ((FileInfo)item).Length)
+                if (knownFile != null && knownFile.EncryptedSize != ((FileInfo)item).Length)
                 {
                     changed = true;
                 }

@@ -79,7 +79,7 @@ namespace Bravaza.Model.Filesystem
 
         protected override void CheckItem(FileSystemInfo item, ConcurrentQueue<FileSystemEventArgs> changes, BravazaGuid syncId)
         {
-            var itemName = item.FullName.Remove(0, RootFolder.FullName.Length + 1);
+            var relativePath = item.FullName.Remove(0, RootFolder.FullName.Length + 1);
             // The identity comes from the file system. If it is null, the item is looked up by
             // path only.
             var fileIdentity = FSInfo.GetFileIdentity(item);
@@ -100,7 +100,7 @@ namespace Bravaza.Model.Filesystem
                 }
                 if (dbItem == null)
                 {
-                    dbItem = DB.GetItem(connection, itemName);
+                    dbItem = DB.GetItem(connection, relativePath);
                     if (dbItem != null)
                     {
                         // An item found by path gets the current identity recorded, so that later
@@ -112,14 +112,14 @@ namespace Bravaza.Model.Filesystem
 
                 if (dbItem == null)
                 {
-                    Log.Debug("Adding unknown item " + itemName);
+                    Log.Debug("Adding unknown item " + relativePath);
 
-                    var containingFolder = Path.GetDirectoryName(itemName);
+                    var containingFolder = Path.GetDirectoryName(relativePath);
                     // A new item is reported only if it sits at the root or its parent is known.
                     // Items inside an unknown folder are expected to come with that folder.
                     if (string.IsNullOrEmpty(containingFolder) || ItemIsKnown(connection, containingFolder))
                     {
-                        changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, itemName));
+                        changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Created, RootFolder.FullName, relativePath));
                     }
                     else
                     {
@@ -132,7 +132,7 @@ namespace Bravaza.Model.Filesystem
 
                 try
                 {
-                    var itemData = dbItem.FullRelativePath;
+                    var dbItemPath = dbItem.FullRelativePath;
                     var finfo = item as FileInfo;
                     var dbFileItem = dbItem as IFileItem;
                     if (finfo != null && dbFileItem != null)
@@ -141,14 +141,14 @@ namespace Bravaza.Model.Filesystem
                         // of more than one second.
                         if (finfo.Length != dbFileItem.Size || Math.Abs((finfo.CreationTimeUtc - dbFileItem.CreatedDateTime).TotalSeconds) > 1 || Math.Abs((finfo.LastWriteTimeUtc - dbFileItem.ModifiedDateTime).TotalSeconds) > 1)
                         {
-                            Log.Debug("Adds a change event for " + itemName);
-                            changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, itemName));
+                            Log.Debug("Adds a change event for " + relativePath);
+                            changes.Enqueue(new FileSystemEventArgs(WatcherChangeTypes.Changed, RootFolder.FullName, relativePath));
                         }
                     }
 
                     // The on-disk path differs from the database path, so the item was moved or
                     // renamed.
-                    if (!item.FullName.Equals(Path.Combine(RootFolder.FullName, itemData), StringComparison.Ordinal))
+                    if (!item.FullName.Equals(Path.Combine(RootFolder.FullName, dbItemPath), StringComparison.Ordinal))
                     {
                         var dbFolder = dbItem as IFolder;
 
@@ -163,23 +163,23 @@ namespace Bravaza.Model.Filesystem
                         else
                         {
                             var containingFolder = Path.GetFileName(Path.GetDirectoryName(item.FullName));
-                            var dbParentFolderName = Path.GetFileName(Path.GetDirectoryName(Path.Combine(RootFolder.FullName, itemData)));
+                            var dbParentFolderName = Path.GetFileName(Path.GetDirectoryName(Path.Combine(RootFolder.FullName, dbItemPath)));
                             // This checks only the leaf name and the immediate parent's name. A
                             // move deeper in the tree is assumed to be covered by the rename of an
                             // ancestor.
-                            if (!item.Name.Equals(Path.GetFileName(itemData)) || containingFolder != null && ( !containingFolder.Equals(dbParentFolderName)))
+                            if (!item.Name.Equals(Path.GetFileName(dbItemPath)) || containingFolder != null && ( !containingFolder.Equals(dbParentFolderName)))
                             {
                                 changes.Enqueue(new RenamedEventArgs(
                                     WatcherChangeTypes.Renamed,
                                     RootFolder.FullName,
-                                    itemName,
-                                    itemData));
-                                PathChanges[itemData] = itemName;
-                                Log.DebugFormat("Found move/rename of {0} to {1}", itemData, item.Name);
+                                    relativePath,
+                                    dbItemPath));
+                                PathChanges[dbItemPath] = relativePath;
+                                Log.DebugFormat("Found move/rename of {0} to {1}", dbItemPath, item.Name);
                             }
                             else
                             {
-                                Log.Debug("Move/rename of " + itemData + " is handled earlier");
+                                Log.Debug("Move/rename of " + dbItemPath + " is handled earlier");
                             }
                         }
                     }
@@ -206,14 +206,14 @@ namespace Bravaza.Model.Filesystem
         /// </summary>
         private bool ItemIsKnown(DBConnection connection, string relativePath)
         {
-            var finfo = new DirectoryInfo(Path.Combine(RootFolder.FullName, relativePath));
-            if (!finfo.Exists)
+            var folder = new DirectoryInfo(Path.Combine(RootFolder.FullName, relativePath));
+            if (!folder.Exists)
             {
                 return false;
             }
 
-            var finfoNativeId = new Native.NtfsInformation().GetFileIdentity(finfo);
-            if (finfoNativeId != null && DB.GetItem(connection, finfoNativeId.Value) != null)
+            var folderNativeId = new Native.NtfsInformation().GetFileIdentity(folder);
+            if (folderNativeId != null && DB.GetItem(connection, folderNativeId.Value) != null)
             {
                 return true;
             }
