@@ -422,27 +422,27 @@ namespace Bravaza.Model.Filesystem
                 return;
             }
 
-            var f = new FileInfo(args.FullPath);
+            var file = new FileInfo(args.FullPath);
             // The parent is looked up by the event's relative directory in the encrypted tree.
             // Without a matching row the file is skipped and not retried.
             var parent = _localDB.GetItemByEncryptedPath(connection, Path.GetDirectoryName(args.Name));
             if (parent == null)
             {
-                Log.DebugFormat("Couldn't copy unencrypted file {0} because parent is missing in db", f.FullName);
+                Log.DebugFormat("Couldn't copy unencrypted file {0} because parent is missing in db", file.FullName);
                 return;
             }
             try
             {
-                if (f.Exists)
+                if (file.Exists)
                 {
-                    Log.DebugFormat("Copying unencrypted file {0} to {1}", f.FullName, parent.FullRelativePath);
+                    Log.DebugFormat("Copying unencrypted file {0} to {1}", file.FullName, parent.FullRelativePath);
                     // The file is copied over any existing copy in the parent's plain folder.
-                    f.CopyTo(Path.Combine(_plainRoot.FullName, parent.FullRelativePath, f.Name), true);
+                    file.CopyTo(Path.Combine(_plainRoot.FullName, parent.FullRelativePath, file.Name), true);
                 }
                 else if (args.ChangeType == WatcherChangeTypes.Deleted)
                 {
-                    Log.DebugFormat("Deleting unencrypted file {0} from {1}", f.Name, parent.FullRelativePath);
-                    File.Delete(Path.Combine(_plainRoot.FullName, parent.FullRelativePath, f.Name));
+                    Log.DebugFormat("Deleting unencrypted file {0} from {1}", file.Name, parent.FullRelativePath);
+                    File.Delete(Path.Combine(_plainRoot.FullName, parent.FullRelativePath, file.Name));
                 }
             }
             catch (IOException ioe)
@@ -484,13 +484,13 @@ namespace Bravaza.Model.Filesystem
                 retryQueue.Put(args.Item);
         }
 
-        private bool DeleteOnLocalFilesystem(Collection<IFilesystemObject> item)
+        private bool DeleteOnLocalFilesystem(Collection<IFilesystemObject> items)
         {
             // A null or empty list counts as success, so nothing is retried.
-            if (item == null || item.Count == 0)
+            if (items == null || items.Count == 0)
                 return true;
 
-            string fullPath = Path.Combine(_plainRoot.FullName, item[0].FullRelativePath);
+            string fullPath = Path.Combine(_plainRoot.FullName, items[0].FullRelativePath);
             if (File.Exists(fullPath))
             {
                 try
@@ -533,7 +533,7 @@ namespace Bravaza.Model.Filesystem
                 Log.Warn("Unencrypted destination doesn't exist on delete (already deleted?)");
             }
             Log.InfoFormat("Completed: {0} deleted --> deleted {1}",
-                           Path.Combine(item[0].EncryptedPath, item[0].EncryptedName),
+                           Path.Combine(items[0].EncryptedPath, items[0].EncryptedName),
                            fullPath);
             return true;
         }
@@ -559,9 +559,9 @@ namespace Bravaza.Model.Filesystem
             }
             try
             {
-                foreach (var dir in Directory.GetFiles(fullPath, "*", SearchOption.AllDirectories))
+                foreach (var file in Directory.GetFiles(fullPath, "*", SearchOption.AllDirectories))
                 {
-                    File.SetAttributes(dir, FileAttributes.Normal);
+                    File.SetAttributes(file, FileAttributes.Normal);
                 }
                 foreach (var dir in Directory.GetDirectories(fullPath, "*", SearchOption.AllDirectories))
                 {
@@ -664,9 +664,9 @@ namespace Bravaza.Model.Filesystem
                     // The low 16 bits of the HRESULT (mask 65535) hold the Win32 error code. Only
                     // sharing and lock violations are reported as "locked"; every path here
                     // returns false, so the caller retries in all cases.
-                    int cde = Marshal.GetHRForException(e) & ((1 << 16) - 1);
-                    if (cde == (int) Win32ErrorCodes.ERROR_SHARING_VIOLATION
-                        || cde == (int) Win32ErrorCodes.ERROR_LOCK_VIOLATION)
+                    int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
+                    if (errorCode == (int) Win32ErrorCodes.ERROR_SHARING_VIOLATION
+                        || errorCode == (int) Win32ErrorCodes.ERROR_LOCK_VIOLATION)
                     {
                         Log.Error("File was locked for update");
                         return false;
