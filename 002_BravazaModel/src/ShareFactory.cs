@@ -253,7 +253,7 @@ namespace Bravaza.Model
 
             try
             {
-                var jsea = new ProgressChangedEventArgs(0, rpa);
+                var startProgress = new ProgressChangedEventArgs(0, rpa);
 
                 //Create metadata file for our new share root
                 string metaDataPath = Path.Combine(newDir.FullName, ".shared.bravaza");
@@ -271,7 +271,7 @@ namespace Bravaza.Model
                 StartMovingChildren(oldFolder, newDir, sharedStore, rpa);
 
                 Log.DebugFormat("Started moving contents from {0} to {1}", oldFolder.EncryptedName, newDir.Name);
-                OnCreateShareProgress(jsea);
+                OnCreateShareProgress(startProgress);
 
                 Log.DebugFormat("OldFolder: {0},{1},{2},{3},{4}", oldFolder.StoreGuid, oldFolder.ParentGuid, oldFolder.Path, oldFolder.DisplayName, oldFolder.FullRelativePath);
 

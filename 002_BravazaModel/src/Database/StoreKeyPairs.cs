@@ -27,7 +27,7 @@ namespace Bravaza.Model.Database
         private static Instance _dbInstance;
         private static FileInfo _dbFile;
 
-        private static JET_TABLEID _storesTableId;
+        private static JET_TABLEID _tableId;
 
         private static JET_COLUMNID _storeGuidColumn;
         private static JET_COLUMNID _keyIndexColumn;
@@ -50,7 +50,7 @@ namespace Bravaza.Model.Database
             _dbInstance = instance;
             _dbFile = dbFile;
             // The table id from creation is used only while the columns and index are added.
-            Api.JetCreateTable(session, dbid, TableName, 0, 100, out _storesTableId);
+            Api.JetCreateTable(session, dbid, TableName, 0, 100, out _tableId);
 
             var textColumn = new JET_COLUMNDEF
             {
@@ -61,13 +61,13 @@ namespace Bravaza.Model.Database
             {
                 coltyp = JET_coltyp.Long
             };
-            Api.JetAddColumn(session, _storesTableId, StoreGuidColumnName, textColumn, null, 0, out _storeGuidColumn);
-            Api.JetAddColumn(session, _storesTableId, KeyIndexColumnName, numberColumn, null, 0, out _keyIndexColumn);
+            Api.JetAddColumn(session, _tableId, StoreGuidColumnName, textColumn, null, 0, out _storeGuidColumn);
+            Api.JetAddColumn(session, _tableId, KeyIndexColumnName, numberColumn, null, 0, out _keyIndexColumn);
 
-            Api.JetAddColumn(session, _storesTableId, PublicKeyColumnName, textColumn, null, 0, out _publicKeyColumn);
-            Api.JetAddColumn(session, _storesTableId, PrivateKeyColumnName, textColumn, null, 0, out _privateKeyColumn);
+            Api.JetAddColumn(session, _tableId, PublicKeyColumnName, textColumn, null, 0, out _publicKeyColumn);
+            Api.JetAddColumn(session, _tableId, PrivateKeyColumnName, textColumn, null, 0, out _privateKeyColumn);
 
-            Api.JetAddColumn(session, _storesTableId, EncryptedSecretColumnName, textColumn, null, 0, out _encryptedSecretColumn);
+            Api.JetAddColumn(session, _tableId, EncryptedSecretColumnName, textColumn, null, 0, out _encryptedSecretColumn);
 
             // The key lists each column with a "+" for ascending order, ends each column with \0
             // and ends the list with a second \0. For example, "+storeguid\0+keyindex\0\0" is 22
@@ -86,8 +86,8 @@ namespace Bravaza.Model.Database
                     szIndexName = PrimaryKeyIndexName
                 }
             };
-            Api.JetCreateIndex2(session, _storesTableId, indices, indices.Length);
-            Api.JetCloseTable(session, _storesTableId);
+            Api.JetCreateIndex2(session, _tableId, indices, indices.Length);
+            Api.JetCloseTable(session, _tableId);
 
             // The constructor reopens the table and resolves the column ids again by name.
             return new StoreKeyPairs(instance, dbFile, session, dbid);
@@ -199,9 +199,9 @@ namespace Bravaza.Model.Database
 
         private void GetColumnIds(Session session, JET_DBID dbid)
         {
-            using (var userTable = new Table(session, dbid, TableName, OpenTableGrbit.None))
+            using (var table = new Table(session, dbid, TableName, OpenTableGrbit.None))
             {
-                var columnIds = Api.GetColumnDictionary(session, userTable);
+                var columnIds = Api.GetColumnDictionary(session, table);
                 _storeGuidColumn = columnIds[StoreGuidColumnName];
                 _keyIndexColumn = columnIds[KeyIndexColumnName];
                 _publicKeyColumn = columnIds[PublicKeyColumnName];

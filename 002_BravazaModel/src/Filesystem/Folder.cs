@@ -206,18 +206,18 @@ namespace Bravaza.Model.Filesystem
         {
             // The directory is found under the encrypted root. For example, root "C:\enc",
             // EncryptedPath "a" and EncryptedName "b" give "C:\enc\a\b".
-            string path2 = System.IO.Path.Combine(encryptedRoot.FullName, this.EncryptedPath, this.EncryptedName);
+            string fullPath = System.IO.Path.Combine(encryptedRoot.FullName, this.EncryptedPath, this.EncryptedName);
 
-            DirectoryInfo fi = new DirectoryInfo(path2);
+            DirectoryInfo directory = new DirectoryInfo(fullPath);
             // If the encrypted directory is missing, the timestamps keep their old values. Nothing
             // is thrown.
-            if (!fi.Exists)
+            if (!directory.Exists)
             {
                 return;
             }
 
-            this.EncryptedCreated = fi.CreationTimeUtc;
-            this.EncryptedModified = fi.LastWriteTimeUtc;
+            this.EncryptedCreated = directory.CreationTimeUtc;
+            this.EncryptedModified = directory.LastWriteTimeUtc;
         }
 
         /// <summary>
