@@ -310,7 +310,7 @@ namespace Bravaza.Model.Filesystem
 
 		private void HandleSpecialFileDeletion(FileSystemEventArgs args)
 		{
-			//bugfix id 182: When one device deletes this file (renaming it to .bravaza_deleted), other devices were kicked out of the store. We don't want that, so therefore we must wait a few seconds to see if the file will be modified instead (or how to call it)
+			//When one device deletes this file (renaming it to .bravaza_deleted), other devices were kicked out of the store. We don't want that, so therefore we must wait a few seconds to see if the file will be modified instead (or how to call it)
 			//This also makes it possible to move the shared folder on another device
 			//Preferably the client that won't receive this message, wins (at least the device that didn't receive the message will be kicked out of the store and no file will be deleted)
 			SpecialDeleteWaits[args.FullPath] = new AutoResetEvent(false);
