@@ -47,7 +47,7 @@ namespace Bravaza.Model.Filesystem
     /// Orders and equates items by due time, QueuedTime plus QueuedDelay, whatever the path or
     /// change type.
     /// </summary>
-    internal class NoDelayComparer : IComparer<QueuedItem>, IEqualityComparer<QueuedItem>
+    internal class DueTimeComparer : IComparer<QueuedItem>, IEqualityComparer<QueuedItem>
     {
         public bool Equals(QueuedItem x, QueuedItem y)
         {
