@@ -88,7 +88,7 @@ namespace ZenneRo
             BravazaConfiguration.RemoveAllCredentialsFromStore();
             var context = BravazaAppContextFactory.AppContext;
             context.CurrentUser.Logout();
-            ((IDisposable)context).Dispose();
+            context.Dispose();
             ExitAndRestart = true;
             // Posted, so the options dialog that asked for it closes first.
             GuiDispatcher.BeginInvoke(new Action(Restart));

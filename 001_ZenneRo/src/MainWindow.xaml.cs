@@ -352,7 +352,7 @@ namespace ZenneRo {
             AppBootstrapper.Exit();
             var appContext = BravazaAppContextFactory.AppContext;
             appContext.CurrentUser.Logout();
-            ((IDisposable)appContext).Dispose();
+            appContext.Dispose();
             BrowserForm.Shutdown();
             Close();
             Application.Current.Shutdown();
@@ -443,8 +443,7 @@ namespace ZenneRo {
 
         private void ChecksumClick(object sender, RoutedEventArgs e)
         {
-            var clientContext = BravazaAppContextFactory.AppContext;
-            var dialog = new ChecksumDialog(clientContext.BravazaPath);
+            var dialog = new ChecksumDialog(BravazaAppContextFactory.AppContext.BravazaPath);
             dialog.ShowDialog();
         }
 
@@ -590,8 +589,7 @@ namespace ZenneRo {
                 ShowNewFolderButton = false
             })
             {
-                IWin32Window w32 = this.GetIWin32Window();
-                if (folderBrowser.ShowDialog(w32) == System.Windows.Forms.DialogResult.OK)
+                if (folderBrowser.ShowDialog(this.GetIWin32Window()) == System.Windows.Forms.DialogResult.OK)
                 {
                     result = new DirectoryInfo(folderBrowser.SelectedPath);
                 }

@@ -105,14 +105,12 @@ namespace ZenneRo
 
         private void WorkBrowserClick(object sender, RoutedEventArgs e)
         {
-            var folderBrowser = _folderBrowser;
             _folderBrowser.ShowNewFolderButton = true;
-            WF.DialogResult result = folderBrowser.ShowDialog();
-            if (result == WF.DialogResult.OK)
+            if (_folderBrowser.ShowDialog() == WF.DialogResult.OK)
             {
                 // The chosen parent always gets a "Bravaza" subfolder. If one already exists the
                 // choice is refused, so existing content is never merged.
-                var path = Path.Combine(folderBrowser.SelectedPath, "Bravaza");
+                var path = Path.Combine(_folderBrowser.SelectedPath, "Bravaza");
 
                 if (Directory.Exists(path))
                 {

@@ -9,8 +9,7 @@ namespace ZenneRo.Helpers
         public static System.Windows.Forms.DialogResult ShowMessageBoxCheck(System.Windows.Forms.IWin32Window ownerWindow,
             string messageText, string title, string registryValue)
         {
-            MessageBoxCheckFlags typeFlags = MessageBoxCheckFlags.IconInformation;
-            NativeMethods.SHMessageBoxCheck(ownerWindow.Handle, messageText, title, typeFlags, 0, registryValue);
+            NativeMethods.SHMessageBoxCheck(ownerWindow.Handle, messageText, title, MessageBoxCheckFlags.IconInformation, 0, registryValue);
             return System.Windows.Forms.DialogResult.OK;
         }
     }    

@@ -80,9 +80,7 @@ namespace ZenneRo.Initialization
 
         public static UserCredential GetKnownUsername()
         {
-            var lastSessionUsername = BravazaConfiguration.PersistedUsername;
-
-            return lastSessionUsername ?? null;
+            return BravazaConfiguration.PersistedUsername;
         }
 
         public void ApplicationInit(IVersionUpdateNotification versionUpdateNotification)

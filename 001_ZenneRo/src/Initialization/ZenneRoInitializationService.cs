@@ -94,9 +94,7 @@ namespace ZenneRo.Initialization
             // The settings value is read as whole seconds, for example 300 gives a five-minute
             // interval.
             var interval = new TimeSpan(0, 0, Settings.Default.analyticsinterval);
-            var analyticsClient = new GoogleAnalyticsClient(trackingIdentity, appname, null, version, ConnectionMonitorFactory.ConnectionMonitor, interval);
-
-            return analyticsClient;
+            return new GoogleAnalyticsClient(trackingIdentity, appname, null, version, ConnectionMonitorFactory.ConnectionMonitor, interval);
         }
     }
 }
