@@ -264,7 +264,7 @@ namespace ZenneRo {
 
                 for (int i = 0; i < NumberOfProgressIcons; i++)
                 {
-                    var uri = new Uri("pack://application:,,,/Bravaza;Component/Resources/Images/BravazaTray-Progress-" + i + ".ico",
+                    var uri = new Uri(ImageResources + "BravazaTray-Progress-" + i + ".ico",
                                       UriKind.RelativeOrAbsolute);
                     resource = Application.GetResourceStream(uri);
                     using (Stream stream = resource == null ? null : resource.Stream)
@@ -565,7 +565,7 @@ namespace ZenneRo {
                 {
                     // Fault code 3019 is reported to the user as a secret that was already used;
                     // every other fault shows only its code.
-                    if (fe.Code == 3019)
+                    if (fe.Code == FaultException.AlreadyRequested)
                     {
                         MessageBox.Show("This secret is already used!");
                     }

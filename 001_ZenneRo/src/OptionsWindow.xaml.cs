@@ -373,7 +373,7 @@ namespace ZenneRo
                 Exception inner = task.Exception.InnerException;
                 // Fault code 3000 is handled as a wrong current password; every other failure gets
                 // the generic message.
-                if (inner is FaultException && ((FaultException)inner).Code == 3000 )
+                if (inner is FaultException && ((FaultException)inner).Code == FaultException.SecurityException )
                 {
                     MessageBox.Show(Properties.Resources.WrongCurrentPassword, Properties.Resources.LoginVmWrongPassword);
                     return;
