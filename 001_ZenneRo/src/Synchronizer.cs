@@ -14,7 +14,6 @@ using Bravaza.Services.Configuration;
 using ZenneRo.Properties;
 using ZenneRo.ViewModels;
 using log4net;
-using ErrorEventArgs = Bravaza.Model.Filesystem.ItemConflictEventArgs;
 
 namespace ZenneRo
 {
@@ -149,8 +148,8 @@ namespace ZenneRo
                 // Init are never raised.
                 _synchronizerProgress = new SynchronizerProgress(_progressVM, StartProgress, StopProgress);
                 var fileCryptFactory = new FileCryptFactory();
-                var initJobDescription = GuidFactory.CreateNewGuid();
-                var initJobStarting = new JobStartingEventArgs(initJobDescription)
+                var initJobGuid = GuidFactory.CreateNewGuid();
+                var initJobStarting = new JobStartingEventArgs(initJobGuid)
                                           {
                                               IsIndeterminate = true,
                                               OperationDescription = "Bravaza initializing"
@@ -171,7 +170,7 @@ namespace ZenneRo
                                                     new ProgressChangedEventArgs(0, new ReportProgressArgument
                                                                                         {
                                                                                             OperationGuid =
-                                                                                                initJobDescription,
+                                                                                                initJobGuid,
                                                                                             IsIndeterminate = true
                                                                                         }));
                     }
@@ -195,7 +194,7 @@ namespace ZenneRo
                                                     new RunWorkerCompletedEventArgs(new ReportProgressArgument
                                                                                         {
                                                                                             OperationGuid =
-                                                                                                initJobDescription
+                                                                                                initJobGuid
                                                                                         },
                                                                                     null, false));
                     }
@@ -270,7 +269,7 @@ namespace ZenneRo
             MessageBox.Show(args.Error.Message);
         }
 
-        private void ConflictingItem(object sender, ErrorEventArgs args)
+        private void ConflictingItem(object sender, ItemConflictEventArgs args)
         {
             Log.Error("Conflicting item: " + args.Item.Item.FullRelativePath + ", operation " + args.Item.OperationArgs, args.Exception);
         }
