@@ -16,18 +16,18 @@ namespace ZenneRo
             {
                 // Path is resolved through BravazaPath, not BravazaPathSafe, so the folder is
                 // not created here; if it is missing, creating the file fails and is swallowed.
-                string ensLockPath = Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, ".lock");
+                string lockPath = Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, ".lock");
 
                 // create a hidden file
-                if (!File.Exists(ensLockPath))
+                if (!File.Exists(lockPath))
                 {
-                    File.Create(ensLockPath).Close();
-                    File.SetAttributes(ensLockPath, FileAttributes.Hidden | FileAttributes.System);
+                    File.Create(lockPath).Close();
+                    File.SetAttributes(lockPath, FileAttributes.Hidden | FileAttributes.System);
                 }
 
                 // If another process holds the file, this open fails with an IOException and the
                 // lock is not taken.
-                _workFolderLockFile = File.Open(ensLockPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                _workFolderLockFile = File.Open(lockPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
             }
             catch (IOException)
             {
@@ -49,9 +49,9 @@ namespace ZenneRo
                 {
                     _workFolderLockFile.Close();
 
-                    string ensLockPath = Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, ".lock");
+                    string lockPath = Path.Combine(BravazaAppContextFactory.AppContext.BravazaPath.FullName, ".lock");
 
-                    File.Delete(ensLockPath);
+                    File.Delete(lockPath);
                 }
             }
             catch (IOException)

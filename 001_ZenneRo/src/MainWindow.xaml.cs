@@ -319,9 +319,9 @@ namespace ZenneRo {
 
         private void AboutClick(object sender, RoutedEventArgs e)
         {
-            string cv = GetCurrentProductVersion();
+            string version = GetCurrentProductVersion();
             string copyright = GetCopyrightString();
-            var about = new AboutWindow(cv, copyright);
+            var about = new AboutWindow(version, copyright);
             about.ShowDialog();
         }
 
@@ -464,13 +464,13 @@ namespace ZenneRo {
                     return;
                 }
 
-                IFolder f = null;
+                IFolder folder = null;
                 DBConnection dbconn = null;
                 try
                 {
                     if (!LocalDB.Instance.CreateConnection(out dbconn, false))
                         throw new UnableToCreateConnectionException();
-                    f = LocalDB.Instance.GetItem(dbconn, wantedPath) as IFolder;
+                    folder = LocalDB.Instance.GetItem(dbconn, wantedPath) as IFolder;
                 }
                 finally
                 {
@@ -479,13 +479,13 @@ namespace ZenneRo {
                     LocalDB.Instance.EndConnection(dbconn);
                 }
 
-                if (f == null)
+                if (folder == null)
                 {
                     MessageBox.Show("Path is not an Bravaza folder");
                     return;
                 }
 
-                if (!f.IsStoreRoot() || !f.IsCurrentUserOwner)
+                if (!folder.IsStoreRoot() || !folder.IsCurrentUserOwner)
                 {
                     MessageBox.Show(String.Format("{0} is not a folder shared by you", wantedPath));
                     return;
@@ -498,7 +498,7 @@ namespace ZenneRo {
                 // calcutate salt
                 var salt = SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(secret));
                 
-                var store = BravazaAppContextFactory.AppContext.CurrentUser.GetStore(f.StoreGuid, false);
+                var store = BravazaAppContextFactory.AppContext.CurrentUser.GetStore(folder.StoreGuid, false);
                 var storeSecrets = store.CreateSecrets(Encoding.ASCII.GetBytes(secret));
 
                 if (store.AddSecrets(Convert.ToBase64String(salt), storeSecrets))
@@ -552,8 +552,8 @@ namespace ZenneRo {
                     // Recomputes the same SHA-1 as salt and takes its Base64 text as UTF-8 bytes.
                     // The signature covers the SHA-1 of that text, which is the very salt string
                     // sent to GetSecrets.
-                    Byte[] hexSalt = Encoding.UTF8.GetBytes(Convert.ToBase64String(SHA1.Create().ComputeHash(key)));
-                    var signature = cryptoService.Sign(SHA1.Create().ComputeHash(hexSalt));
+                    Byte[] base64Salt = Encoding.UTF8.GetBytes(Convert.ToBase64String(SHA1.Create().ComputeHash(key)));
+                    var signature = cryptoService.Sign(SHA1.Create().ComputeHash(base64Salt));
 
                     // Make request
                     var store = Store.JoinStore(storeSecrets[0].StoreGuid, secret, key, signature, storeSecrets);
@@ -650,18 +650,18 @@ namespace ZenneRo {
         private bool NotifyIfNewVersion()
         {
             var configuration = BravazaAppContextFactory.AppContext.Configuration;
-            string runningVersion = configuration.GetString("/deviceconfig/currentversion");
+            string lastRunVersion = configuration.GetString("/deviceconfig/currentversion");
             string currentVersion = GetCurrentProductVersion();
             bool result = false;
             // remember the current running client version
-            if (runningVersion == null || !runningVersion.Equals(currentVersion))
+            if (lastRunVersion == null || !lastRunVersion.Equals(currentVersion))
             {
                 configuration.SetProperty("/deviceconfig/currentversion", currentVersion);
                 configuration.Save();
             }
 
             // let us know if this client has got updated...
-            if (runningVersion != null && !runningVersion.Equals(currentVersion))
+            if (lastRunVersion != null && !lastRunVersion.Equals(currentVersion))
             {
                 Notify(Properties.Resources.BravazaWasUpdated, String.Format(Properties.Resources.NowRunningVersion, currentVersion));
                 result = true;

@@ -105,8 +105,8 @@ namespace ZenneRo
 				// Strips the provider root plus one separator, so a share root two levels below
 				// the root gives a path like "a/b" with forward slashes. This assumes _newDir lies
 				// under RootDirectory; otherwise the offset is wrong or Remove throws.
-				string absoluteFolderPath = _newDir.FullName.Remove(0, BravazaAppContextFactory.AppContext.LocalFsProvider.RootDirectory.FullName.Length + 1);
-				return absoluteFolderPath.Replace(Path.DirectorySeparatorChar, '/');
+				string relativeFolderPath = _newDir.FullName.Remove(0, BravazaAppContextFactory.AppContext.LocalFsProvider.RootDirectory.FullName.Length + 1);
+				return relativeFolderPath.Replace(Path.DirectorySeparatorChar, '/');
 			}
 			catch (Exception e)
 			{
@@ -146,10 +146,10 @@ namespace ZenneRo
 				var newUsers = new HashSet<IUser>();
 				// Participants are matched by GUID, so addresses that resolve to an existing
 				// participant are not added again.
-				var users1 = _shareStore.StoreUsers.Cast<StoreUser>().Select(storeUser => storeUser.StoreUserGuid).ToList();
+				var participantGuids = _shareStore.StoreUsers.Cast<StoreUser>().Select(storeUser => storeUser.StoreUserGuid).ToList();
 				foreach (var newUser in users)
 				{
-					if (!users1.Any(guid => guid.Equals(newUser.Guid)))
+					if (!participantGuids.Any(guid => guid.Equals(newUser.Guid)))
 					{
 						newUsers.Add(newUser);
 					}
@@ -325,7 +325,7 @@ namespace ZenneRo
 					Log.Error("Couldn't find the folder to create share for in the database!");
 					return null;
 				}
-				var invalidMessage = IsShareAllowed(connection, directoryInfo);
+				var invalidMessage = ShareNotAllowedReason(connection, directoryInfo);
 				if (!String.IsNullOrEmpty(invalidMessage))
 				{
 					MessageBox.Show(Control.FromHandle(hwndParent), invalidMessage, Resources.SharingNotAllowedTitle, MessageBoxButtons.OK);
@@ -571,7 +571,7 @@ namespace ZenneRo
 			}
 		}
 
-		private string IsShareAllowed(DBConnection connection, DirectoryInfo directory)
+		private string ShareNotAllowedReason(DBConnection connection, DirectoryInfo directory)
 		{
 			if (!FolderIsInsideBravaza(directory))
 			{
