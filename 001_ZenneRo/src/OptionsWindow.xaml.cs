@@ -166,7 +166,6 @@ namespace ZenneRo
             bool volumeChanged = false;
 
             DirectoryInfo newFolder = new DirectoryInfo(workFolder.Text);
-            DirectoryInfo oldPath = BravazaAppContextFactory.AppContext.BravazaPath;
         
             bool success = false;
             WaitForSynchToStopDialog waitDialog = null;
@@ -195,7 +194,7 @@ namespace ZenneRo
                             return;
                         }
 
-                        volumeChanged = oldPath.MoveOrCopyTo(newFolder);
+                        volumeChanged = oldFolder.MoveOrCopyTo(newFolder);
 
                         // The app context must point at the new folder before the ReadOnly flag is
                         // set and before WorkFolderChanged handlers run, so they read the new
@@ -244,12 +243,12 @@ namespace ZenneRo
                     // After a copy across volumes the old tree still exists. It is deleted only
                     // once the user has seen the completion message. A failed delete is tried once
                     // more after 300 ms, then left in place.
-                    oldPath.Refresh();
-                    if (oldPath.Exists)
+                    oldFolder.Refresh();
+                    if (oldFolder.Exists)
                     {
                         try
                         {
-                            oldPath.Delete(true);
+                            oldFolder.Delete(true);
                         }
                         catch (Exception e)
                         {
@@ -257,7 +256,7 @@ namespace ZenneRo
                             try
                             {
                                 Thread.Sleep(300);
-                                oldPath.Delete(true);
+                                oldFolder.Delete(true);
                             }
                             catch (Exception)
                             { 
