@@ -730,7 +730,7 @@ namespace ZenneRo.ViewModels
       // The server fault codes map as follows. 3011 means expired, 3014 unverified, 3000 unknown
       // user, 1001 authentication, and 3017 sign-in unavailable. Code 2037 is rethrown to the
       // caller, and any other code becomes a generic server error that includes its code.
-      if (fex.Code == 3011)
+      if (fex.Code == FaultException.UserExpired)
       {
         ctx = new ExceptionDataContext
         {
@@ -739,7 +739,7 @@ namespace ZenneRo.ViewModels
           DetailedMessage = Resources.LoginVmUserExpiredDetail
         };
       }
-      else if (fex.Code == 3014)
+      else if (fex.Code == FaultException.EmailPending)
       {
         InlineMessage = new InlineMessage
         {
@@ -755,11 +755,11 @@ namespace ZenneRo.ViewModels
         };
 
       }
-      else if (fex.Code == 2037)
+      else if (fex.Code == FaultException.TrafficQuotaReached)
       {
         throw fex;
       }
-      else if (fex.Code == 3000)
+      else if (fex.Code == FaultException.SecurityException)
       {
         return new FailedLoginAttempt
         {
@@ -771,7 +771,7 @@ namespace ZenneRo.ViewModels
       }
       else
       {
-        if (fex.Code == 1001) //authentication error
+        if (fex.Code == FaultException.NotFoundException) //authentication error
         {
           ctx = new ExceptionDataContext
           {
@@ -779,7 +779,7 @@ namespace ZenneRo.ViewModels
             Title = "Login error"
           };
         }
-        else if (fex.Code == 3017) //SignInUnavailable
+        else if (fex.Code == FaultException.PasswordLoginNotAvailable) //SignInUnavailable
         {
           ctx = new ExceptionDataContext
           {

@@ -573,15 +573,15 @@ namespace ZenneRo.ViewModels
                 IsUsernameFocused = true;
                 switch (fe.Code)
                 {
-                    case 2001:
+                    case FaultException.InvalidEmail:
                         FeedbackText = Resources.NewUserWizardInvalidEmailText;
                         ValidationResult = new ValidationResult(false, Resources.NewUserWizardInvalidEmailText);
                         return false;
-                    case 3004:
+                    case FaultException.EmailAlreadyRegistered:
                         FeedbackText = Resources.NewUserWizardEmailAlreadyUsed;
                         ValidationResult = new ValidationResult(false, Resources.NewUserWizardEmailAlreadyUsed);
                         return false;
-                    case 3014:
+                    case FaultException.EmailPending:
                         FeedbackText = Resources.NewUserWizardRegistrationAwaitsVerification;
                         ValidationResult = new ValidationResult(false, Resources.NewUserWizardRegistrationAwaitsVerification);
                         return false;
