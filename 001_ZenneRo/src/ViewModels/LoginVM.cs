@@ -402,14 +402,13 @@ namespace ZenneRo.ViewModels
 
     internal void AppInit(IVersionUpdateNotification updateNotifier = null)
     {
-      var versionUpdateNotifier = updateNotifier;
       // This returns early while initialisation is already done or still running, so the service
       // is never started twice.
       if (InitService.IsApplicationInitialized || InitService.IsAppInitRunning)
         return;
 
       LoggedIn = false;
-      InitService.ApplicationInit(versionUpdateNotifier);
+      InitService.ApplicationInit(updateNotifier);
 
       Notify(() => IsProgressVisible);
       Notify(() => ActionsEnabled);
@@ -454,15 +453,15 @@ namespace ZenneRo.ViewModels
       credential.SecurePassword = passwd.Copy();
       credential.StoreUsername = true;
       credential.StorePassword = true;
-      FailedLoginAttempt? handleFaultException;
+      FailedLoginAttempt? failedAttempt;
       // Both steps return true on failure together with the attempt to report. A null result means
       // the user is logged in and initialised. The login comes first, so that user initialisation
       // stores only a checked password.
-      if (PerformLogin(ownerWindow, credential, out handleFaultException)) return handleFaultException;
+      if (PerformLogin(ownerWindow, credential, out failedAttempt)) return failedAttempt;
 
-      if (DoUserIntialization(credential, out handleFaultException)) return handleFaultException;
+      if (DoUserIntialization(credential, out failedAttempt)) return failedAttempt;
 
-      return handleFaultException;
+      return failedAttempt;
     }
 
     internal void ClearInlineError()
@@ -489,7 +488,7 @@ namespace ZenneRo.ViewModels
 
     #region Private Methods
 
-    protected virtual void Dispose(bool runAsFinalizar)
+    protected virtual void Dispose(bool runAsFinalizer)
     {
       if (_initService != null)
       {
@@ -550,7 +549,7 @@ namespace ZenneRo.ViewModels
       }
     }
 
-    private bool PerformLogin(Window ownerWindow, UserCredential credential, out FailedLoginAttempt? handleFaultException)
+    private bool PerformLogin(Window ownerWindow, UserCredential credential, out FailedLoginAttempt? failedAttempt)
     {
 
       try
@@ -575,7 +574,7 @@ namespace ZenneRo.ViewModels
           ActionLink = ActionLinkType.ConfigureAccount
         };
 
-        handleFaultException = new FailedLoginAttempt
+        failedAttempt = new FailedLoginAttempt
         {
           ErrorMessage = Resources.LoginVmUserNotFound,
           ShowErrorInMessageBox = false,
@@ -587,7 +586,7 @@ namespace ZenneRo.ViewModels
       {
         LoggedIn = false;
         BravazaAppContextFactory.AppContext.Analytics.NotifyException(fex, false);
-        handleFaultException = HandleFaultException(fex, ownerWindow);
+        failedAttempt = HandleFaultException(fex, ownerWindow);
         return true;
       }
       catch (Exception ex)
@@ -608,10 +607,10 @@ namespace ZenneRo.ViewModels
           FadeOutMessage = true
         };
         BravazaAppContextFactory.AppContext.Analytics.NotifyException(ex, false);
-        handleFaultException = loginAttempt;
+        failedAttempt = loginAttempt;
         return true;
       }
-      handleFaultException = null;
+      failedAttempt = null;
       return false;
     }
 
@@ -853,8 +852,7 @@ namespace ZenneRo.ViewModels
       {
         Log.Debug("The msiexec responds and we shut down now.");
         FlushLogBuffers(); // log the fact that we are shutting down before we do it 
-        var gbShutdown = new GuiOperation(Shutdown);
-        InvokeInGuiDispatcher(gbShutdown);
+        InvokeInGuiDispatcher(new GuiOperation(Shutdown));
       }
       else
       {
