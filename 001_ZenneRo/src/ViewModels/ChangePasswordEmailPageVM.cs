@@ -115,8 +115,7 @@ namespace ZenneRo.ViewModels
             try
             {
                 this._user = new User { Name = this.Username };
-                var lastTask = Task.Factory.StartNew(() => { this._secretQuestion = this._user.GetSecretQuestion(); });
-                lastTask.Wait();
+                Task.Factory.StartNew(() => { this._secretQuestion = this._user.GetSecretQuestion(); }).Wait();
 
                 return true;
             }

@@ -295,9 +295,9 @@ namespace ZenneRo.ViewModels
         /// <summary>
         /// This marks the page invalid, so the user cannot move on after a failed wait.
         /// </summary>
-        private bool WaitExceptionHandler(Exception disposed)
+        private bool WaitExceptionHandler(Exception exception)
         {
-            Log.Warn("Failed to wait for Bravaza initialization", disposed);
+            Log.Warn("Failed to wait for Bravaza initialization", exception);
             FeedbackText = Resources.WizardFirstTimeInitializationFailed;
             IsValid = false;
             return false;
@@ -353,11 +353,11 @@ namespace ZenneRo.ViewModels
 
             }
 
-            FileInfo v = t.Result;
+            FileInfo installer = t.Result;
             DownloadInProgress = false;
             // A true result means the installer process responded, and the app shuts down so it
             // can be replaced.
-            bool result = InstallerHelper.StartInstallerProcess(v);
+            bool result = InstallerHelper.StartInstallerProcess(installer);
             if (result)
             {// If we get a repsonse from msiexec we terminate the program
                 Log.Debug("The msiexec responds and we shut down now.");
@@ -371,7 +371,7 @@ namespace ZenneRo.ViewModels
             else
             {
                 Log.Debug("Failed to get response from msiexec");
-                UpdateTextForInstallFailed(v);
+                UpdateTextForInstallFailed(installer);
             }
         }
 

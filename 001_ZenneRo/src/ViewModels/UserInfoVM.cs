@@ -642,8 +642,7 @@ namespace ZenneRo.ViewModels
             }
             try
             {
-                var isValid = UserFactory.Instance.CheckInvitationCode(AuthorizationCode);
-                IsAuthorizationCodeValid = isValid;
+                IsAuthorizationCodeValid = UserFactory.Instance.CheckInvitationCode(AuthorizationCode);
             }
             catch (Exception)
             {
