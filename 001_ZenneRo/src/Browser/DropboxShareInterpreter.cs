@@ -684,23 +684,23 @@ namespace ZenneRo.Browser
             // Splits "a=1&b=2" into pairs. A part with no '=' throws IndexOutOfRangeException at
             // bodyPart[1]. A null body throws too.
             var bodies = body.Split('&');
-            var value = new Collection<string>();
+            var values = new Collection<string>();
             foreach (var part in bodies)
             {
                 var bodyPart = part.Split('=');
                 // Only the raw key is compared, so a url-encoded key does not match.
                 if (bodyPart[0].Equals(key, StringComparison.OrdinalIgnoreCase))
                 {
-                    value.Add(bodyPart[1]);
+                    values.Add(bodyPart[1]);
 
                     if (onlyOne)
                     {
-                        return value;
+                        return values;
                     }
                 }
             }
 
-            return value;
+            return values;
         }
 
         private void NotifyUserAboutSharing()
@@ -739,17 +739,17 @@ namespace ZenneRo.Browser
 
         private void ParseAndStoreEmailAddresses(string body, Uri postUrl)
         {
-            var value = ParsePostData(body, "emails");
+            var values = ParsePostData(body, "emails");
             // Zero or several "emails" fields mean nothing is tracked, so success then triggers no
             // sharing-list update.
-            if (value.Count != 1)
+            if (values.Count != 1)
             {
                 return;
             }
 
             // The comma-separated list is url-decoded first. Entries that fail to parse are
             // skipped, so the collection may be empty.
-            var emails = Uri.UnescapeDataString(value[0]).Split(',');
+            var emails = Uri.UnescapeDataString(values[0]).Split(',');
             var mails = new Collection<MailAddress>();
             foreach (var emailAddress in emails)
             {
@@ -782,8 +782,7 @@ namespace ZenneRo.Browser
             if (body.Contains(AllowMemberInvite))
             {
                 this.shareUi.NotifyMemberInviteRestrictions();
-                var modifiedBody = body.Replace(AllowMemberInvite, DontAllowMemberInvite);
-                request.Body = modifiedBody;
+                request.Body = body.Replace(AllowMemberInvite, DontAllowMemberInvite);
             }
         }
 
@@ -814,8 +813,7 @@ namespace ZenneRo.Browser
                 insertIndex = body.Length;
             }
 
-            var modifiedBody = body.Insert(insertIndex, commentAddition);
-            request.Body = modifiedBody;
+            request.Body = body.Insert(insertIndex, commentAddition);
         }
 
         // Checks whether a POST login request logs in with an email other than the current user's.
@@ -823,23 +821,23 @@ namespace ZenneRo.Browser
         private bool HandleLoginRequest(IRequestResponse requestResponse, IRequest request)
         {
             // Parse request login values from the request
-            var loginValues = ParseLoginPost(request.Body);
+            var loginAddress = ParseLoginPost(request.Body);
 
             // Logins with the sharer's own address or an already known email pass through
             // untouched.
-            if (this.sharer != null && loginValues != null
-                && !this.sharer.Address.Equals(loginValues.Address, StringComparison.OrdinalIgnoreCase)
-                && !this.shareHandler.HasCurrentUserEmail(loginValues))
+            if (this.sharer != null && loginAddress != null
+                && !this.sharer.Address.Equals(loginAddress.Address, StringComparison.OrdinalIgnoreCase)
+                && !this.shareHandler.HasCurrentUserEmail(loginAddress))
             {
                 try
                 {
-                    this.shareHandler.AddEmailAlias(loginValues);
+                    this.shareHandler.AddEmailAlias(loginAddress);
                     MessageBox.Show(
-                        string.Format(Resources.BrowserEmailAliasMessageBoxDetail, loginValues),
+                        string.Format(Resources.BrowserEmailAliasMessageBoxDetail, loginAddress),
                         Resources.BrowserEmailAliasTitle,
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Asterisk);
-                    this.emailAlias = loginValues;
+                    this.emailAlias = loginAddress;
                     this.shareUi.ShowEmailAliasOptions();
                     this.FireBrowserLoadingChangedEvent(false);
                     this.aliasTimer.Start();
@@ -848,8 +846,8 @@ namespace ZenneRo.Browser
                 }
                 catch (Exception e)
                 {
-                    Log.WarnFormat("Failed to register email alias {0}", loginValues.Address);
-                    this.shareUi.HandleFailedEmailAlias(e, loginValues);
+                    Log.WarnFormat("Failed to register email alias {0}", loginAddress.Address);
+                    this.shareUi.HandleFailedEmailAlias(e, loginAddress);
                     // A failed registration cancels the login request.
                     return true; // Do not continue login.
                 }
