@@ -81,12 +81,12 @@ namespace ZenneRo.Wizards
         /// </summary>
         void SetRules()
         {
-            var user = (EnablePasswordRecoveryVM) DataContext;
-            object[] dependentObjects = {user};
+            var page = (EnablePasswordRecoveryVM) DataContext;
+            object[] dependentObjects = {page};
 
             cbSecretQuestion.SetBinding(ComboBox.TextProperty,
-                ValidationManager.MakeBinding(user, () => user.SecretQuestion, dependentObjects, User.Rules[UserRule.SelectedSecretQuestionLenghtCheck]));
-            tbSecretAnswer.SetBinding(TextBox.TextProperty, ValidationManager.MakeBinding(user, () => user.SecretAnswerPlain, dependentObjects, User.Rules[UserRule.SecretAnswerLenghtCheck]));
+                ValidationManager.MakeBinding(page, () => page.SecretQuestion, dependentObjects, User.Rules[UserRule.SelectedSecretQuestionLenghtCheck]));
+            tbSecretAnswer.SetBinding(TextBox.TextProperty, ValidationManager.MakeBinding(page, () => page.SecretAnswerPlain, dependentObjects, User.Rules[UserRule.SecretAnswerLenghtCheck]));
         }
 
         void PageLoaded(object sender, RoutedEventArgs e)
