@@ -77,7 +77,7 @@ namespace ZenneRo.Dialogs
 
         private WebView webView;
 
-        private DropboxShareInterpreter dropboxSharer;
+        private DropboxShareInterpreter shareInterpreter;
 
         private bool firstActivation;
 
@@ -221,9 +221,9 @@ namespace ZenneRo.Dialogs
         public void NotifyLoginRedirect()
         {
             // The login title is shown only while no email alias has been set up, so the alias
-            // headings are not overwritten. This needs dropboxSharer, which exists only after the
+            // headings are not overwritten. This needs shareInterpreter, which exists only after the
             // form has loaded.
-            if (dropboxSharer.EmailAlias == null)
+            if (shareInterpreter.EmailAlias == null)
             {
                 Header = Resources.BrowserLoginTitle;
             }
@@ -307,7 +307,7 @@ namespace ZenneRo.Dialogs
             {
                 if (DialogResult.Retry == dialogResult)
                 {
-                    dropboxSharer.Reload();
+                    shareInterpreter.Reload();
                 }
                 else if (DialogResult.Cancel == dialogResult)
                 {
@@ -480,28 +480,28 @@ namespace ZenneRo.Dialogs
             {
                 // Handlers are detached before disposal so that no callbacks reach a disposed view
                 // or interpreter.
-                webView.LoadCompleted -= dropboxSharer.WebViewOnLoadCompleted;
+                webView.LoadCompleted -= shareInterpreter.WebViewOnLoadCompleted;
                 webView.LifeSpanHandler = null;
                 webView.Dispose();
                 webView = null;
             }
 
-            if (dropboxSharer != null)
+            if (shareInterpreter != null)
             {
                 // With no explicit result, the dialog reports OK only when the share actually
                 // changed. An Abort set by ShowInitFailureAndClose takes precedence.
                 if (result == null)
                 {
-                    DialogResult = dropboxSharer.HasShareChanged ? DialogResult.OK : DialogResult.Cancel;
+                    DialogResult = shareInterpreter.HasShareChanged ? DialogResult.OK : DialogResult.Cancel;
                 }
                 else
                 {
                     DialogResult = result.Value;
                 }
 
-                dropboxSharer.BrowserLoadingChanged -= OnBrowserLoadingChanged;
-                dropboxSharer.Dispose();
-                dropboxSharer = null;
+                shareInterpreter.BrowserLoadingChanged -= OnBrowserLoadingChanged;
+                shareInterpreter.Dispose();
+                shareInterpreter = null;
             }
 
             shareHandler = null;
@@ -596,7 +596,7 @@ namespace ZenneRo.Dialogs
 
         private void GoBackToDropboxLogin()
         {
-            dropboxSharer.Reload();
+            shareInterpreter.Reload();
         }
 
         private void BrowserFormLoaded(object sender, EventArgs e)
@@ -636,7 +636,7 @@ namespace ZenneRo.Dialogs
             toolStripContainer1.ContentPanel.Controls.Add(webView);
             // The interpreter is made and attached here on the UI thread, so OnClosing always finds
             // it; only preparing the share runs on the default scheduler, off the UI thread.
-            dropboxSharer = new DropboxShareInterpreter(
+            shareInterpreter = new DropboxShareInterpreter(
                                     this.webView,
                                     this.sharer,
                                     this.isNewShare,
@@ -644,13 +644,13 @@ namespace ZenneRo.Dialogs
                                     this.shareHandler,
                                     this);
 
-            dropboxSharer.BrowserLoadingChanged += OnBrowserLoadingChanged;
-            webView.LoadCompleted += dropboxSharer.WebViewOnLoadCompleted;
-            webView.LifeSpanHandler = dropboxSharer;
+            shareInterpreter.BrowserLoadingChanged += OnBrowserLoadingChanged;
+            webView.LoadCompleted += shareInterpreter.WebViewOnLoadCompleted;
+            webView.LifeSpanHandler = shareInterpreter;
             Task.Factory.StartNew(
                 () =>
                     {
-                        if (!dropboxSharer.Initialize())
+                        if (!shareInterpreter.Initialize())
                         {
                             ShowInitFailureAndClose();
                             return;
