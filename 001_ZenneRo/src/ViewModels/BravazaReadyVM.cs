@@ -91,10 +91,10 @@ namespace ZenneRo.ViewModels
 				_localFileSystemProvider.Initialize();
 			}
 
-			FailedLoginAttempt? fla;
+			FailedLoginAttempt? failedAttempt;
 			// For a Dropbox provider, a true result from VerifyEncryptedAreaAccess sends the
 			// wizard to WrongFilesystemConfigurationVM instead of finishing.
-			if (_localFileSystemProvider is DropboxProvider && AppBootstrapper.VerifyEncryptedAreaAccess(out fla))
+			if (_localFileSystemProvider is DropboxProvider && AppBootstrapper.VerifyEncryptedAreaAccess(out failedAttempt))
 			{
 				return new WrongFilesystemConfigurationVM(true);
 			}

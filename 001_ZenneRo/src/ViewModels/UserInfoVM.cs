@@ -685,8 +685,8 @@ namespace ZenneRo.ViewModels
                 ValidationResult = new ValidationResult(false, Resources.WizardSignupEmailRequired);
                 return false;
             }
-            var vrEmail = User.Rules[UserRule.Email];
-            vRes = vrEmail.Validate(Username, CultureInfo.CurrentUICulture);
+            var emailRule = User.Rules[UserRule.Email];
+            vRes = emailRule.Validate(Username, CultureInfo.CurrentUICulture);
             if (!vRes.IsValid)
             {
                 this.IsUsernameFocused = true;
