@@ -26,14 +26,14 @@ namespace Bravaza.Services
         /// <param name="pvReserved">The pv reserved.</param>
         /// <param name="pbEncoded">The pb encoded.</param>
         /// <param name="pcbEncoded">The PCB encoded.</param>
-        /// <param name="ppszError">The other.</param>
+        /// <param name="ppszError">The PPSZ error.</param>
         [DllImport("crypt32.dll", SetLastError = true)]
         public extern static bool CertStrToName(uint dwCertEncodingType, string pszX500, uint dwStrType, IntPtr pvReserved, [Out][In] byte[] pbEncoded, ref uint pcbEncoded, IntPtr ppszError);
 
         /// <summary>
         /// Frees the certificate context.
         /// </summary>
-        /// <param name="pCertContext">The h cert store.</param>
+        /// <param name="pCertContext">The p cert context.</param>
         [DllImport("crypt32.dll", SetLastError = true)]
         public extern static bool CertFreeCertificateContext(IntPtr pCertContext);
     }    
