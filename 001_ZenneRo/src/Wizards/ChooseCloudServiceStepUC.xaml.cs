@@ -12,7 +12,7 @@ namespace ZenneRo.Wizards
     public partial class ChooseCloudServiceStepUC : UserControl
     {
         /// <summary>
-        /// Not read by the code shown.
+        /// Nothing reads it.
         /// </summary>
         private Task<bool> appInitTask;
 

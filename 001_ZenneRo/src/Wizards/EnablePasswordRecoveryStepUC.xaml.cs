@@ -81,12 +81,12 @@ namespace ZenneRo.Wizards
         /// </summary>
         void SetRules()
         {
-            var page = (EnablePasswordRecoveryVM) DataContext;
-            object[] dependentObjects = {page};
+            var viewModel = (EnablePasswordRecoveryVM) DataContext;
+            object[] dependentObjects = {viewModel};
 
             cbSecretQuestion.SetBinding(ComboBox.TextProperty,
-                ValidationManager.MakeBinding(page, () => page.SecretQuestion, dependentObjects, User.Rules[UserRule.SelectedSecretQuestionLenghtCheck]));
-            tbSecretAnswer.SetBinding(TextBox.TextProperty, ValidationManager.MakeBinding(page, () => page.SecretAnswerPlain, dependentObjects, User.Rules[UserRule.SecretAnswerLenghtCheck]));
+                ValidationManager.MakeBinding(viewModel, () => viewModel.SecretQuestion, dependentObjects, User.Rules[UserRule.SelectedSecretQuestionLenghtCheck]));
+            tbSecretAnswer.SetBinding(TextBox.TextProperty, ValidationManager.MakeBinding(viewModel, () => viewModel.SecretAnswerPlain, dependentObjects, User.Rules[UserRule.SecretAnswerLenghtCheck]));
         }
 
         void PageLoaded(object sender, RoutedEventArgs e)
