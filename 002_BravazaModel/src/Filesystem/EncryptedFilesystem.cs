@@ -22,7 +22,6 @@ namespace Bravaza.Model.Filesystem
 
         private static readonly ConcurrentDictionary<BravazaGuid, AutoResetEvent> DeleteWaits = new ConcurrentDictionary<BravazaGuid, AutoResetEvent>();
 		private static readonly ConcurrentDictionary<string, AutoResetEvent> SpecialDeleteWaits = new ConcurrentDictionary<string, AutoResetEvent>();
-		private static readonly ConcurrentDictionary<string, string> SpecialFileDestinations = new ConcurrentDictionary<string, string>();
 
         private static ILog logger;
         private readonly IFileCryptFactory _fileCryptFactory;
@@ -178,12 +177,10 @@ namespace Bravaza.Model.Filesystem
 		        else
 		        {
 		            // A create or change on a marker path that still has a pending delete wait
-		            // means the file came back; the destination is recorded under the waited path
-		            // before Set so the waiting thread reads its own.
+		            // means the file came back.
 		            AutoResetEvent specialDeleteWait;
 		            if(SpecialDeleteWaits.TryGetValue(e.FullPath, out specialDeleteWait))
 		            {
-		                SpecialFileDestinations[e.FullPath] = e.FullPath;
 		                specialDeleteWait.Set();
 		            }
 		        }
@@ -320,18 +317,9 @@ namespace Bravaza.Model.Filesystem
 			if (SpecialDeleteWaits[args.FullPath].WaitOne(DeleteSpecialFileTimeout))
 			{
 				SpecialDeleteWaits.TryRemove(args.FullPath, out temp);
-				string specialFileDestination;
-				SpecialFileDestinations.TryRemove(args.FullPath, out specialFileDestination);
-				Log.DebugFormat("Metadatafile wasn't deleted after all. It was moved to {0}", specialFileDestination);
-				if (specialFileDestination == null)
-					return;
-				// A destination equal to the deleted path means the file was restored in place, so
-				// no rename is queued.
-				if (specialFileDestination.Equals(args.FullPath, StringComparison.OrdinalIgnoreCase))
-					return;
-				// The rename uses root-relative paths, with the destination's root prefix and
-				// separator removed.
-				Queue.Put(null, new RenamedEventArgs(WatcherChangeTypes.Renamed, RootFolder.FullName, specialFileDestination.Remove(0, RootFolder.FullName.Length + 1), args.Name));
+				// Only a create or change at the waited path ends the wait, so the file was restored
+				// in place and no rename is queued.
+				Log.DebugFormat("Metadatafile wasn't deleted after all. It was moved to {0}", args.FullPath);
 			}
 			else
 			{
